@@ -1,0 +1,125 @@
+using System;
+using UnityEngine;
+using RoR2;
+using RoR2.Skills;
+using On;
+using MonoMod;
+using R2API;
+using EntityStates;
+using EntityStates.LemurianMonster;
+using BepInEx;
+using UnityEngine.Networking;
+using MonoMod.Cil;
+using EntityStates.Commando;
+using EntityStates.Quail;
+using EntityStates.ClayBruiser.Weapon;
+using RoR2.Projectile;
+using EntityStates.Toolbot;
+using EntityStates.VagrantMonster;
+using UnityEngine.AI;
+using RoR2.CharacterAI;
+
+namespace Lemurian
+{
+    public class Secondary3 : AimThrowableBase 
+    {
+        public GameObject chargeVfxInstance;
+        private AimStunDrone goodState;
+        public override void OnEnter()
+        {
+            if(goodState == null)
+            {
+                // Created only to borrow its arc and endpoint visualizer prefabs.
+                goodState = new AimStunDrone();
+            }
+
+            this.maxDistance = 75f;
+            this.rayRadius = 2f;
+            this.arcVisualizerPrefab = this.goodState.arcVisualizerPrefab;
+            this.projectilePrefab = Lemurian.SecProjectile3;
+            this.endpointVisualizerPrefab = this.goodState.endpointVisualizerPrefab;
+            this.endpointVisualizerRadiusScale = 1f;
+            this.setFuse = false;
+            this.damageCoefficient = 5f;
+            this.baseMinimumDuration = 0.1f;
+            this.projectileBaseSpeed = 85f;
+
+            //damageType
+            Lemurian.SecProjectile3.GetComponent<ProjectileDamage>().damageType = RoR2.Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : 0;
+
+            //SECONDARY VFX
+            Transform modelTransform = base.GetModelTransform();
+            if ((bool)(UnityEngine.Object)modelTransform)
+            {
+                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
+                if ((bool)(UnityEngine.Object)component)
+                {
+                    Transform transform = component.FindChild("MuzzleMouth");
+                    if ((bool)(UnityEngine.Object)transform && (UnityEngine.Object)LemPrefabs.LemFireCharge)
+                    {
+                        this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
+                        // Parented to the mouth so the effect follows it; OnExit destroys it.
+                        this.chargeVfxInstance.transform.parent = transform;
+                        // A prefab at scale 1 ends up at 0.3.
+                        this.chargeVfxInstance.transform.localScale *= 0.3f;
+                    }
+                }
+            }
+            //SECONDARY VFX
+            base.PlayAnimation("Gesture", Animator.StringToHash("ChargeFireball"), Animator.StringToHash("ChargeFireball.playbackRate"), 2f);
+            // The fields above are set before base.OnEnter so the base state starts with these
+            // values.
+            base.OnEnter();
+        }
+
+        /// <summary>
+        /// Base FixedUpdate is not called, so fixedAge is advanced by hand below.
+        /// </summary>
+        public override void FixedUpdate()
+        {
+            base.characterBody.SetAimTimer(0.15f);
+            this.fixedAge += Time.fixedDeltaTime;
+            bool flag = false;
+            // Key release fires only on the authority and only once fixedAge reaches
+            // minimumDuration, so a quick tap still holds the aim briefly.
+            if (base.isAuthority && !this.KeyIsDown() && fixedAge >= this.minimumDuration)
+            {
+                flag = true;
+            }
+
+            // Sprinting fires at once, without the authority check or the minimum duration.
+            bool flag2 = base.characterBody && base.characterBody.isSprinting;
+            if (flag2)
+            {
+                flag = true;
+            }
+
+            if (flag)
+            {
+                // Recomputed on the firing tick so the trajectory matches the current aim.
+                this.UpdateTrajectoryInfo(out this.currentTrajectoryInfo);
+                Util.PlaySound(EntityStates.Commando.DodgeState.dodgeSoundString, this.gameObject);
+
+                string muzzleName = "MuzzleMouth";
+                if ((bool)(UnityEngine.Object)EntityStates.LemurianMonster.FireFireball.effectPrefab)
+                {
+                    // transmit false keeps the flash local instead of sending it over the network.
+                    EffectManager.SimpleMuzzleFlash(EntityStates.LemurianMonster.FireFireball.effectPrefab, base.gameObject, muzzleName, transmit: false);
+                }
+
+                this.outer.SetNextStateToMain();
+            }
+        }
+
+        public override void OnExit()
+        {
+            if ((bool)(UnityEngine.Object)this.chargeVfxInstance)
+            {
+                Destroy(this.chargeVfxInstance);
+            }
+
+            base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", 0.2f);
+            base.OnExit();
+        }
+    }
+}
