@@ -44,7 +44,7 @@ namespace Lemurian
 
             TransformBuff = AddNewBuff("TransformBuff", Addressables.LoadAssetAsync<Sprite>("RoR2/Base/Common/texDifficultyHardIcon.png").WaitForCompletion(), CHAR_COLOR2, false, false);
 			SlashBuff = AddNewBuff("SlashBuff", Addressables.LoadAssetAsync<Sprite>("RoR2/Base/Common/texBuffBleedingIcon.tif").WaitForCompletion(), Color.grey, false, false);
-			BleedHealBuff = AddNewBuff("SlashBuff", Addressables.LoadAssetAsync<Sprite>("RoR2/Base/Common/texBuffBleedingIcon.tif").WaitForCompletion(), Color.green, false, false);
+			BleedHealBuff = AddNewBuff("BleedHealBuff", Addressables.LoadAssetAsync<Sprite>("RoR2/Base/Common/texBuffBleedingIcon.tif").WaitForCompletion(), Color.green, false, false);
 
             ArmorBuff2 = AddNewBuff("ArmorBuff2", Addressables.LoadAssetAsync<Sprite>("RoR2/Base/LunarGolem/texBuffLunarShellIcon.tif").WaitForCompletion(), Color.blue, true, false);
 

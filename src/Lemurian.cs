@@ -194,6 +194,7 @@ namespace Lemurian
 
             // These lists are only collected here and are not registered in this method.
             Loader.entityStates.Add(typeof(LemurianMain));
+            Loader.entityStates.Add(typeof(Switch));
             Loader.survivorDefs.Add(survivorDef2);
             Loader.bodyPrefabs.Add(myCharacter);
         }
@@ -595,6 +596,7 @@ namespace Lemurian
 
             Loader.entityStates.Add(typeof(Special1));
             Loader.entityStates.Add(typeof(Special2Charge));
+            Loader.entityStates.Add(typeof(Special2Explosion));
             Loader.skillDefs.Add(special1);
             Loader.skillDefs.Add(special2);
             Loader.skillFamilies.Add(special1Family);

@@ -11,6 +11,7 @@ using RoR2;
 using UnityEngine;
 using R2API.AddressReferencedAssets;
 using RoR2BepInExPack;
+using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 using ThreeEyedGames;
 using UnityEngine.AddressableAssets;
 using Lemurian;

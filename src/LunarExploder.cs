@@ -39,8 +39,8 @@ namespace Lemurian
         public static GameObject LunarNuke;
 
         //Toggles
-        public static ConfigEntry<string> enabled;
-        public static ConfigEntry<string> sprintingenabled;
+        public static ConfigEntry<bool> enabled;
+        public static ConfigEntry<bool> sprintingenabled;
 
         /// <summary>
         /// Order matters: LunarSkillSetup and CreateMaster both read myCharacter, which only exists
@@ -56,7 +56,7 @@ namespace Lemurian
             //This is the method for setting up the doppelganger ai
             CreateMaster();
             //Sets up the skins we have made for this character
-            LunarExploderSkins.RegisterSkins();
+            LunarExploderSkinSetup.BuildTheFuckingSkins();
         }
 
         internal static void LunarExploderSurvivor()
@@ -146,9 +146,8 @@ namespace Lemurian
             // Sort position 16 sets where the character appears among the others on the selection
             // screen.
             survivorDef.desiredSortPosition = 16;
-            // Only the exact lowercase string "false" hides the survivor; "False" or any other
-            // value leaves it visible.
-            if (LunarExploder.enabled.Value == "false")
+            // A false setting hides the survivor.
+            if (LunarExploder.enabled.Value == false)
             {
                 survivorDef.hidden = true;
             }
@@ -333,6 +332,11 @@ namespace Lemurian
             Loader.skillDefs.Add(secondary);
             Loader.skillDefs.Add(utility);
             Loader.skillDefs.Add(special);
+
+            Loader.skillFamilies.Add(primaryFamily);
+            Loader.skillFamilies.Add(secondaryFamily);
+            Loader.skillFamilies.Add(utilityFamily);
+            Loader.skillFamilies.Add(specialFamily);
 
             // The passive is text and an icon only; nothing here grants the fall-damage immunity
             // it describes, which comes from the IgnoreFallDamage flag on the body.

@@ -1,5 +1,4 @@
 using R2API;
-using Lemurian.Components;
 using UnityEngine;
 using RoR2.Projectile;
 using RoR2;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 
-namespace Zalriza
+namespace Lemurian
 {
     /// <summary>
     /// Supplies this mod's content to the game's content manager. Everything it hands over is

@@ -2,6 +2,7 @@ using R2API;
 using RoR2;
 using RoR2.Projectile;
 using RoR2BepInExPack;
+using GameAssetPathsBetter = RoR2BepInExPack.GameAssetPathsBetter;
 using RoR2.Skills;
 using EntityStates;
 using static RoR2.BaseWarCryOnHitAuraIndicatorController;
@@ -13,7 +14,7 @@ using HG;
 using KinematicCharacterController;
 using R2API.Utils;
 using EntityStates.Commando.CommandoWeapon;
-using EntityStates.ZalrizaMonster;
+using EntityStates.LemurianMonster;
 using System;
 using EntityStates.Commando;
 using RoR2.ConVar;
@@ -23,12 +24,12 @@ using UnityEngine.Rendering;
 using RoR2.Navigation;
 using static UnityEngine.GraphicsBuffer;
 
-namespace Zalriza
+namespace Lemurian
 {
-    public static class ElderZalriza
+    public static class ElderLemurian
     {
         public static GameObject myCharacter;
-        public static GameObject ElderZalrizaPrefab;
+        public static GameObject ElderLemurianPrefab;
         public static GameObject characterDisplay;
 
         public static GameObject ElderSecProjectile;
@@ -39,15 +40,15 @@ namespace Zalriza
         /// Builds the body, the survivor and the skills. The survivor setup must come first because
         /// the skill setup edits the clone it creates.
         /// </summary>
-        internal static void ElderZalrizaSetup()
+        internal static void ElderLemurianSetup()
         {
-            ElderZalrizaSurvivor();
+            ElderLemurianSurvivor();
             ElderSkillSetup();
         }
 
-        internal static void ElderZalrizaSurvivor()
+        internal static void ElderLemurianSurvivor()
         {
-            LanguageAPI.Add("ElderZalriza_Survivor", "ElderZalriza");
+            LanguageAPI.Add("ElderLemurian_Survivor", "ElderLemurian");
             LanguageAPI.Add("ElderPrimary_NAME", "Triple Fire");
             LanguageAPI.Add("ElderPrimary_DESCRIPTION", "Shoot 3 Fire Balls");
             LanguageAPI.Add("ElderSecondary_NAME", "Rapid Fire");
@@ -59,7 +60,7 @@ namespace Zalriza
 
             // Clones the existing monster body so the edits below leave the original monster
             // unchanged.
-            myCharacter = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/ZalrizaBruiser/ZalrizaBruiserBody.prefab").WaitForCompletion(), "elder_zalriza_survivor");
+            myCharacter = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/LemurianBruiser/LemurianBruiserBody.prefab").WaitForCompletion(), "elder_zalriza_survivor");
             myCharacter.GetComponent<SetStateOnHurt>().canBeHitStunned = false;
             myCharacter.GetComponent<CharacterDirection>().turnSpeed = 500f;
 
@@ -79,16 +80,16 @@ namespace Zalriza
             }
 
             CharacterModel charModel = myCharacter.GetComponentInChildren<CharacterModel>();
-            var sd = Addressables.LoadAssetAsync<SkinDef>(GameAssetPathsBetter.RoR2_Base_ZalrizaBruiser.skinZalrizaBruiserBodyDefault_asset).WaitForCompletion();
+            var sd = Addressables.LoadAssetAsync<SkinDef>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_asset).WaitForCompletion();
             // The skin and its params are edited as copies, so the base monster's shared skin
             // assets stay untouched.
             SkinDef instance = UnityEngine.Object.Instantiate(sd);
-            SkinDefParams sdp = Addressables.LoadAssetAsync<SkinDefParams>(GameAssetPathsBetter.RoR2_Base_ZalrizaBruiser.skinZalrizaBruiserBodyDefault_params_asset).WaitForCompletion();
+            SkinDefParams sdp = Addressables.LoadAssetAsync<SkinDefParams>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_params_asset).WaitForCompletion();
             instance.skinDefParams = UnityEngine.Object.Instantiate(sdp);
             instance.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
             instance.rootObject = charModel.gameObject;
 
-            Renderer bodyMesh = charModel.transform.Find("ZalrizaBruiserMesh").GetComponent<Renderer>();
+            Renderer bodyMesh = charModel.transform.Find("LemurianBruiserMesh").GetComponent<Renderer>();
             Debug.Log("rendname:  " + bodyMesh.name);
             CharacterModel.RendererInfo[] rendInfo = new CharacterModel.RendererInfo[]
             {
@@ -150,21 +151,21 @@ namespace Zalriza
             characterBody.spreadBloomCurve = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomCurve;
             characterBody.spreadBloomDecayTime = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomDecayTime;
 
-            characterBody.name = "ElderZalriza_Survivor";
-            characterBody.baseNameToken = "ElderZalriza_Survivor";
+            characterBody.name = "ElderLemurian_Survivor";
+            characterBody.baseNameToken = "ElderLemurian_Survivor";
             characterBody.subtitleNameToken = "ElderZalriza";
 
             // Config values are read once here, so later config changes do not reach this prefab.
             // For example, a base health of 100 gives 200. Armor is doubled the same way and jump
             // power is raised by a quarter.
-            characterBody.baseMaxHealth = Zalriza.baseHealth.Value * 2f;
-            characterBody.levelMaxHealth = Zalriza.healthGrowth.Value;
-            characterBody.baseRegen = Zalriza.baseRegen.Value;
-            characterBody.levelRegen = Zalriza.regenGrowth.Value;
-            characterBody.baseDamage = Zalriza.baseDamage.Value;
-            characterBody.levelDamage = Zalriza.damageGrowth.Value;
-            characterBody.baseArmor = Zalriza.baseArmor.Value * 2f;
-            characterBody.baseJumpPower = Zalriza.baseJumpPower.Value * 1.25f;
+            characterBody.baseMaxHealth = Lemurian.baseHealth.Value * 2f;
+            characterBody.levelMaxHealth = Lemurian.healthGrowth.Value;
+            characterBody.baseRegen = Lemurian.baseRegen.Value;
+            characterBody.levelRegen = Lemurian.regenGrowth.Value;
+            characterBody.baseDamage = Lemurian.baseDamage.Value;
+            characterBody.levelDamage = Lemurian.damageGrowth.Value;
+            characterBody.baseArmor = Lemurian.baseArmor.Value * 2f;
+            characterBody.baseJumpPower = Lemurian.baseJumpPower.Value * 1.25f;
             // Move speed is fixed and ignores config. Speed growth and the sprint multiplier come
             // from the Loader body.
             characterBody.baseMoveSpeed = 8f;
@@ -177,25 +178,25 @@ namespace Zalriza
 
             EntityStateMachine stateMachine = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
             // Replaces the monster's main state with the survivor's own.
-            stateMachine.mainStateType = new EntityStates.SerializableEntityStateType(typeof(ElderZalrizaMain));
+            stateMachine.mainStateType = new EntityStates.SerializableEntityStateType(typeof(ElderLemurianMain));
             myCharacter.AddComponent<Horns.ApplyElderHorns>();
 
-            ElderZalrizaPrefab = myCharacter;
+            ElderLemurianPrefab = myCharacter;
 
             SurvivorDef survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
-            survivorDef.cachedName = "ElderZalriza_Survivor";
+            survivorDef.cachedName = "ElderLemurian_Survivor";
             survivorDef.descriptionToken = "none";
             survivorDef.primaryColor = Color.black;
-            survivorDef.bodyPrefab = ElderZalrizaPrefab;
+            survivorDef.bodyPrefab = ElderLemurianPrefab;
             survivorDef.displayPrefab = characterDisplay;
-            survivorDef.outroFlavorToken = "ZALRIZA_ENDING";
+            survivorDef.outroFlavorToken = "LEMURIAN_ENDING";
             survivorDef.desiredSortPosition = 15f;
             // Being hidden keeps the survivor out of the normal selection list.
             survivorDef.hidden = true;
 
             // State types must be listed in the content pack so the entity state catalog knows
             // them.
-            Loader.entityStates.Add(typeof(ElderZalrizaMain));
+            Loader.entityStates.Add(typeof(ElderLemurianMain));
 
             Loader.survivorDefs.Add(survivorDef);
             Loader.bodyPrefabs.Add(myCharacter);
@@ -219,7 +220,7 @@ namespace Zalriza
             SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
 
             SkillDef elderZalrizaPrimaryDef = ScriptableObject.CreateInstance<SkillDef>();
-            elderZalrizaPrimaryDef.activationState = new SerializableEntityStateType(typeof(ElderZalrizaPrimary));
+            elderZalrizaPrimaryDef.activationState = new SerializableEntityStateType(typeof(ElderLemurianPrimary));
             elderZalrizaPrimaryDef.activationStateMachineName = "Weapon";
             // With zero stock required the primary can fire without stock. With mustKeyPress off,
             // it keeps activating while the button is held.
@@ -258,7 +259,7 @@ namespace Zalriza
             };
 
             SkillDef elderZalrizaSecondaryDef = ScriptableObject.CreateInstance<SkillDef>();
-            elderZalrizaSecondaryDef.activationState = new SerializableEntityStateType(typeof(ElderZalrizaSecondary));
+            elderZalrizaSecondaryDef.activationState = new SerializableEntityStateType(typeof(ElderLemurianSecondary));
             elderZalrizaSecondaryDef.activationStateMachineName = "Weapon";
             elderZalrizaSecondaryDef.baseMaxStock = 1;
             // Five-second cooldown counted from activation, since the cooldown does not wait for
@@ -296,7 +297,7 @@ namespace Zalriza
 
 
             SkillDef elderZalrizaUtilityDef = ScriptableObject.CreateInstance<SkillDef>();
-            elderZalrizaUtilityDef.activationState = new SerializableEntityStateType(typeof(ElderZalrizaUtility));
+            elderZalrizaUtilityDef.activationState = new SerializableEntityStateType(typeof(ElderLemurianUtility));
             elderZalrizaUtilityDef.activationStateMachineName = "Weapon";
             elderZalrizaUtilityDef.baseMaxStock = 1;
             elderZalrizaUtilityDef.baseRechargeInterval = 7.5f;
@@ -332,7 +333,7 @@ namespace Zalriza
 
 
             SkillDef elderZalrizaSpecialDef = ScriptableObject.CreateInstance<SkillDef>();
-            elderZalrizaSpecialDef.activationState = new SerializableEntityStateType(typeof(ElderZalrizaSpecial));
+            elderZalrizaSpecialDef.activationState = new SerializableEntityStateType(typeof(ElderLemurianSpecial));
             elderZalrizaSpecialDef.activationStateMachineName = "Weapon";
             elderZalrizaSpecialDef.baseMaxStock = 1;
             elderZalrizaSpecialDef.baseRechargeInterval = 10f;
@@ -368,10 +369,10 @@ namespace Zalriza
 
             // All states, defs and families must be added before the content pack's static load
             // copies these lists.
-            Loader.entityStates.Add(typeof(ElderZalrizaPrimary));
-            Loader.entityStates.Add(typeof(ElderZalrizaSecondary));
-            Loader.entityStates.Add(typeof(ElderZalrizaUtility));
-            Loader.entityStates.Add(typeof(ElderZalrizaSpecial));
+            Loader.entityStates.Add(typeof(ElderLemurianPrimary));
+            Loader.entityStates.Add(typeof(ElderLemurianSecondary));
+            Loader.entityStates.Add(typeof(ElderLemurianUtility));
+            Loader.entityStates.Add(typeof(ElderLemurianSpecial));
 
             Loader.skillDefs.Add(elderZalrizaPrimaryDef);
             Loader.skillDefs.Add(elderZalrizaSecondaryDef);
@@ -391,7 +392,7 @@ namespace Zalriza
     /// Fires a burst of fireball projectiles toward the point under the crosshair, then returns to
     /// the main state.
     /// </summary>
-    public class ElderZalrizaSecondary : BaseState
+    public class ElderLemurianSecondary : BaseState
     {
         /// <summary>
         /// This is shared by every instance. The burst gains one shot per whole point of attack
@@ -423,7 +424,7 @@ namespace Zalriza
             base.characterBody.SetAimTimer(this.duration);
             // Attack speed is truncated. A value of 1.0 gives 6 shots, 1.9 still gives 6, and 2.0
             // gives 7.
-            this.bulletCount = ElderZalrizaSecondary.baseBulletCount + (int)this.attackSpeedStat;
+            this.bulletCount = ElderLemurianSecondary.baseBulletCount + (int)this.attackSpeedStat;
             // With 6 shots, one fires every 0.5 / 6 ≈ 0.083 seconds.
             this.durationBetweenShots = 0.5f / bulletCount;
 
@@ -475,7 +476,7 @@ namespace Zalriza
             // The raycast reaches 1000 units and hits world geometry and precise hurtboxes,
             // ignoring triggers.
             Ray aimRay = base.GetAimRay();
-            Util.PlayAttackSpeedSound(EntityStates.ZalrizaMonster.FireFireball.attackString, base.gameObject, this.attackSpeedStat);
+            Util.PlayAttackSpeedSound(EntityStates.LemurianMonster.FireFireball.attackString, base.gameObject, this.attackSpeedStat);
             RaycastHit rayCastHitInfo;
             if (Util.CharacterRaycast(base.gameObject, aimRay, out rayCastHitInfo, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore))
             {
@@ -484,13 +485,13 @@ namespace Zalriza
                 var direction = rayCastHitInfo.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position;
                 // Each projectile deals 2.5 times damageStat with a force of 10 and rolls for a
                 // crit on its own.
-                ProjectileManager.instance.FireProjectile(ElderZalriza.ElderSecProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * 2.5f, 10f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 100);
+                ProjectileManager.instance.FireProjectile(ElderLemurian.ElderSecProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * 2.5f, 10f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 100);
 
             }
             else
             {
                 // When nothing is hit, shots leave the mouth parallel to the aim ray.
-                ProjectileManager.instance.FireProjectile(ElderZalriza.ElderSecProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * 2.5f, 10f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 100);
+                ProjectileManager.instance.FireProjectile(ElderLemurian.ElderSecProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * 2.5f, 10f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 100);
             }
 
         }

@@ -5,7 +5,7 @@ using EntityStates;
 using EntityStates.ImpMonster;
 using HG;
 using KinematicCharacterController;
-using Zalriza;
+using Lemurian;
 using RoR2;
 using RoR2.Skills;
 using RoR2.UI;
@@ -15,7 +15,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.AddressableAssets;
 
-namespace Zalriza
+namespace Lemurian
 {
     public static class Imp
     {

@@ -10,7 +10,7 @@ using R2API;
 using R2API.Utils;
 using EntityStates.ImpMonster;
 
-namespace Zalriza
+namespace Lemurian
 {
     public class ImpMain : GenericCharacterMain
     {

@@ -1,0 +1,100 @@
+// Stand-in for R2API, the modding library: language tokens (stored and read back through the
+// game's Language), prefab clones, skin defs and icons, reflection helpers and the plug-in
+// attributes.
+using System;
+using System.Reflection;
+using RoR2;
+using UnityEngine;
+
+namespace R2API
+{
+    public static class LanguageAPI
+    {
+        public static void Add(string key, string value) => Language.strings[key] = value;
+    }
+
+    public static class PrefabAPI
+    {
+        // A clone that is a prefab: it does not join the scene.
+        public static GameObject InstantiateClone(this GameObject g, string nameToSet) => InstantiateClone(g, nameToSet, true);
+        public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork)
+        {
+            var clone = g.CloneTree();
+            clone.name = nameToSet;
+            return clone;
+        }
+        public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork, string file, string member, int line)
+            => InstantiateClone(g, nameToSet, registerNetwork);
+    }
+
+    public static class Skins
+    {
+        public static Sprite CreateSkinIcon(Color top, Color right, Color bottom, Color left)
+            => new Sprite { name = $"skinIcon {top} {right} {bottom} {left}" };
+    }
+
+    public static class LoadoutAPI
+    {
+        public struct SkinDefInfo
+        {
+            public SkinDef[] BaseSkins;
+            public Sprite Icon;
+            public string NameToken, Name;
+            public GameObject RootObject;
+            public CharacterModel.RendererInfo[] RendererInfos;
+            public SkinDef.MeshReplacement[] MeshReplacements;
+            public SkinDef.GameObjectActivation[] GameObjectActivations;
+            public SkinDef.ProjectileGhostReplacement[] ProjectileGhostReplacements;
+            public SkinDef.MinionSkinReplacement[] MinionSkinReplacements;
+        }
+        public static Sprite CreateSkinIcon(Color top, Color right, Color bottom, Color left) => Skins.CreateSkinIcon(top, right, bottom, left);
+        public static SkinDef CreateNewSkinDef(SkinDefInfo info)
+        {
+            var skin = ScriptableObject.CreateInstance<SkinDef>();
+            skin.name = info.Name; skin.nameToken = info.NameToken; skin.icon = info.Icon; skin.rootObject = info.RootObject;
+            skin.baseSkins = info.BaseSkins ?? new SkinDef[0];
+            skin.skinDefParams = ScriptableObject.CreateInstance<SkinDefParams>();
+            skin.skinDefParams.rendererInfos = info.RendererInfos ?? new CharacterModel.RendererInfo[0];
+            skin.skinDefParams.meshReplacements = info.MeshReplacements ?? new SkinDef.MeshReplacement[0];
+            return skin;
+        }
+    }
+}
+
+namespace R2API.Utils
+{
+    public enum CompatibilityLevel { NoNeedForSync, EveryoneMustHaveMod }
+    public enum VersionStrictness { DifferentModVersionsAreOk, EveryoneNeedSameModVersion }
+
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
+    public class NetworkCompatibility : Attribute
+    {
+        public CompatibilityLevel CompatibilityLevel { get; }
+        public VersionStrictness VersionStrictness { get; }
+        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion)
+        { CompatibilityLevel = compatibility; VersionStrictness = versionStrictness; }
+    }
+
+    // Reads and writes fields and properties by name, private ones included, up the type chain.
+    public static class Reflection
+    {
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static FieldInfo Field(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.GetField(name, All | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+            throw new MissingFieldException(name);
+        }
+        static PropertyInfo Property(Type t, string name)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.GetProperty(name, All | BindingFlags.DeclaredOnly) is PropertyInfo p) return p;
+            throw new MissingMemberException(name);
+        }
+        public static TReturn GetFieldValue<TReturn>(this object instance, string fieldName) => (TReturn)Field(instance.GetType(), fieldName).GetValue(instance);
+        public static void SetFieldValue<TValue>(this object instance, string fieldName, TValue value) => Field(instance.GetType(), fieldName).SetValue(instance, value);
+        public static void SetPropertyValue<TValue>(this object instance, string propName, TValue value) => Property(instance.GetType(), propName).SetValue(instance, value);
+        public static TReturn GetPropertyValue<TReturn>(this object instance, string propName) => (TReturn)Property(instance.GetType(), propName).GetValue(instance);
+    }
+}
