@@ -133,7 +133,6 @@ namespace StandIn
             var bodyMachine = go.AddComponent<EntityStateMachine>();
             bodyMachine.customName = "Body";
             bodyMachine.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
-            bodyMachine.initialStateType = bodyMachine.mainStateType;
             var weaponMachine = go.AddComponent<EntityStateMachine>();
             weaponMachine.customName = "Weapon";
             weaponMachine.mainStateType = new SerializableEntityStateType(typeof(Idle));

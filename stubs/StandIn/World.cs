@@ -58,6 +58,7 @@ namespace StandIn
 
         internal static void Wake(Component c)
         {
+            if (c is GenericSkill skill && skill.skillDef && skill.stock < 0) skill.stock = skill.skillDef.baseMaxStock;
             if (c is HealthComponent hc) { hc.body = hc.GetComponent<CharacterBody>(); if (hc.body) hc.body.RecalculateStats(); }
             Call(c, "Awake");
             Call(c, "OnEnable");
@@ -70,7 +71,23 @@ namespace StandIn
             c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(c, null);
         }
 
+        internal static bool InStep { get; private set; }
+        static readonly List<UnityEngine.Object> toDestroy = new List<UnityEngine.Object>();
+        internal static void DestroyLater(UnityEngine.Object obj) => toDestroy.Add(obj);
+
         public static void Step()
+        {
+            InStep = true;
+            try { StepParts(); }
+            finally
+            {
+                InStep = false;
+                foreach (var o in toDestroy.ToList()) UnityEngine.Object.DestroyImmediate(o);
+                toDestroy.Clear();
+            }
+        }
+
+        static void StepParts()
         {
             float dt = Time.fixedDeltaTime;
             time += dt;

@@ -56,14 +56,19 @@ namespace UnityEngine
             return go as T;
         }
 
+        // As in Unity, Destroy takes effect at the end of the current step.
         public static void Destroy(Object obj)
+        {
+            if (StandIn.World.InStep) StandIn.World.DestroyLater(obj);
+            else DestroyImmediate(obj);
+        }
+        public static void DestroyImmediate(Object obj)
         {
             if (!obj) return;
             if (obj is GameObject go) go.DestroyTree();
             else if (obj is Component c) c.gameObject.RemoveComponent(c);
             else obj.destroyed = true;
         }
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
 
         // Assets (materials, skins, defs) copy field by field; their arrays are copied too, so an
         // edit to the copy leaves the original alone.
