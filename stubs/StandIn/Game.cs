@@ -25,6 +25,7 @@ namespace StandIn
             ContentManager.LoadContent();
             RoR2Application.RaiseOnLoad();
             if (!Run.instance) Run.instance = new GameObject("Run").AddComponent<Run>();
+            if (!SceneInfo.instance) SceneInfo.instance = new GameObject("SceneInfo").AddComponent<SceneInfo>();
         }
 
         public static SurvivorDef FindSurvivor(string name)
