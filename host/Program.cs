@@ -17,8 +17,9 @@ static class Program
 {
     static void Main(string[] args)
     {
-        for (int i = 0; i + 1 < args.Length; i += 2)
+        for (int i = 0; i < args.Length; i += 2)
         {
+            if (i + 1 == args.Length) { Console.WriteLine($"option {args[i]} needs a value"); return; }
             if (args[i] == "--config") Paths.ConfigPath = Path.GetFullPath(args[i + 1]);
             else if (args[i] == "--with") Chainloader.PluginInfos[args[i + 1]] = new PluginInfo { Location = args[i + 1] };
             else { Console.WriteLine($"unknown option {args[i]}"); return; }
