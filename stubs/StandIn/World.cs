@@ -122,7 +122,8 @@ namespace StandIn
         public static void PressKey(KeyCode key) => Input.pressedThisFrame.Add(key);
 
         // The nearest thing along the ray: a body (whose capsule the ray passes within its radius
-        // of), or the ground. With a team given, only that team's enemies count as bodies.
+        // of), or the ground. With a team given, only that team's enemies count as bodies. As in
+        // Unity, a ray that starts inside a body's capsule does not hit that body.
         public static bool Raycast(Ray ray, float maxDistance, GameObject ignore, out RaycastHit hit, float radius = 0f, TeamIndex team = TeamIndex.None)
         {
             hit = default;
@@ -134,7 +135,7 @@ namespace StandIn
                 if (body.gameObject == ignore) continue;
                 if (team != TeamIndex.None && !TeamComponent.AreEnemies(team, TeamComponent.GetObjectTeam(body.gameObject))) continue;
                 var col = Get<Collider>(body.gameObject);
-                if (!col) continue;
+                if (!col || col.DistanceTo(ray.origin) <= 0f) continue;
                 float reach = radius + 0.05f;
                 for (float t = 0f; t <= best; t += 0.25f)
                 {
