@@ -120,6 +120,15 @@ namespace EntityStates
     public class BaseCharacterMain : BaseState
     {
         public Animator modelAnimator => GetModelAnimator();
+
+        // As the game's main state does each frame, it writes the body's sprinting into the
+        // model's animator.
+        public override void Update()
+        {
+            base.Update();
+            var a = modelAnimator;
+            if (a && characterBody) a.SetBool("isSprinting", characterBody.isSprinting);
+        }
     }
 
     // Walks where the input points, sprints while sprint is held, and uses each skill whose button

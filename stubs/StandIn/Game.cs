@@ -134,9 +134,15 @@ namespace StandIn
                 if (!model) continue;
                 var cm = model.GetComponent<CharacterModel>();
                 if (cm) yield return "  materials: " + string.Join(", ", cm.baseRendererInfos.Select(r => r.defaultMaterial ? r.defaultMaterial.name : "-"));
+                var animator = model.GetComponent<Animator>();
+                if (animator && animator.Bools.Any()) yield return "  animator: " + string.Join(", ", animator.Bools.Select(p => $"{p.Key} {p.Value}"));
                 var displays = model.gameObject.SelfAndDescendants().Where(g => g.name.EndsWith("(Clone)")).Select(g => g.name).ToList();
                 yield return "  displays: " + (displays.Count > 0 ? string.Join(", ", displays) : "none");
             }
+            // The other objects in the scene (indicators, zones, effect instances...), alike ones counted.
+            var others = World.Objects.Where(g => !World.Has<CharacterBody>(g) && !World.Has<CharacterMaster>(g))
+                .GroupBy(g => $"{g.name} at {g.transform.position} scale {g.transform.localScale}").ToList();
+            if (others.Count > 0) yield return "objects: " + string.Join(", ", others.Select(o => o.Key + (o.Count() > 1 ? $" x{o.Count()}" : "")));
         }
     }
 }

@@ -115,6 +115,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => floats[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void SetBool(string name, bool value) => bools[name] = value;
+        internal IEnumerable<KeyValuePair<string, bool>> Bools => bools;
         public int GetLayerIndex(string layerName) => 0;
         public void SetLayerWeight(int layerIndex, float weight) { }
         public static int StringToHash(string name) => name.GetHashCode();
