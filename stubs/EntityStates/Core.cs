@@ -150,14 +150,6 @@ namespace EntityStates
             TryUse(l.special, input.skill4);
         }
 
-        // The model's animator follows the body's sprinting every frame.
-        public override void Update()
-        {
-            base.Update();
-            var animator = modelAnimator;
-            if (animator && characterBody) animator.SetBool("isSprinting", characterBody.isSprinting);
-        }
-
         static void TryUse(GenericSkill skill, InputBankTest.ButtonState button)
         {
             if (!skill || !skill.skillDef) return;
