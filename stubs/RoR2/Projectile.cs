@@ -1,8 +1,8 @@
 // Stand-in for the game's projectiles: the manager that fires them, and the parts a projectile
 // prefab carries. A fired projectile flies straight (or in an arc with gravity), and on reaching
 // an enemy body or the ground applies its prefab's impact: a blast when it has an impact
-// explosion, else a direct hit. A damage zone stays where it lands and hits what is inside it at
-// its fire frequency.
+// explosion (its proc coefficient is the projectile's times the blast's), else a direct hit. A
+// damage zone stays where it lands and hits what is inside it at its fire frequency.
 using System.Linq;
 using UnityEngine;
 
@@ -124,7 +124,7 @@ namespace RoR2.Projectile
                 attacker = owner, inflictor = gameObject, teamIndex = controller ? controller.teamIndex : TeamIndex.Neutral,
                 position = position, radius = blastRadius, baseDamage = (pd ? pd.damage : 0f) * blastDamageCoefficient,
                 baseForce = pd ? pd.force : 0f, bonusForce = bonusBlastForce, crit = pd && pd.crit,
-                procCoefficient = blastProcCoefficient, damageType = pd ? pd.damageType : default, falloffModel = falloffModel,
+                procCoefficient = (controller ? controller.procCoefficient : 1f) * blastProcCoefficient, damageType = pd ? pd.damageType : default, falloffModel = falloffModel,
                 attackerFiltering = AttackerFiltering.Default
             }.Fire();
         }

@@ -41,6 +41,8 @@ namespace StandIn
             foreach (var pair in loadout) player.loadout[pair.Key] = pair.Value;
             World.Add(player.gameObject);
             var body = player.Respawn(Vector3.zero, Quaternion.identity);
+            // The player arrives in its body's preferred drop pod, as at a run's first stage.
+            if (body && body.preferredPodPrefab) World.Log($"pod {body.preferredPodPrefab.name} brings {body.name}");
             return body;
         }
 
