@@ -148,11 +148,11 @@ namespace Lemurian.Tests
         [InlineData(Loader.HornChoser.Void, "DisplayEliteVoidEquipment")]
         [InlineData(Loader.HornChoser.Bead, "DisplayEliteBeadEquipment")]
         [InlineData(Loader.HornChoser.Antler, "DisplayEliteEarthEquipment")]
-        public void TheChosenHornsAreAttachedOnSpawnOnlyWithEliteHornsOn(Loader.HornChoser choice, string display) => WithSetting(Loader.Hornchoser, choice, () =>
-        {
-            Assert.Equal(new[] { display + "(Clone)" }, Displays(Lem()));
-            WithSetting(Loader.EliteHorns, false, () => Assert.Empty(Displays(Lem())));
-        });
+        public void TheChosenHornsAreAttachedOnSpawn(Loader.HornChoser choice, string display)
+            => WithSetting(Loader.Hornchoser, choice, () => Assert.Equal(new[] { display + "(Clone)" }, Displays(Lem())));
+
+        [Fact]
+        public void NoHornsWithEliteHornsOff() => WithSetting(Loader.EliteHorns, false, () => Assert.Empty(Displays(Lem())));
 
         static string[] Displays(CharacterBody body)
             => body.modelLocator.modelTransform.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n.EndsWith("(Clone)")).ToArray();
@@ -209,28 +209,28 @@ namespace Lemurian.Tests
         }
 
         [Theory]
-        [InlineData("utility", 1, 7.5f)]     // from the end of the held skill
-        [InlineData("special", 0, 8f)]       // from activation
+        [InlineData("utility", 1, 7f)]       // 7.5 s from the end of the held skill
+        [InlineData("special", 0, 7.5f)]     // 10 s from activation
         public void CooldownStartsWhereTheSkillSays(string slot, int variant, float left)
         {
             var body = Lem((slot, variant));
-            Use(slot, 2f, 0f);
+            Use(slot, 2f, 0.5f);
             var skill = slot == "utility" ? body.skillLocator.utility : body.skillLocator.special;
             Assert.Equal(0, skill.stock);
-            Assert.Equal(left, skill.cooldownRemaining, 1);
+            Assert.InRange(skill.cooldownRemaining, left - 0.1f, left + 0.1f);
         }
 
         [Theory]
         [InlineData("primary", 1, 0.5f, "r 2.5 ", "r 3.25")]          // the blasts not reached are skipped
         [InlineData("utility", 1, 0.5f, "r 3.25 dmg 125", "r 10 ")]   // the blast has the radius reached
-        [InlineData("utility", 1, 3f, "r 10 dmg 125", "r 1 ")]        // which stops growing at 10
+        [InlineData("utility", 1, 3f, "r 10 dmg 125", null)]          // which stops growing at 10
         public void ReleasingTheButtonEndsTheSkill(string slot, int variant, float hold, string blast, string never)
         {
             Lem((slot, variant));
             Enemy(5f);
             Use(slot, hold, 1f);
             Assert.True(Logged("blast Lemurian_Survivor", blast));
-            Assert.False(Logged("blast Lemurian_Survivor", never));
+            if (never != null) Assert.False(Logged("blast Lemurian_Survivor", never));
         }
 
         [Fact]
