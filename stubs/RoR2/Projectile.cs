@@ -124,7 +124,8 @@ namespace RoR2.Projectile
                 attacker = owner, inflictor = gameObject, teamIndex = controller ? controller.teamIndex : TeamIndex.Neutral,
                 position = position, radius = blastRadius, baseDamage = (pd ? pd.damage : 0f) * blastDamageCoefficient,
                 baseForce = pd ? pd.force : 0f, bonusForce = bonusBlastForce, crit = pd && pd.crit,
-                procCoefficient = blastProcCoefficient, damageType = pd ? pd.damageType : default, falloffModel = falloffModel,
+                // As in the game, the blast's proc coefficient is the projectile's times the blast's.
+                procCoefficient = (controller ? controller.procCoefficient : 1f) * blastProcCoefficient, damageType = pd ? pd.damageType : default, falloffModel = falloffModel,
                 attackerFiltering = AttackerFiltering.Default
             }.Fire();
         }
