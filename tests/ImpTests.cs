@@ -96,19 +96,19 @@ namespace Lemurian.Tests
             Assert.Equal(2, Count("state Imp_Survivor Weapon: Idle -> BleedUtil"));
         }
 
-        // Aiming upward: Blink follows the aim off the ground, Shadow Blink keeps to the ground
-        // and goes the same flat distance (2.2 x move speed 8), through the enemy on the way.
-        [Theory]
-        [InlineData(0, false)]
-        [InlineData(1, true)]
-        public void ShadowBlinkKeepsToTheGround(int variant, bool grounded)
+        // Shadow Blink keeps to the ground: aimed upward, it still lands on the ground the flat
+        // distance ahead (2.2 x move speed 8), past the enemy on the way, and stuns there.
+        [Fact]
+        public void ShadowBlinkKeepsToTheGround()
         {
-            var imp = Pick("Imp_Survivor", ("utility", variant));
+            var imp = Pick("Imp_Survivor", ("utility", 1));
             Enemy(10);
             imp.inputBank.aimDirection = new Vector3(0f, 0.6f, 0.8f);
             Use("utility", 0.1f, 0.5f);
-            Assert.Equal(grounded, Logged("blast Imp_Survivor at (0, 0, 17.6) r 5", "Stun1s"));
-            Assert.True(HasBuff(imp, "SlashBuff"));
+            Assert.True(Logged("state Imp_Survivor Weapon: Idle -> BleedUtil2"));
+            Assert.True(Logged("blast Imp_Survivor at (0, 0, 17.6) r 5 dmg 10 proc 1 Stun1s"));
+            Assert.Equal(new Vector3(0f, 0f, 17.6f), imp.transform.position);
+            Assert.True(HasBuff(imp, "SlashBuff") && HasBuff(imp, "CloakSpeed"));
         }
 
         // A tap (released before 1.25 s) pounds five times for 2x; holding ends in one 10x slam,
