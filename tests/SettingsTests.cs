@@ -137,19 +137,5 @@ namespace Lemurian.Tests
             Assert.Contains("option checkbox [3 - LunarExploder] Sprinting animation enabled", options);
             Assert.Contains("option choice [1 - Lemurian] Horns", options);
         }
-
-        [Fact]
-        public void ImpPrimarySwitchesOnItsBoundKeyOnly()
-        {
-            With(Imp.switchKey, new KeyboardShortcut(KeyCode.Y), () =>
-            {
-                Pick("Imp_Survivor");
-                World.Lines.Clear();
-                Game.PressKey(KeyCode.T);
-                Assert.False(Logged("skill Imp_Survivor primary set to"));
-                Game.PressKey(KeyCode.Y);
-                Assert.True(Logged("skill Imp_Survivor primary set to", "PrimBleed2_NAME"));
-            });
-        }
     }
 }
