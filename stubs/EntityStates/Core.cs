@@ -34,7 +34,6 @@ namespace EntityStates
         public SkillLocator skillLocator => gameObject.GetComponent<SkillLocator>();
         public ModelLocator modelLocator => gameObject.GetComponent<ModelLocator>();
         public CameraTargetParams cameraTargetParams => gameObject.GetComponent<CameraTargetParams>();
-        public RigidbodyMotor rigidbodyMotor => null;
         public bool isAuthority => true;
         public bool isGrounded => characterMotor && characterMotor.isGrounded;
 
@@ -63,8 +62,6 @@ namespace EntityStates
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : UnityEngine.Object
             => UnityEngine.Object.Instantiate(original, position, rotation, parent);
     }
-
-    public class RigidbodyMotor : MonoBehaviour { }
 
     public class BaseState : EntityState
     {

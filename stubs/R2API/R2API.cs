@@ -1,6 +1,5 @@
 // Stand-in for R2API, the modding library: language tokens (stored and read back through the
-// game's Language), prefab clones, skin defs and icons, reflection helpers and the plug-in
-// attributes.
+// game's Language), prefab clones, skin icons, reflection helpers and the plug-in attributes.
 using System;
 using System.Reflection;
 using RoR2;
@@ -31,33 +30,6 @@ namespace R2API
     {
         public static Sprite CreateSkinIcon(Color top, Color right, Color bottom, Color left)
             => new Sprite { name = $"skinIcon {top} {right} {bottom} {left}" };
-    }
-
-    public static class LoadoutAPI
-    {
-        public struct SkinDefInfo
-        {
-            public SkinDef[] BaseSkins;
-            public Sprite Icon;
-            public string NameToken, Name;
-            public GameObject RootObject;
-            public CharacterModel.RendererInfo[] RendererInfos;
-            public SkinDef.MeshReplacement[] MeshReplacements;
-            public SkinDef.GameObjectActivation[] GameObjectActivations;
-            public SkinDef.ProjectileGhostReplacement[] ProjectileGhostReplacements;
-            public SkinDef.MinionSkinReplacement[] MinionSkinReplacements;
-        }
-        public static Sprite CreateSkinIcon(Color top, Color right, Color bottom, Color left) => Skins.CreateSkinIcon(top, right, bottom, left);
-        public static SkinDef CreateNewSkinDef(SkinDefInfo info)
-        {
-            var skin = ScriptableObject.CreateInstance<SkinDef>();
-            skin.name = info.Name; skin.nameToken = info.NameToken; skin.icon = info.Icon; skin.rootObject = info.RootObject;
-            skin.baseSkins = info.BaseSkins ?? new SkinDef[0];
-            skin.skinDefParams = ScriptableObject.CreateInstance<SkinDefParams>();
-            skin.skinDefParams.rendererInfos = info.RendererInfos ?? new CharacterModel.RendererInfo[0];
-            skin.skinDefParams.meshReplacements = info.MeshReplacements ?? new SkinDef.MeshReplacement[0];
-            return skin;
-        }
     }
 }
 

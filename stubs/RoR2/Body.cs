@@ -79,7 +79,6 @@ namespace RoR2
         public float level { get; private set; } = 1f;
         public bool isSprinting { get => _sprinting; set { if (_sprinting != value) { _sprinting = value; statsDirty = true; } } }
         bool _sprinting;
-        public bool isPlayerControlled => master && master.isPlayer;
         public float spreadBloomAngle { get; private set; }
         public GameObject defaultCrosshairPrefab => _defaultCrosshairPrefab;
         public CharacterMaster master { get; internal set; }
@@ -155,7 +154,6 @@ namespace RoR2
         public void SetAimTimer(float duration) { }
         public void AddSpreadBloom(float value) => spreadBloomAngle = Mathf.Min(1f, spreadBloomAngle + value);
         public void SetSpreadBloom(float value, bool canOnlyIncreaseBloom = true) => spreadBloomAngle = value;
-        public void OnSkillActivated(GenericSkill skill) { }
 
         internal void SetLevel(float newLevel) { level = newLevel; statsDirty = true; RecalculateStats(); }
 
@@ -292,9 +290,8 @@ namespace RoR2
             public bool wasDown;
             public bool justPressed => down && !wasDown;
             public bool justReleased => !down && wasDown;
-            public void PushState(bool newState) { wasDown = down; down = newState; }
         }
-        public ButtonState skill1, skill2, skill3, skill4, sprint, jump, interact;
+        public ButtonState skill1, skill2, skill3, skill4, sprint, jump;
         public Vector3 aimDirection { get; set; } = Vector3.forward;
         public Vector3 moveVector { get; set; }
         public Vector3 aimOrigin => GetComponent<CharacterBody>() is CharacterBody b ? b.aimOrigin : transform.position;
@@ -381,8 +378,6 @@ namespace RoR2
         public Transform modelBaseTransform;
         [SerializeField] Transform _modelTransform;
         public Transform modelTransform { get => _modelTransform; set => _modelTransform = value; }
-        public bool autoUpdateModelTransform = true;
-        public bool dontDetatchFromParent;
     }
 
     public class CharacterModel : MonoBehaviour
@@ -393,7 +388,6 @@ namespace RoR2
             public Material defaultMaterial;
             public UnityEngine.Rendering.ShadowCastingMode defaultShadowCastingMode;
             public bool ignoreOverlays;
-            public bool hideOnDeath;
         }
         public RendererInfo[] baseRendererInfos = new RendererInfo[0];
         public ItemDisplayRuleSet itemDisplayRuleSet;
@@ -417,7 +411,6 @@ namespace RoR2
     public class HurtBox : MonoBehaviour
     {
         public HealthComponent healthComponent;
-        public bool isBullseye = true;
         public Collider collider => GetComponent<Collider>();
     }
     public class HurtBoxGroup : MonoBehaviour
@@ -521,7 +514,6 @@ namespace RoR2
         public SkillFamily skillFamily => _skillFamily;
         SkillDef baseSkill;
         public SkillDef skillDef => baseSkill ?? (_skillFamily && _skillFamily.variants.Length > 0 ? _skillFamily.variants[0].skillDef : null);
-        public SkillDef baseSkillDef => skillDef;
         public int stock { get; set; } = -1;
         public float rechargeStopwatch { get; private set; }
         public int maxStock => skillDef ? skillDef.baseMaxStock : 1;
@@ -553,8 +545,6 @@ namespace RoR2
                 return skillName;
             }
         }
-
-        public bool IsReady() => skillDef && stock >= skillDef.requiredStock;
 
         public bool ExecuteIfReady()
         {
@@ -600,8 +590,6 @@ namespace RoR2
         GameObject bodyInstance;
         public CharacterBody GetBody() => bodyInstance ? bodyInstance.GetComponent<CharacterBody>() : null;
         public GameObject GetBodyObject() => bodyInstance;
-        public bool hasBody => bodyInstance;
-        public Inventory inventory => GetComponent<Inventory>();
         public float level = 1f;
         // Skins and loadout chosen for the next body, as the game's loadout does.
         internal int skinIndex;
@@ -641,45 +629,16 @@ namespace RoR2
         }
     }
 
-    public class Inventory : NetworkBehaviour
-    {
-        public void GiveItem(ItemDef itemDef, int count = 1) { }
-    }
-
-    public class MasterSummon
-    {
-        public GameObject masterPrefab;
-        public Vector3 position;
-        public Quaternion rotation;
-        public GameObject summonerBodyObject;
-        public TeamIndex? teamIndexOverride;
-        public bool ignoreTeamMemberLimit;
-        public CharacterMaster Perform()
-        {
-            var go = UnityEngine.Object.Instantiate(masterPrefab);
-            var m = go.GetComponent<CharacterMaster>();
-            if (teamIndexOverride.HasValue) m.teamIndex = teamIndexOverride.Value;
-            m.SpawnBody(position, rotation);
-            return m;
-        }
-    }
-
     public class Run : NetworkBehaviour
     {
         public static Run instance;
         public int loopClearCount { get; internal set; }
-        public int stageClearCount { get; internal set; }
     }
 }
 
 namespace UnityEngine.Networking
 {
-    public class NetworkBehaviour : MonoBehaviour
-    {
-        public bool isServer => NetworkServer.active;
-        public bool hasAuthority => true;
-        public bool isLocalPlayer => true;
-    }
+    public class NetworkBehaviour : MonoBehaviour { }
     public sealed class NetworkIdentity : MonoBehaviour { }
     public sealed class NetworkServer
     {

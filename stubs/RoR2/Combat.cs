@@ -97,13 +97,12 @@ namespace RoR2
         public Vector3 origin, aimVector;
         public float damage, force, procCoefficient = 1f, maxDistance = 200f, radius, minSpread, maxSpread;
         public uint bulletCount = 1;
-        public bool isCrit, smartCollision, stopperMask_isSet;
+        public bool isCrit, smartCollision;
         public LayerMask stopperMask;
         public string muzzleName;
         public DamageTypeCombo damageType;
         public FalloffModel falloffModel = FalloffModel.DefaultBullet;
         public DamageColorIndex damageColorIndex;
-        public bool HitEffectNormal;
 
         public void Fire()
         {
@@ -172,7 +171,6 @@ namespace RoR2
             }
             return hitAny;
         }
-        public void ResetIgnoredHealthComponents() => ignored.Clear();
     }
 
     public class BullseyeSearch
@@ -214,7 +212,6 @@ namespace RoR2
         public static TeamMask all => new TeamMask { a = 0xFF };
         public bool HasTeam(TeamIndex t) => t < 0 || (a & (1 << (int)t)) != 0;
         public void RemoveTeam(TeamIndex t) { if (t >= 0) a &= (byte)~(1 << (int)t); }
-        public static TeamMask GetEnemyTeams(TeamIndex t) { var m = all; m.RemoveTeam(t); return m; }
     }
 
     public struct LayerIndex
@@ -334,17 +331,9 @@ namespace RoR2
             if (effectPrefab) StandIn.World.Log($"effect {effectPrefab.name} at {obj.name}/{muzzleName}");
         }
         public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 soundPosition, bool transmit) { }
-        public static void SimpleEffect(GameObject effectPrefab, Vector3 position, Quaternion rotation, bool transmit)
-            => SpawnEffect(effectPrefab, new EffectData { origin = position, rotation = rotation }, transmit);
     }
     public class EffectComponent : MonoBehaviour { public bool applyScale; public string soundName; }
-    public class VFXAttributes : MonoBehaviour
-    {
-        public enum VFXPriority { Low, Medium, Always }
-        public enum VFXIntensity { Low, Medium, High }
-        public VFXPriority vfxPriority;
-        public VFXIntensity vfxIntensity;
-    }
+    public class VFXAttributes : MonoBehaviour { }
     public class ScaleParticleSystemDuration : MonoBehaviour { public float newDuration { get; set; } = 1f; public float initialDuration = 1f; }
     public class RadialForce : MonoBehaviour { public float radius = 10f; public float forceMagnitude = -500f; }
 

@@ -36,7 +36,6 @@ namespace RoR2.Skills
         }
         public Variant[] variants = new Variant[0];
         public uint defaultVariantIndex;
-        public SkillDef defaultSkillDef => variants.Length > 0 ? variants[defaultVariantIndex].skillDef : null;
     }
 }
 
@@ -69,7 +68,6 @@ namespace RoR2
         public void SetNextStateToMain() => SetNextState(EntityStateCatalog.InstantiateState(mainStateType));
         public bool CanInterruptState(InterruptPriority interruptPriority)
             => state == null || (nextState ?? state).GetMinimumInterruptPriority() <= interruptPriority;
-        public bool IsInMainState() => state != null && state.GetType() == mainStateType.stateType;
 
         internal void ApplyNextState()
         {
@@ -128,9 +126,6 @@ namespace RoR2
     {
         public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
         public SkinDef.MeshReplacement[] meshReplacements = new SkinDef.MeshReplacement[0];
-        public SkinDef.GameObjectActivation[] gameObjectActivations = new SkinDef.GameObjectActivation[0];
-        public SkinDef.ProjectileGhostReplacement[] projectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[0];
-        public SkinDef.MinionSkinReplacement[] minionSkinReplacements = new SkinDef.MinionSkinReplacement[0];
     }
 
     public class SkinDef : ScriptableObject
@@ -185,7 +180,6 @@ namespace RoR2
     {
         public ItemDisplayRule[] rules;
         public static DisplayRuleGroup empty => new DisplayRuleGroup();
-        public bool isEmpty => rules == null || rules.Length == 0;
     }
     public class ItemDisplayRuleSet : ScriptableObject
     {
@@ -226,12 +220,6 @@ namespace RoR2
     {
         public static event Action onLoad;
         internal static void RaiseOnLoad() => onLoad?.Invoke();
-    }
-
-    public static class MasterCatalog
-    {
-        internal static readonly List<GameObject> masterPrefabs = new List<GameObject>();
-        public static GameObject FindMasterPrefab(string name) => masterPrefabs.FirstOrDefault(m => m.name == name);
     }
 
     public static class LegacyResourcesAPI
@@ -347,7 +335,6 @@ namespace RoR2.ContentManagement
                 Run(p.FinalizeAsync(new FinalizeAsyncArgs()));
                 args.output.identifier = p.identifier;
                 loadedPacks.Add(args.output);
-                foreach (var m in args.output.masterPrefabs) MasterCatalog.masterPrefabs.Add(m);
                 foreach (var e in args.output.effectDefs) EffectCatalog.Register(e);
             }
         }

@@ -111,8 +111,6 @@ namespace RoR2.Projectile
         public float blastRadius = 1f, blastDamageCoefficient = 1f, blastProcCoefficient = 1f;
         public Vector3 bonusBlastForce;
         public BlastAttack.FalloffModel falloffModel = BlastAttack.FalloffModel.Linear;
-        public GameObject explosionEffect;
-        public GameObject childrenProjectilePrefab;
 
         protected void DetonateServer(Vector3 position)
         {
@@ -133,11 +131,8 @@ namespace RoR2.Projectile
 
     public class ProjectileImpactExplosion : ProjectileExplosion
     {
-        public enum TransformSpace { World, Local, Normal }
         public GameObject impactEffect;
         public float lifetime = 5f, lifetimeAfterImpact, lifetimeRandomOffset;
-        public bool destroyOnEnemy = true, destroyOnWorld = true, timerAfterImpact;
-        public string explosionSoundString;
 
         internal void Detonate(Vector3 position)
         {

@@ -64,7 +64,6 @@ namespace StandIn
         {
             var go = new GameObject(name);
             go.AddComponent<CharacterMaster>();
-            go.AddComponent<Inventory>();
             return go;
         }
 

@@ -47,5 +47,4 @@ namespace UnityEngine.Rendering
 public class ChildLocator : UnityEngine.MonoBehaviour
 {
     public UnityEngine.Transform FindChild(string childName) => transform.Find(childName);
-    public int FindChildIndex(string childName) => FindChild(childName) ? 0 : -1;
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float fixedDeltaTime => 1f / 60f;
         public static float deltaTime => fixedDeltaTime;
         public static float time => StandIn.World.time;
-        public static float fixedTime => StandIn.World.time;
     }
 
     public enum KeyCode
@@ -38,8 +37,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => StandIn.World.Log("log " + message);
-        public static void LogWarning(object message) => StandIn.World.Log("warning " + message);
-        public static void LogError(object message) => StandIn.World.Log("error " + message);
     }
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
@@ -112,7 +109,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetFloat(string name, float value) => floats[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void SetBool(string name, bool value) => bools[name] = value;
         internal IEnumerable<KeyValuePair<string, bool>> Bools => bools;

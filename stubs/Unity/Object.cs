@@ -113,7 +113,6 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
-        public bool activeInHierarchy => !destroyed;
 
         public T AddComponent<T>() where T : Component, new() => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -161,8 +160,6 @@ namespace UnityEngine
                 foreach (var g in child.gameObject.SelfAndDescendants())
                     yield return g;
         }
-
-        public void SetActive(bool value) { }
 
         internal void DestroyTree()
         {
@@ -273,8 +270,6 @@ namespace UnityEngine
             newParent?.children.Add(this);
             if (worldPositionStays) { position = pos; rotation = rot; }
         }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         Vector3 ParentScale => _parent ? _parent.lossyScale : Vector3.one;
         public Vector3 lossyScale => _parent ? Vector3.Scale(_parent.lossyScale, localScale) : localScale;
