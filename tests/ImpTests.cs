@@ -96,8 +96,8 @@ namespace Lemurian.Tests
             Assert.Equal(2, Count("state Imp_Survivor Weapon: Idle -> BleedUtil"));
         }
 
-        // Shadow Blink keeps to the ground: aimed upward, it still lands on the ground the flat
-        // distance ahead (2.2 x move speed 8), past the enemy on the way, and stuns there.
+        // Shadow Blink keeps to the ground: aimed upward, it still dashes level the flat distance
+        // ahead (2.2 x move speed 8), past the enemy on the way, and stuns where it reappears.
         [Fact]
         public void ShadowBlinkKeepsToTheGround()
         {
@@ -106,7 +106,7 @@ namespace Lemurian.Tests
             imp.inputBank.aimDirection = new Vector3(0f, 0.6f, 0.8f);
             Use("utility", 0.1f, 0.5f);
             Assert.True(Logged("state Imp_Survivor Weapon: Idle -> BleedUtil2"));
-            Assert.True(Logged("blast Imp_Survivor at (0, 0, 17.6) r 5 dmg 10 proc 1 Stun1s"));
+            Assert.True(Logged("blast Imp_Survivor at (0, 0, 16.13) r 5 dmg 10 proc 1 Stun1s"));
             Assert.Equal(new Vector3(0f, 0f, 17.6f), imp.transform.position);
             Assert.True(HasBuff(imp, "SlashBuff") && HasBuff(imp, "CloakSpeed"));
         }
