@@ -19,7 +19,6 @@ namespace KinematicCharacterController
         {
             if (transform.position.y <= 0.001f) transform.position += new Vector3(0, 0.01f, 0);
         }
-        public void SetPosition(Vector3 position, bool bypassInterpolation = true) => transform.position = position;
         public void SetCapsuleDimensions(float radius, float height, float yOffset)
         {
             var c = Capsule;
