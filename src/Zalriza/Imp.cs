@@ -5,7 +5,6 @@ using EntityStates;
 using EntityStates.ImpMonster;
 using HG;
 using KinematicCharacterController;
-using Lemurian;
 using RoR2;
 using RoR2.Skills;
 using RoR2.UI;
