@@ -51,6 +51,16 @@ namespace Lemurian.Tests
             Game.Wait(after);
         }
 
+        protected static bool HasBuff(RoR2.CharacterBody body, string name) => body.BuffDefs.Any(d => d.name == name);
+
+        // Runs with a setting changed as the options menu would change it, then puts it back.
+        protected static void With<T>(BepInEx.Configuration.ConfigEntry<T> entry, T value, Action run)
+        {
+            var old = entry.Value;
+            entry.Value = value;
+            try { run(); } finally { entry.Value = old; }
+        }
+
         protected static bool Logged(string start, string contains = "") => World.Lines.Any(l => l.StartsWith(start) && l.Contains(contains));
     }
 }

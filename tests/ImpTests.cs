@@ -14,7 +14,6 @@ namespace Lemurian.Tests
     {
         public ImpTests(PluginFixture f) : base(f) { }
 
-        static bool HasBuff(CharacterBody body, string name) => body.BuffDefs.Any(d => d.name == name);
         static int Count(string start, string contains = "") => World.Lines.Count(l => l.StartsWith(start) && l.Contains(contains));
         static string Primary(CharacterBody imp) => imp.skillLocator.primary.skillDef.skillNameToken;
 

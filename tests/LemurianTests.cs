@@ -39,12 +39,6 @@ namespace Lemurian.Tests
 
         static int Count(string text) => World.Lines.Count(l => l.Contains(text));
 
-        static void WithSetting<T>(BepInEx.Configuration.ConfigEntry<T> entry, T value, Action run)
-        {
-            var old = entry.Value;
-            entry.Value = value;
-            try { run(); } finally { entry.Value = old; }
-        }
 
         [Theory]
         [InlineData("primary", 0, 20f, 0.1f, 1f, "fired Prefabs/Projectiles/PrimFlameProjectile", "PrimFlameProjectile hit LemurianBody", "+FireBuff (1)")]
@@ -68,7 +62,7 @@ namespace Lemurian.Tests
         [Theory]
         [InlineData(true, "at (1, 0, 60) r 3.5 dmg 7 proc 0.75 Generic hits 1")]
         [InlineData(false, "at (0, 1.65, 250.8) r 3.5 dmg 7 proc 0.75 Generic hits 0")]
-        public void LaserAimAssistLocksOntoAFoeNearTheCrosshair(bool on, string blast) => WithSetting(Loader.aimAssist, on, () =>
+        public void LaserAimAssistLocksOntoAFoeNearTheCrosshair(bool on, string blast) => With(Loader.aimAssist, on, () =>
         {
             Lem(("primary", 2));
             Enemy(60f).transform.position = new Vector3(1f, 0f, 60f);
@@ -79,7 +73,7 @@ namespace Lemurian.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void ExplosionZoomRequestsTheCameraOnlyWhenOn(bool on) => WithSetting(Loader.ExploZoom, on, () =>
+        public void ExplosionZoomRequestsTheCameraOnlyWhenOn(bool on) => With(Loader.ExploZoom, on, () =>
         {
             Lem(("special", 1));
             Use("special", 0.1f, 2.5f);
@@ -149,10 +143,10 @@ namespace Lemurian.Tests
         [InlineData(Loader.HornChoser.Bead, "DisplayEliteBeadEquipment")]
         [InlineData(Loader.HornChoser.Antler, "DisplayEliteEarthEquipment")]
         public void TheChosenHornsAreAttachedOnSpawn(Loader.HornChoser choice, string display)
-            => WithSetting(Loader.Hornchoser, choice, () => Assert.Equal(new[] { display + "(Clone)" }, Displays(Lem())));
+            => With(Loader.Hornchoser, choice, () => Assert.Equal(new[] { display + "(Clone)" }, Displays(Lem())));
 
         [Fact]
-        public void NoHornsWithEliteHornsOff() => WithSetting(Loader.EliteHorns, false, () => Assert.Empty(Displays(Lem())));
+        public void NoHornsWithEliteHornsOff() => With(Loader.EliteHorns, false, () => Assert.Empty(Displays(Lem())));
 
         static string[] Displays(CharacterBody body)
             => body.modelLocator.modelTransform.GetComponentsInChildren<Transform>().Select(t => t.name).Where(n => n.EndsWith("(Clone)")).ToArray();

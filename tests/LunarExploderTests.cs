@@ -15,16 +15,9 @@ namespace Lemurian.Tests
         public LunarExploderTests(PluginFixture f) : base(f) { }
 
         static CharacterBody PickMe() => Pick(Me);
-        static bool HasBuff(CharacterBody body, string name) => body.BuffDefs.Any(d => d.name == name);
         static int Count(string start) => World.Lines.Count(l => l.StartsWith(start));
 
         // Sets a setting for the test's length and puts the old value back afterwards.
-        static void With<T>(BepInEx.Configuration.ConfigEntry<T> entry, T value, Action test)
-        {
-            var old = entry.Value;
-            entry.Value = value;
-            try { test(); } finally { entry.Value = old; }
-        }
 
         [Fact]
         public void SetupRegistersTheFourFamiliesSkinsItemDisplaysAndTheAiMaster()

@@ -50,12 +50,6 @@ namespace Lemurian.Tests
             return text.Substring(0, at) + key + " = " + value + text.Substring(end);
         }
 
-        private static void With<T>(ConfigEntry<T> entry, T value, Action run)
-        {
-            var old = entry.Value;
-            entry.Value = value;
-            try { run(); } finally { entry.Value = old; }
-        }
 
         private static string After(string output, string command, string until)
         {

@@ -14,7 +14,6 @@ namespace Lemurian.Tests
     {
         public TransformationTests(PluginFixture f) : base(f) { }
 
-        static bool HasBuff(CharacterBody body, string name) => body.BuffDefs.Any(d => d.name == name);
         static EntityState BodyState(CharacterBody body) => body.GetComponents<EntityStateMachine>().First(m => m.customName == "Body").state;
         static int Count(string start, string contains) => World.Lines.Count(l => l.StartsWith(start) && l.Contains(contains));
 
