@@ -178,10 +178,8 @@ namespace RoR2
         public enum SortMode { None, Distance, Angle, DistanceAndAngle }
         public Vector3 searchOrigin, searchDirection;
         public float minDistanceFilter, maxDistanceFilter = float.PositiveInfinity, maxAngleFilter = 180f;
-        public bool filterByLoS = true, filterByDistinctEntity;
+        public bool filterByLoS = true;
         public SortMode sortMode = SortMode.Distance;
-        public TeamMask teamMaskFilter = TeamMask.all;
-        public GameObject viewer;
         List<HurtBox> candidates = new List<HurtBox>();
 
         public void RefreshCandidates()
@@ -189,7 +187,6 @@ namespace RoR2
             var found = new List<(HurtBox box, float dist, float angle)>();
             foreach (var body in StandIn.World.Bodies())
             {
-                if (body.gameObject == viewer || !teamMaskFilter.HasTeam(TeamComponent.GetObjectTeam(body.gameObject))) continue;
                 var box = body.mainHurtBox;
                 if (!box) continue;
                 var to = body.corePosition - searchOrigin;
@@ -204,14 +201,6 @@ namespace RoR2
             candidates = sorted.Select(f => f.box).ToList();
         }
         public IEnumerable<HurtBox> GetResults() => candidates;
-    }
-
-    public struct TeamMask
-    {
-        public byte a;
-        public static TeamMask all => new TeamMask { a = 0xFF };
-        public bool HasTeam(TeamIndex t) => t < 0 || (a & (1 << (int)t)) != 0;
-        public void RemoveTeam(TeamIndex t) { if (t >= 0) a &= (byte)~(1 << (int)t); }
     }
 
     public struct LayerIndex

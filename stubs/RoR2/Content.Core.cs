@@ -35,7 +35,6 @@ namespace RoR2.Skills
             public UnlockableDef unlockableDef;
         }
         public Variant[] variants = new Variant[0];
-        public uint defaultVariantIndex;
     }
 }
 
@@ -130,14 +129,10 @@ namespace RoR2
 
     public class SkinDef : ScriptableObject
     {
-        public struct GameObjectActivation { public GameObject gameObject; public bool shouldActivate; }
         public struct MeshReplacement { public Renderer renderer; public Mesh mesh; }
-        public struct ProjectileGhostReplacement { public GameObject projectilePrefab, projectileGhostReplacementPrefab; }
-        public struct MinionSkinReplacement { public GameObject minionBodyPrefab; public SkinDef minionSkin; }
         public Sprite icon;
         public string nameToken;
         public GameObject rootObject;
-        public SkinDef[] baseSkins = new SkinDef[0];
         public SkinDefParams skinDefParams;
         public AssetReferenceT<SkinDefParams> skinDefParamsAddress;
         public UnlockableDef unlockableDef;

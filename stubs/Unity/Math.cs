@@ -155,17 +155,9 @@ namespace UnityEngine
         public static float value => (float)rng.NextDouble();
     }
 
+    // Only made and handed on (overlay fades, spread bloom); nothing here evaluates it.
     public class AnimationCurve
     {
-        readonly float t0, v0, t1, v1;
-        public AnimationCurve() : this(0, 0, 1, 0) { }
-        AnimationCurve(float t0, float v0, float t1, float v1) { this.t0 = t0; this.v0 = v0; this.t1 = t1; this.v1 = v1; }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-            => new AnimationCurve(timeStart, valueStart, timeEnd, valueEnd);
-        public float Evaluate(float t)
-        {
-            float u = t1 > t0 ? Mathf.Clamp01((t - t0) / (t1 - t0)) : 1f;
-            return v0 + (v1 - v0) * u * u * (3f - 2f * u);
-        }
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve();
     }
 }
