@@ -6,7 +6,6 @@ namespace KinematicCharacterController
     public struct CharacterGroundingReport
     {
         public bool IsStableOnGround;
-        public bool FoundAnyGround;
     }
 
     public class KinematicCharacterMotor : MonoBehaviour
@@ -14,7 +13,7 @@ namespace KinematicCharacterController
         public CapsuleCollider Capsule => GetComponent<CapsuleCollider>();
         public bool playerCharacter;
         public CharacterGroundingReport GroundingStatus
-            => new CharacterGroundingReport { IsStableOnGround = transform.position.y <= 0.001f, FoundAnyGround = transform.position.y <= 0.001f };
+            => new CharacterGroundingReport { IsStableOnGround = transform.position.y <= 0.001f };
         public void ForceUnground(float time = 0.1f)
         {
             if (transform.position.y <= 0.001f) transform.position += new Vector3(0, 0.01f, 0);

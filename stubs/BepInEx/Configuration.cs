@@ -1,5 +1,5 @@
 // Stands in for BepInEx.Configuration: a small working settings file (ConfigFile) in BepInEx's text
-// format, its entries, and KeyboardShortcut. Types: bool, float, int, string, enums, KeyboardShortcut.
+// format, its entries, and KeyboardShortcut. Types: bool, float, enums, KeyboardShortcut.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -170,9 +170,6 @@ namespace BepInEx.Configuration
             value = defaultValue;
         }
 
-        /// <summary>Raised when Value changes; the file is saved first.</summary>
-        public event EventHandler SettingChanged;
-
         public T Value
         {
             get => value;
@@ -181,7 +178,6 @@ namespace BepInEx.Configuration
                 if (Equals(this.value, value)) return;
                 this.value = value;
                 ConfigFile.Save();
-                SettingChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -192,34 +188,17 @@ namespace BepInEx.Configuration
         }
     }
 
-    /// <summary>A key with optional modifier keys, written "T" or "LeftControl + T" (main key last).</summary>
+    /// <summary>A key, written by its name, e.g. "T". The plug-in binds only main keys.</summary>
     public struct KeyboardShortcut
     {
-        public static readonly KeyboardShortcut Empty = new KeyboardShortcut(KeyCode.None);
-        private readonly KeyCode[] modifiers;
-
-        public KeyboardShortcut(KeyCode mainKey, params KeyCode[] modifiers)
-        {
-            MainKey = mainKey;
-            this.modifiers = modifiers ?? new KeyCode[0];
-        }
+        public KeyboardShortcut(KeyCode mainKey) { MainKey = mainKey; }
 
         public KeyCode MainKey { get; }
-        public IEnumerable<KeyCode> Modifiers => modifiers ?? Enumerable.Empty<KeyCode>();
-
-        internal string Serialize() => string.Join(" + ", Modifiers.Append(MainKey));
 
         /// <summary>Throws FormatException on a name KeyCode does not have.</summary>
-        internal static KeyboardShortcut Deserialize(string text)
-        {
-            var keys = text.Split('+', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                .Select(name => (KeyCode)TomlTypeConverter.FromText(name, typeof(KeyCode))).ToArray();
-            return keys.Length == 0 ? Empty : new KeyboardShortcut(keys[keys.Length - 1], keys.Take(keys.Length - 1).ToArray());
-        }
+        internal static KeyboardShortcut Deserialize(string text) => new KeyboardShortcut((KeyCode)TomlTypeConverter.FromText(text, typeof(KeyCode)));
 
-        public override string ToString() => MainKey == KeyCode.None ? "Not set" : Serialize();
-        public override bool Equals(object obj) => obj is KeyboardShortcut other && other.Serialize() == Serialize();
-        public override int GetHashCode() => Serialize().GetHashCode();
+        public override string ToString() => MainKey.ToString();
     }
 
     /// <summary>Text form of each supported setting type; enums go by member name.</summary>
@@ -231,10 +210,7 @@ namespace BepInEx.Configuration
                 [typeof(bool)] = (v => (bool)v ? "true" : "false", s => bool.Parse(s)),
                 [typeof(float)] = (v => ((float)v).ToString(CultureInfo.InvariantCulture),
                                    s => float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture)),
-                [typeof(int)] = (v => ((int)v).ToString(CultureInfo.InvariantCulture),
-                                 s => int.Parse(s, NumberStyles.Integer, CultureInfo.InvariantCulture)),
-                [typeof(string)] = (v => (string)v, s => s),
-                [typeof(KeyboardShortcut)] = (v => ((KeyboardShortcut)v).Serialize(), s => KeyboardShortcut.Deserialize(s)),
+                [typeof(KeyboardShortcut)] = (v => v.ToString(), s => KeyboardShortcut.Deserialize(s)),
             };
 
         public static bool CanConvert(Type type) => type.IsEnum || Converters.ContainsKey(type);

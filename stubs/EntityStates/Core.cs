@@ -161,7 +161,7 @@ namespace EntityStates
         public struct TrajectoryInfo
         {
             public Ray finalRay;
-            public Vector3 hitPoint, hitNormal;
+            public Vector3 hitPoint;
             public float travelTime, speedOverride;
         }
         public GameObject arcVisualizerPrefab, endpointVisualizerPrefab, projectilePrefab;
@@ -201,7 +201,6 @@ namespace EntityStates
             dest = default;
             dest.finalRay = ray;
             dest.hitPoint = StandIn.World.Raycast(ray, maxDistance, gameObject, out var hit) ? hit.point : ray.GetPoint(maxDistance);
-            dest.hitNormal = Vector3.up;
             dest.speedOverride = projectileBaseSpeed;
             dest.travelTime = Vector3.Distance(ray.origin, dest.hitPoint) / Mathf.Max(projectileBaseSpeed, 0.01f);
         }

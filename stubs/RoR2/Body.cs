@@ -52,11 +52,10 @@ namespace RoR2
         public float baseMaxHealth = 100f, levelMaxHealth = 30f;
         public float baseRegen = 1f, levelRegen = 0.2f;
         public float baseDamage = 12f, levelDamage = 2.4f;
-        public float baseArmor, levelArmor;
+        public float baseArmor;
         public float baseMoveSpeed = 7f, levelMoveSpeed;
-        public float baseAttackSpeed = 1f, levelAttackSpeed;
-        public float baseCrit = 1f, levelCrit;
-        public float baseJumpPower = 15f, levelJumpPower;
+        public float baseCrit = 1f;
+        public float baseJumpPower = 15f;
         public float baseAcceleration = 80f;
         public float sprintingSpeedMultiplier = 1.45f;
         public bool autoCalculateLevelStats;
@@ -75,7 +74,6 @@ namespace RoR2
         public float attackSpeed { get; private set; }
         public float crit { get; private set; }
         public float jumpPower { get; private set; }
-        public float acceleration { get; private set; }
         public float level { get; private set; } = 1f;
         public bool isSprinting { get => _sprinting; set { if (_sprinting != value) { _sprinting = value; statsDirty = true; } } }
         bool _sprinting;
@@ -175,12 +173,11 @@ namespace RoR2
             maxHealth = baseMaxHealth + levelMaxHealth * l;
             regen = baseRegen + levelRegen * l;
             damage = baseDamage + levelDamage * l;
-            armor = baseArmor + levelArmor * l;
+            armor = baseArmor;
             moveSpeed = (baseMoveSpeed + levelMoveSpeed * l) * (isSprinting ? sprintingSpeedMultiplier : 1f);
-            attackSpeed = baseAttackSpeed + levelAttackSpeed * l;
-            crit = baseCrit + levelCrit * l;
-            jumpPower = baseJumpPower + levelJumpPower * l;
-            acceleration = baseAcceleration;
+            attackSpeed = 1f;
+            crit = baseCrit;
+            jumpPower = baseJumpPower;
         }
 
         void StandIn.ITicking.Tick(float dt)
@@ -399,11 +396,9 @@ namespace RoR2
     public class ModelSkinController : MonoBehaviour
     {
         public SkinDef[] skins = new SkinDef[0];
-        public int currentSkinIndex { get; private set; } = -1;
         public void ApplySkin(int skinIndex)
         {
             if (skinIndex < 0 || skinIndex >= skins.Length) return;
-            currentSkinIndex = skinIndex;
             skins[skinIndex].Apply(gameObject);
         }
     }
@@ -438,10 +433,9 @@ namespace RoR2
     public class SetStateOnHurt : NetworkBehaviour
     {
         public bool canBeHitStunned = true;
-        public bool canBeStunned = true;
         public void SetStun(float duration)
         {
-            if (canBeStunned) StandIn.World.Log($"stun {gameObject.name} {duration:0.##}s");
+            StandIn.World.Log($"stun {gameObject.name} {duration:0.##}s");
         }
     }
     public class DeathRewards : MonoBehaviour { public UnlockableDef logUnlockableDef; }

@@ -306,7 +306,6 @@ namespace RoR2
         public Vector3 origin { get; set; }
         public Quaternion rotation { get; set; } = Quaternion.identity;
         public float scale { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
     }
     public static class EffectManager
     {

@@ -32,7 +32,6 @@ namespace RoR2.Skills
         {
             public SkillDef skillDef;
             public ViewablesCatalog.Node viewableNode;
-            public UnlockableDef unlockableDef;
         }
         public Variant[] variants = new Variant[0];
     }
@@ -118,7 +117,6 @@ namespace RoR2
         public Color primaryColor;
         public float desiredSortPosition;
         public bool hidden;
-        public UnlockableDef unlockableDef;
     }
 
     public class SkinDefParams : ScriptableObject
@@ -135,7 +133,6 @@ namespace RoR2
         public GameObject rootObject;
         public SkinDefParams skinDefParams;
         public AssetReferenceT<SkinDefParams> skinDefParamsAddress;
-        public UnlockableDef unlockableDef;
 
         // Puts the skin's materials on the renderers of the model it is applied to; the renderers
         // are found by name under that model, as the skin was made on another copy of it.

@@ -17,7 +17,6 @@ namespace StandIn
     {
         static readonly List<GameObject> scene = new List<GameObject>();
         static readonly HashSet<GameObject> started = new HashSet<GameObject>();
-        public static float time { get; private set; }
         public static TextWriter Output = Console.Out;
         public static readonly List<string> Lines = new List<string>();
 
@@ -90,7 +89,6 @@ namespace StandIn
         static void StepParts()
         {
             float dt = Time.fixedDeltaTime;
-            time += dt;
             foreach (var go in scene.ToList()) Start(go);
             foreach (var go in scene.ToList())
                 foreach (var g in go.SelfAndDescendants().ToList())

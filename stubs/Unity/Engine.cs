@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static float fixedDeltaTime => 1f / 60f;
         public static float deltaTime => fixedDeltaTime;
-        public static float time => StandIn.World.time;
     }
 
     public enum KeyCode

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
 
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public float sqrMagnitude => x * x + y * y + z * z;
@@ -26,7 +25,6 @@ namespace UnityEngine
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static float Angle(Vector3 a, Vector3 b)
         {
             float d = a.magnitude * b.magnitude;
@@ -103,7 +101,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color blue => new Color(0, 0, 1);
         public static Color green => new Color(0, 1, 0);
-        public static Color red => new Color(1, 0, 0);
         public static Color grey => new Color(0.5f, 0.5f, 0.5f);
         public override string ToString() => $"RGBA({r:0.###}, {g:0.###}, {b:0.###}, {a:0.###})";
     }
@@ -139,11 +136,7 @@ namespace UnityEngine
         public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static int FloorToInt(float v) => (int)MathF.Floor(v);
-        public static float Sin(float v) => MathF.Sin(v);
-        public static float Cos(float v) => MathF.Cos(v);
-        public static float Abs(float v) => MathF.Abs(v);
     }
 
     public static class Random
@@ -151,8 +144,6 @@ namespace UnityEngine
         // Seeded so that runs repeat.
         internal static System.Random rng = new System.Random(1);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-        public static int Range(int min, int max) => rng.Next(min, max);
-        public static float value => (float)rng.NextDouble();
     }
 
     // Only made and handed on (overlay fades, spread bloom); nothing here evaluates it.

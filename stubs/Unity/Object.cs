@@ -291,7 +291,6 @@ namespace UnityEngine
         }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 right => rotation * Vector3.right;
 
         public void Translate(Vector3 translation) => position += rotation * translation;
 
