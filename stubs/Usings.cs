@@ -10,9 +10,7 @@ namespace EntityStates.VagrantMonster { internal static class NamespaceMarker { 
 namespace HG { internal static class NamespaceMarker { } }
 namespace HarmonyLib { internal static class NamespaceMarker { } }
 namespace Mono.Cecil.Cil { internal static class NamespaceMarker { } }
-namespace MonoMod { internal static class NamespaceMarker { } }
 namespace MonoMod.Cil { internal static class NamespaceMarker { } }
-namespace On { internal static class NamespaceMarker { } }
 namespace R2API.AddressReferencedAssets { internal static class NamespaceMarker { } }
 namespace Rewired.UI.ControlMapper { internal static class NamespaceMarker { } }
 namespace RoR2.CharacterAI { internal static class NamespaceMarker { } }

@@ -107,16 +107,13 @@ namespace BepInEx.Configuration
 
     public class ConfigDescription
     {
-        /// <summary>acceptableValues and tags are taken for the signature only.</summary>
-        public ConfigDescription(string description, AcceptableValueBase acceptableValues = null, params object[] tags)
+        public ConfigDescription(string description)
         {
             Description = description ?? "";
         }
 
         public string Description { get; }
     }
-
-    public abstract class AcceptableValueBase { }
 
     public abstract class ConfigEntryBase
     {

@@ -30,12 +30,10 @@ namespace EntityStates
         public CharacterDirection characterDirection => gameObject.GetComponent<CharacterDirection>();
         public InputBankTest inputBank => gameObject.GetComponent<InputBankTest>();
         public TeamComponent teamComponent => gameObject.GetComponent<TeamComponent>();
-        public HealthComponent healthComponent => gameObject.GetComponent<HealthComponent>();
         public SkillLocator skillLocator => gameObject.GetComponent<SkillLocator>();
         public ModelLocator modelLocator => gameObject.GetComponent<ModelLocator>();
         public CameraTargetParams cameraTargetParams => gameObject.GetComponent<CameraTargetParams>();
         public bool isAuthority => true;
-        public bool isGrounded => characterMotor && characterMotor.isGrounded;
 
         public virtual void OnEnter() { }
         public virtual void OnExit() { }
@@ -43,7 +41,6 @@ namespace EntityStates
         public virtual void Update() { }
         public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
 
-        public T GetComponent<T>() => gameObject.GetComponent<T>();
         public float GetDeltaTime() => Time.fixedDeltaTime;
         public Transform GetModelTransform() => modelLocator ? modelLocator.modelTransform : null;
         public Animator GetModelAnimator() => GetModelTransform() ? GetModelTransform().GetComponent<Animator>() : null;
@@ -58,9 +55,6 @@ namespace EntityStates
         void Play(string stateName) { var a = GetModelAnimator(); if (a) a.Play(stateName); }
 
         public static void Destroy(UnityEngine.Object obj) => UnityEngine.Object.Destroy(obj);
-        public static T Instantiate<T>(T original) where T : UnityEngine.Object => UnityEngine.Object.Instantiate(original);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : UnityEngine.Object
-            => UnityEngine.Object.Instantiate(original, position, rotation, parent);
     }
 
     public class BaseState : EntityState
@@ -162,7 +156,7 @@ namespace EntityStates
         {
             public Ray finalRay;
             public Vector3 hitPoint;
-            public float travelTime, speedOverride;
+            public float speedOverride;
         }
         public GameObject arcVisualizerPrefab, endpointVisualizerPrefab, projectilePrefab;
         public float maxDistance = 100f, rayRadius, endpointVisualizerRadiusScale = 1f, projectileBaseSpeed = 40f,
@@ -202,7 +196,6 @@ namespace EntityStates
             dest.finalRay = ray;
             dest.hitPoint = StandIn.World.Raycast(ray, maxDistance, gameObject, out var hit) ? hit.point : ray.GetPoint(maxDistance);
             dest.speedOverride = projectileBaseSpeed;
-            dest.travelTime = Vector3.Distance(ray.origin, dest.hitPoint) / Mathf.Max(projectileBaseSpeed, 0.01f);
         }
 
         protected virtual void FireProjectile()

@@ -22,8 +22,6 @@ namespace R2API
             clone.name = nameToSet;
             return clone;
         }
-        public static GameObject InstantiateClone(this GameObject g, string nameToSet, bool registerNetwork, string file, string member, int line)
-            => InstantiateClone(g, nameToSet, registerNetwork);
     }
 
     public static class Skins
@@ -41,10 +39,7 @@ namespace R2API.Utils
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
     public class NetworkCompatibility : Attribute
     {
-        public CompatibilityLevel CompatibilityLevel { get; }
-        public VersionStrictness VersionStrictness { get; }
-        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion)
-        { CompatibilityLevel = compatibility; VersionStrictness = versionStrictness; }
+        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion) { }
     }
 
     // Reads and writes fields and properties by name, private ones included, up the type chain.
@@ -64,9 +59,7 @@ namespace R2API.Utils
                 if (t.GetProperty(name, All | BindingFlags.DeclaredOnly) is PropertyInfo p) return p;
             throw new MissingMemberException(name);
         }
-        public static TReturn GetFieldValue<TReturn>(this object instance, string fieldName) => (TReturn)Field(instance.GetType(), fieldName).GetValue(instance);
         public static void SetFieldValue<TValue>(this object instance, string fieldName, TValue value) => Field(instance.GetType(), fieldName).SetValue(instance, value);
         public static void SetPropertyValue<TValue>(this object instance, string propName, TValue value) => Property(instance.GetType(), propName).SetValue(instance, value);
-        public static TReturn GetPropertyValue<TReturn>(this object instance, string propName) => (TReturn)Property(instance.GetType(), propName).GetValue(instance);
     }
 }

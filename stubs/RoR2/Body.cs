@@ -26,28 +26,23 @@ namespace RoR2
 
     public class BuffDef : ScriptableObject
     {
-        static int nextIndex;
-        public BuffIndex buffIndex = (BuffIndex)nextIndex++;
         public Color buffColor = Color.white;
         public bool canStack;
         public bool isDebuff;
         public Sprite iconSprite;
         public EliteDef eliteDef;
-        internal static readonly List<BuffDef> all = new List<BuffDef>();
-        public BuffDef() { all.Add(this); }
     }
-    public enum BuffIndex { None = -1 }
     public class EliteDef : ScriptableObject { }
     public class ItemDef : ScriptableObject { }
     public class EquipmentDef : ScriptableObject { }
     public class UnlockableDef : ScriptableObject { }
-    public enum HullClassification { Human, Golem, BeetleQueen }
+    public enum HullClassification { }
 
     public class CharacterBody : NetworkBehaviour, StandIn.ITicking
     {
         public string baseNameToken = "";
         public string subtitleNameToken = "";
-        [Flags] public enum BodyFlags : uint { None = 0, IgnoreFallDamage = 1, Mechanical = 2, ImmuneToExecutes = 4, SprintAnyDirection = 8 }
+        [Flags] public enum BodyFlags : uint { IgnoreFallDamage = 1, ImmuneToExecutes = 4 }
         public BodyFlags bodyFlags;
         public float baseMaxHealth = 100f, levelMaxHealth = 30f;
         public float baseRegen = 1f, levelRegen = 0.2f;
@@ -83,8 +78,6 @@ namespace RoR2
         public HealthComponent healthComponent => GetComponent<HealthComponent>();
         public SkillLocator skillLocator => GetComponent<SkillLocator>();
         public InputBankTest inputBank => GetComponent<InputBankTest>();
-        public CharacterMotor characterMotor => GetComponent<CharacterMotor>();
-        public TeamComponent teamComponent => GetComponent<TeamComponent>();
         public ModelLocator modelLocator => GetComponent<ModelLocator>();
         public Vector3 footPosition => transform.position;
         public Vector3 corePosition => transform.position + Vector3.up;
@@ -96,7 +89,6 @@ namespace RoR2
         Dictionary<BuffDef, int> buffs = new Dictionary<BuffDef, int>();
         List<(BuffDef def, float left)> timedBuffs = new List<(BuffDef, float)>();
         internal bool statsDirty = true;
-        internal GameObject crosshairOverride;
 
         internal override Component ShallowCopy()
         {
@@ -107,7 +99,6 @@ namespace RoR2
         }
 
         public int GetBuffCount(BuffDef buffDef) => buffDef != null && buffs.TryGetValue(buffDef, out var n) ? n : 0;
-        public int GetBuffCount(BuffIndex index) => GetBuffCount(BuffDef.all.FirstOrDefault(b => b.buffIndex == index));
         public bool HasBuff(BuffDef buffDef) => GetBuffCount(buffDef) > 0;
         public BuffDef[] BuffDefs => buffs.Keys.ToArray();
 
@@ -141,8 +132,6 @@ namespace RoR2
             AddBuff(buffDef);
             StandIn.World.Log($"buff {this} {buffDef.name} for {duration:0.##}s");
         }
-        public void AddTimedBuff(BuffIndex buffIndex, float duration)
-            => AddTimedBuff(BuffDef.all.FirstOrDefault(b => b.buffIndex == buffIndex), duration);
         public void ClearTimedBuffs(BuffDef buffDef)
         {
             timedBuffs.RemoveAll(t => t.def == buffDef);
@@ -264,10 +253,6 @@ namespace RoR2
         {
             if (GetComponent<CharacterMotor>() is CharacterMotor m) m.ApplyForce(damageInfo.force, alwaysApply, disableAirControlUntilCollision);
         }
-        public void TakeDamageForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
-        {
-            if (GetComponent<CharacterMotor>() is CharacterMotor m) m.ApplyForce(force, alwaysApply, disableAirControlUntilCollision);
-        }
 
         internal void SetHealthFraction(float fraction) => health = Mathf.Clamp01(fraction) * fullHealth;
 
@@ -310,7 +295,7 @@ namespace RoR2
 
     public class CharacterMotor : NetworkBehaviour, StandIn.ITicking
     {
-        public struct MovementHitInfo { public Vector3 velocity; public Collider hitCollider; }
+        public struct MovementHitInfo { public Vector3 velocity; }
         public delegate void MovementHitDelegate(ref MovementHitInfo movementHitInfo);
         public event MovementHitDelegate onMovementHit;
 
@@ -341,11 +326,6 @@ namespace RoR2
             if (force.y > 0f && velocity.y > 0f) Motor?.ForceUnground();
             this.disableAirControlUntilCollision |= disableAirControlUntilCollision;
         }
-        public void Jump(float horizontalMultiplier, float verticalMultiplier)
-        {
-            var body = GetComponent<CharacterBody>();
-            velocity = new Vector3(velocity.x * horizontalMultiplier, (body ? body.jumpPower : 15f) * verticalMultiplier, velocity.z * horizontalMultiplier);
-        }
 
         void StandIn.ITicking.Tick(float dt)
         {
@@ -373,7 +353,7 @@ namespace RoR2
     public class ModelLocator : MonoBehaviour
     {
         public Transform modelBaseTransform;
-        [SerializeField] Transform _modelTransform;
+        Transform _modelTransform;
         public Transform modelTransform { get => _modelTransform; set => _modelTransform = value; }
     }
 
@@ -406,11 +386,9 @@ namespace RoR2
     public class HurtBox : MonoBehaviour
     {
         public HealthComponent healthComponent;
-        public Collider collider => GetComponent<Collider>();
     }
     public class HurtBoxGroup : MonoBehaviour
     {
-        public HurtBox[] hurtBoxes = new HurtBox[0];
         public HurtBox mainHurtBox;
         public int hurtBoxesDeactivatorCounter { get; set; }
     }
@@ -423,8 +401,7 @@ namespace RoR2
     public class AimAnimator : MonoBehaviour { }
     public class LimbMatcher : MonoBehaviour
     {
-        public ChildLocator childLocator;
-        public void SetChildLocator(ChildLocator childLocator) => this.childLocator = childLocator;
+        public void SetChildLocator(ChildLocator childLocator) { }
     }
     public class TeleportOutController : NetworkBehaviour
     {
@@ -443,7 +420,7 @@ namespace RoR2
     public class CameraTargetParams : MonoBehaviour
     {
         public CharacterCameraParams cameraParams;
-        public enum AimType { Standard, FirstPerson, Aura, Sprinting, OverTheShoulder }
+        public enum AimType { Aura }
         public class AimRequest : IDisposable
         {
             internal CameraTargetParams owner;
@@ -504,7 +481,7 @@ namespace RoR2
     public class GenericSkill : MonoBehaviour, StandIn.ITicking
     {
         public string skillName;
-        [SerializeField] SkillFamily _skillFamily;
+        SkillFamily _skillFamily;
         public SkillFamily skillFamily => _skillFamily;
         SkillDef baseSkill;
         public SkillDef skillDef => baseSkill ?? (_skillFamily && _skillFamily.variants.Length > 0 ? _skillFamily.variants[0].skillDef : null);
@@ -580,7 +557,6 @@ namespace RoR2
     {
         public GameObject bodyPrefab;
         public TeamIndex teamIndex = TeamIndex.Monster;
-        internal bool isPlayer;
         GameObject bodyInstance;
         public CharacterBody GetBody() => bodyInstance ? bodyInstance.GetComponent<CharacterBody>() : null;
         public GameObject GetBodyObject() => bodyInstance;

@@ -12,21 +12,18 @@ namespace RoR2
     [Flags]
     public enum DamageType : uint
     {
-        Generic = 0, NonLethal = 1 << 0, BypassArmor = 1 << 1, ResetCooldownsOnKill = 1 << 2, SlowOnHit = 1 << 3,
-        WeakPointHit = 1 << 4, Stun1s = 1 << 5, BleedOnHit = 1 << 6, IgniteOnHit = 1 << 7, Freeze2s = 1 << 8,
-        ClayGoo = 1 << 9, BypassOneShotProtection = 1 << 10, Shock5s = 1 << 11, Silent = 1 << 12, WeakOnHit = 1 << 13,
-        BlightOnHit = 1 << 14, CrippleOnHit = 1 << 15, Nullify = 1 << 16, AOE = 1 << 17
+        Generic = 0, SlowOnHit = 1 << 3, Stun1s = 1 << 5, BleedOnHit = 1 << 6, IgniteOnHit = 1 << 7, Freeze2s = 1 << 8,
+        Shock5s = 1 << 11, BlightOnHit = 1 << 14
     }
-    public enum DamageSource : byte { NoneSpecified, Primary, Secondary, Utility, Special, Equipment }
+    public enum DamageSource : byte { Primary = 1 }
     public struct DamageTypeCombo
     {
         public DamageType damageType;
         public DamageSource damageSource;
         public static implicit operator DamageTypeCombo(DamageType t) => new DamageTypeCombo { damageType = t };
-        public static implicit operator DamageTypeCombo(int t) => new DamageTypeCombo { damageType = (DamageType)t };
         public override string ToString() => damageType.ToString();
     }
-    public enum DamageColorIndex : byte { Default, Heal, Item, Bleed, CritHeal, Poison, WeakPoint, DeathMark }
+    public enum DamageColorIndex : byte { Default, Item = 2, Bleed }
     public struct ProcChainMask { }
     public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf, AlwaysHitSelf }
 
@@ -131,8 +128,7 @@ namespace RoR2
     {
         public GameObject attacker, inflictor, hitEffectPrefab;
         public TeamIndex teamIndex = TeamIndex.Neutral;
-        public AttackerFiltering attackerFiltering;
-        public float damage, procCoefficient = 1f, pushAwayForce;
+        public float damage, procCoefficient = 1f;
         public Vector3 forceVector;
         public bool isCrit;
         public DamageTypeCombo damageType;
@@ -211,13 +207,12 @@ namespace RoR2
         public static LayerIndex world => new LayerIndex { intVal = 11 };
         public static LayerIndex entityPrecise => new LayerIndex { intVal = 22 };
         public static LayerIndex enemyBody => new LayerIndex { intVal = 13 };
-        public static LayerIndex projectile => new LayerIndex { intVal = 14 };
     }
 
     // Damage over time: a tick every quarter second for the duration, credited to the attacker.
     public class DotController : MonoBehaviour, StandIn.ITicking
     {
-        public enum DotIndex { None = -1, Bleed, Burn, Helfire, PercentBurn, Poison, Blight }
+        public enum DotIndex { None = -1, Bleed, Burn, Blight = 5 }
         struct Dot { public DotIndex index; public GameObject attacker; public float left, sinceTick; }
         List<Dot> dots = new List<Dot>();
         const float Interval = 0.25f;
@@ -260,7 +255,6 @@ namespace RoR2
     {
         public static bool CheckRoll(float percentChance, CharacterMaster master = null)
             => percentChance > 0f && UnityEngine.Random.Range(0f, 100f) < percentChance;
-        public static bool CheckRoll(float percentChance, float luck, CharacterMaster master) => CheckRoll(percentChance, master);
         public static uint PlaySound(string soundString, GameObject gameObject) => 0;
         public static uint PlayAttackSpeedSound(string soundString, GameObject gameObject, float attackSpeedStat) => 0;
         public static Quaternion QuaternionSafeLookRotation(Vector3 forward)
@@ -291,7 +285,6 @@ namespace RoR2
         public GameObject prefab;
         public EffectIndex index = EffectIndex.Invalid;
         public string prefabName => prefab ? prefab.name : "";
-        public EffectDef() { }
         public EffectDef(GameObject effectPrefab) { prefab = effectPrefab; }
     }
     public static class EffectCatalog
@@ -320,12 +313,12 @@ namespace RoR2
         }
         public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 soundPosition, bool transmit) { }
     }
-    public class EffectComponent : MonoBehaviour { public bool applyScale; public string soundName; }
+    public class EffectComponent : MonoBehaviour { }
     public class VFXAttributes : MonoBehaviour { }
-    public class ScaleParticleSystemDuration : MonoBehaviour { public float newDuration { get; set; } = 1f; public float initialDuration = 1f; }
-    public class RadialForce : MonoBehaviour { public float radius = 10f; public float forceMagnitude = -500f; }
+    public class ScaleParticleSystemDuration : MonoBehaviour { public float newDuration { get; set; } = 1f; }
+    public class RadialForce : MonoBehaviour { public float radius = 10f; }
 
-    public class NetworkSoundEventDef : ScriptableObject { public NetworkSoundEventIndex index { get; set; } public string eventName; }
+    public class NetworkSoundEventDef : ScriptableObject { public NetworkSoundEventIndex index { get; set; } }
 
     public class TemporaryOverlayInstance
     {
@@ -334,13 +327,12 @@ namespace RoR2
         public Material originalMaterial;
         public AnimationCurve alphaCurve;
         public CharacterModel inspectorCharacterModel;
-        internal GameObject owner;
     }
     public static class TemporaryOverlayManager
     {
         public static TemporaryOverlayInstance AddOverlay(GameObject owner)
         {
-            var overlay = new TemporaryOverlayInstance { owner = owner };
+            var overlay = new TemporaryOverlayInstance();
             var model = owner.GetComponent<CharacterModel>();
             if (model) model.overlays.Add(overlay);
             StandIn.World.Log($"overlay {owner.name}");

@@ -23,7 +23,7 @@ namespace RoR2.Skills
         public float baseRechargeInterval = 1f;
         public int baseMaxStock = 1, rechargeStock = 1, requiredStock = 1, stockToConsume = 1;
         public bool beginSkillCooldownOnSkillEnd, fullRestockOnAssign = true, isCombatSkill = true, mustKeyPress,
-            cancelSprintingOnActivation = true, canceledFromSprinting, dontAllowPastMaxStocks, resetCooldownTimerOnUse;
+            cancelSprintingOnActivation = true, canceledFromSprinting;
     }
 
     public class SkillFamily : ScriptableObject
@@ -127,7 +127,7 @@ namespace RoR2
 
     public class SkinDef : ScriptableObject
     {
-        public struct MeshReplacement { public Renderer renderer; public Mesh mesh; }
+        public struct MeshReplacement { public Renderer renderer; }
         public Sprite icon;
         public string nameToken;
         public GameObject rootObject;
@@ -158,7 +158,7 @@ namespace RoR2
     }
 
     public enum ItemDisplayRuleType { ParentedPrefab, LimbMask }
-    [Flags] public enum LimbFlags { None = 0, Head = 1, RightArm = 2, LeftArm = 4, RightCalf = 8, LeftCalf = 16 }
+    [Flags] public enum LimbFlags { None = 0 }
     public struct ItemDisplayRule
     {
         public ItemDisplayRuleType ruleType;
@@ -184,7 +184,6 @@ namespace RoR2
         // Set on the rule sets of catalogue bodies, whose display rules are not known here: a
         // group asked for is made as one blank display on the head.
         internal bool placeholder;
-        internal bool runtimeValuesGenerated;
 
         public DisplayRuleGroup FindDisplayRuleGroup(UnityEngine.Object keyAsset)
         {
@@ -199,7 +198,7 @@ namespace RoR2
             keyAssetRuleGroups = keyAssetRuleGroups.Append(new KeyAssetRuleGroup { keyAsset = keyAsset, displayRuleGroup = group }).ToArray();
             return group;
         }
-        public void GenerateRuntimeValues() => runtimeValuesGenerated = true;
+        public void GenerateRuntimeValues() { }
     }
 
     public static class Language
@@ -249,13 +248,11 @@ namespace RoR2.UI
         public enum OverridePriority { Skill, PrioritySkill }
         public class OverrideRequest : IDisposable
         {
-            internal CharacterBody body;
             public void Dispose() { }
         }
         public static OverrideRequest RequestOverrideForBody(CharacterBody body, GameObject crosshairPrefab, OverridePriority priority)
         {
-            body.crosshairOverride = crosshairPrefab;
-            return new OverrideRequest { body = body };
+            return new OverrideRequest();
         }
     }
 }
@@ -269,9 +266,9 @@ namespace RoR2.ContentManagement
         IEnumerator GenerateContentPackAsync(GetContentPackAsyncArgs args);
         IEnumerator FinalizeAsync(FinalizeAsyncArgs args);
     }
-    public class LoadStaticContentAsyncArgs { public float progress; public void ReportProgress(float p) => progress = p; }
+    public class LoadStaticContentAsyncArgs { public void ReportProgress(float p) { } }
     public class GetContentPackAsyncArgs { public ContentPack output = new ContentPack(); }
-    public class FinalizeAsyncArgs { public float progress; public void ReportProgress(float p) => progress = p; }
+    public class FinalizeAsyncArgs { public void ReportProgress(float p) { } }
 
     public class NamedAssetCollection<T> : IEnumerable<T>
     {

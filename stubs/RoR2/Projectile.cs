@@ -132,7 +132,7 @@ namespace RoR2.Projectile
     public class ProjectileImpactExplosion : ProjectileExplosion
     {
         public GameObject impactEffect;
-        public float lifetime = 5f, lifetimeAfterImpact, lifetimeRandomOffset;
+        public float lifetime = 5f, lifetimeAfterImpact;
 
         internal void Detonate(Vector3 position)
         {
@@ -145,7 +145,7 @@ namespace RoR2.Projectile
 
     public class ProjectileDotZone : MonoBehaviour, StandIn.ITicking
     {
-        public float damageCoefficient = 1f, procCoefficient = 1f, overlapProcCoefficient = 1f, fireFrequency = 1f, resetFrequency, lifetime = 5f;
+        public float damageCoefficient = 1f, overlapProcCoefficient = 1f, fireFrequency = 1f, lifetime = 5f;
         public DamageColorIndex damageColorIndex;
         float age, sinceFire = float.MaxValue;
 
@@ -174,7 +174,4 @@ namespace RoR2.Projectile
             }
         }
     }
-
-    public class ProjectileDirectionalTargetFinder : MonoBehaviour { }
-    public class ProjectileSingleTargetImpact : MonoBehaviour { }
 }

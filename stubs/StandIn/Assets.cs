@@ -126,7 +126,6 @@ namespace StandIn
             var hurtBox = hurtBoxObject.AddComponent<HurtBox>();
             hurtBox.healthComponent = go.GetComponent<HealthComponent>();
             var group = model.AddComponent<HurtBoxGroup>();
-            group.hurtBoxes = new[] { hurtBox };
             group.mainHurtBox = hurtBox;
 
             var bodyMachine = go.AddComponent<EntityStateMachine>();

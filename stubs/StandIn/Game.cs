@@ -35,7 +35,6 @@ namespace StandIn
         {
             if (player) { if (player.GetBodyObject()) UnityEngine.Object.Destroy(player.GetBodyObject()); UnityEngine.Object.Destroy(player.gameObject); }
             player = new GameObject("PlayerMaster").AddComponent<CharacterMaster>();
-            player.isPlayer = true;
             player.teamIndex = TeamIndex.Player;
             player.bodyPrefab = survivor.bodyPrefab;
             player.skinIndex = skin;

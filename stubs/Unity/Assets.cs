@@ -34,7 +34,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         readonly object result;
         internal AsyncOperationHandle(object result) { this.result = result; }
         public TObject WaitForCompletion() => (TObject)result;
-        public TObject Result => (TObject)result;
     }
 }
 

@@ -2,7 +2,6 @@
 // StandIn.World), Input (a keyboard the host presses), Debug, Physics (queries against
 // StandIn.World's ground plane and bodies), renderers, colliders, Rigidbody, Animator, Material,
 // Sprite. No rendering, no physics simulation.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,8 +28,6 @@ namespace UnityEngine
         // Keys pressed by the host for the next frame only, as GetKeyDown is true for one frame.
         internal static readonly HashSet<KeyCode> pressedThisFrame = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
-        public static bool GetKeyDown(string name)
-            => Enum.TryParse<KeyCode>(name, true, out var key) && GetKeyDown(key);
     }
 
     public static class Debug
@@ -53,23 +50,15 @@ namespace UnityEngine
             => StandIn.World.Raycast(ray, maxDistance, null, out hitInfo);
     }
 
-    public class Material : Object
-    {
-        public Material() { }
-        public Material(Material source) { name = source.name; }
-    }
+    public class Material : Object { }
     public class Sprite : Object { }
-    public class Texture : Object { }
-    public class Mesh : Object { }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
+    public class SkinnedMeshRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { public Material trailMaterial { get; set; } }
 
     public class Collider : Component
@@ -100,7 +89,6 @@ namespace UnityEngine
     {
         public float mass { get; set; } = 1f;
         public bool useGravity { get; set; } = true;
-        public Vector3 velocity { get; set; }
     }
 
     public class Animator : Behaviour
@@ -114,8 +102,7 @@ namespace UnityEngine
         public int GetLayerIndex(string layerName) => 0;
         public void SetLayerWeight(int layerIndex, float weight) { }
         public static int StringToHash(string name) => name.GetHashCode();
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => lastPlayed = stateName;
-        internal string lastPlayed;
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { }
         internal override Component ShallowCopy() => CopyInto(new Animator());
         Animator CopyInto(Animator a) { a.enabled = enabled; a.name = name; return a; }
     }

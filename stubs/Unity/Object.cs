@@ -102,7 +102,6 @@ namespace UnityEngine
         internal bool lazyChildren, lazyParts;
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -312,7 +311,4 @@ namespace UnityEngine
             return current;
         }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
 }
