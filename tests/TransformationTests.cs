@@ -90,7 +90,7 @@ namespace Lemurian.Tests
             Assert.True(Logged("overlay mdlLemurianBruiser"));
             Assert.Equal(Lemurian.baseHealth.Value * 2f, elder.maxHealth);
             Assert.Equal(Lemurian.baseArmor.Value * 2f, elder.armor);
-            Assert.Equal(Lemurian.baseJumpPower.Value * 1.25f, elder.jumpPower);
+            Assert.Equal(Lemurian.baseJumpPower.Value * 1.25f, elder.baseJumpPower);
             Assert.Contains(Game.Show(), l => l.StartsWith("  displays:") && l.Contains("DisplayAffixRed(Clone)"));
         }
 

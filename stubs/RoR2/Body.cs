@@ -68,7 +68,6 @@ namespace RoR2
         public float moveSpeed { get; private set; }
         public float attackSpeed { get; private set; }
         public float crit { get; private set; }
-        public float jumpPower { get; private set; }
         public float level { get; private set; } = 1f;
         public bool isSprinting { get => _sprinting; set { if (_sprinting != value) { _sprinting = value; statsDirty = true; } } }
         bool _sprinting;
@@ -166,7 +165,6 @@ namespace RoR2
             moveSpeed = (baseMoveSpeed + levelMoveSpeed * l) * (isSprinting ? sprintingSpeedMultiplier : 1f);
             attackSpeed = 1f;
             crit = baseCrit;
-            jumpPower = baseJumpPower;
         }
 
         void StandIn.ITicking.Tick(float dt)
