@@ -17,6 +17,7 @@ namespace Lemurian
     public class ElderLemurianMain : GenericCharacterMain
     {
         private float stopWatch;
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
 
 
         public override void OnEnter()
@@ -27,7 +28,7 @@ namespace Lemurian
             base.characterBody.AddBuff(RoR2Content.Buffs.AffixRed);
             RoR2.UI.CrosshairUtils.OverridePriority placeholderPriority = RoR2.UI.CrosshairUtils.OverridePriority.Skill;
 
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, placeholderPriority); //Changes Crosshair
+            crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, placeholderPriority); //Changes Crosshair
 
             if(base.GetModelTransform())
             {
@@ -67,6 +68,7 @@ namespace Lemurian
 
         public override void OnExit()
         {
+            crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
     }

@@ -41,6 +41,7 @@ namespace Lemurian
         private GameObject flamethrowerEffectInstance;
         public static int igniter;
         private GameObject defaultdefaultCrosshairPrefab;                               //sets crosshair onto normal default
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
 
 
         static public Vector3 positioner;                                               //Both of these are positions where bullets fire, one close, one far for 3D spread.
@@ -54,7 +55,7 @@ namespace Lemurian
             
             base.OnEnter();
             RoR2.UI.CrosshairUtils.OverridePriority placeholderPriority = RoR2.UI.CrosshairUtils.OverridePriority.Skill;
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, placeholderPriority);
+            this.crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, placeholderPriority);
             this.stopwatch = 0f;
             this.entryDuration = ElderLemurianSpecial.baseEntryDuration / this.attackSpeedStat;
             this.exitDuration = ElderLemurianSpecial.baseExitDuration / this.attackSpeedStat;
@@ -125,10 +126,9 @@ namespace Lemurian
 
 
             base.characterBody.GetComponent<CharacterMotor>().mass = 500f;                                               //returns normal crosshair, mass and animation state
-            CrosshairUtils.OverridePriority placeholderPriority = RoR2.UI.CrosshairUtils.OverridePriority.Skill;
-            // Puts back the elder-form crosshair that ElderLemurianMain requests, replacing the
-            // special's crosshair.
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, placeholderPriority);
+            // Releasing the special's crosshair shows again the elder-form crosshair that
+            // ElderLemurianMain requests.
+            this.crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
 

@@ -10,6 +10,8 @@ namespace Lemurian
 {
     public class LemurianMain : GenericCharacterMain
     {
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
+
         public override void OnEnter()
         {
             base.OnEnter();
@@ -28,12 +30,12 @@ namespace Lemurian
             bool lemLaserprim = skill.skillNameToken == "Primary3_NAME";
             if (lemLaserprim)
             {
-                CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemLaserPrimCh, CrosshairUtils.OverridePriority.Skill);
+                crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemLaserPrimCh, CrosshairUtils.OverridePriority.Skill);
             }
             bool lemPrimZero = !lemLaserprim;
             if (lemPrimZero)
             {
-                CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemChprefab, CrosshairUtils.OverridePriority.Skill);
+                crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemChprefab, CrosshairUtils.OverridePriority.Skill);
             }
         }
 
@@ -62,6 +64,7 @@ namespace Lemurian
         }
         public override void OnExit()
         {
+            crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
     }

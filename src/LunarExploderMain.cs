@@ -26,6 +26,8 @@ namespace Lemurian
 
         private GameObject aimSphere;
 
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
+
 
 
         public override void OnEnter()
@@ -33,7 +35,7 @@ namespace Lemurian
             base.OnEnter();
 
             // Swaps in this character's crosshair at skill priority whenever the state is entered.
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LunarChPrefab, CrosshairUtils.OverridePriority.Skill);
+            crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LunarChPrefab, CrosshairUtils.OverridePriority.Skill);
 
 
             animator = base.GetModelAnimator();
@@ -203,6 +205,7 @@ namespace Lemurian
 
         public override void OnExit()
         {
+            crosshairOverrideRequest.Dispose();
 
             base.OnExit();
 

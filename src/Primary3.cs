@@ -42,13 +42,14 @@ namespace Lemurian
         public float fireStopwatch2;
         private BullseyeSearch enemyFinder;
         private HurtBox foundAnyTarget;
+        private RoR2.UI.CrosshairUtils.OverrideRequest crosshairOverrideRequest;
 
         public override void OnEnter()
         {
             base.OnEnter();
             Util.PlaySound("Play_falseson_skill4_laser_start", base.gameObject);
             base.characterBody.SetAimTimer(0.25f);
-            RoR2.UI.CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemLaserPrimCh, RoR2.UI.CrosshairUtils.OverridePriority.Skill);
+            this.crosshairOverrideRequest = RoR2.UI.CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemLaserPrimCh, RoR2.UI.CrosshairUtils.OverridePriority.Skill);
             // Both states are built only to read their laserPrefab fields. This code never enters
             // them.
             var lau = new EntityStates.TitanMonster.FireMegaLaser();
@@ -116,6 +117,7 @@ namespace Lemurian
             Util.PlaySound("Stop_falseson_skill4_laser_loop", base.gameObject);
             Util.PlaySound("Stop_falseson_skill4_laser_charge_loop", base.gameObject);
             Util.PlaySound("Play_falseson_skill4_laser_end", base.gameObject);
+            this.crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
 

@@ -35,11 +35,12 @@ namespace Lemurian
         private Transform muzzleTransform;
         private bool isCrit;
         private GameObject flamethrowerEffectInstance;
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
         public static int igniter;
         public override void OnEnter()
         {
             base.OnEnter();
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, CrosshairUtils.OverridePriority.Skill);
+            this.crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, CrosshairUtils.OverridePriority.Skill);
             this.stopwatch = 0f;
             this.entryDuration = baseEntryDuration / this.attackSpeedStat;
             this.exitDuration = baseExitDuration / this.attackSpeedStat;
@@ -77,17 +78,9 @@ namespace Lemurian
                 Destroy(this.flamethrowerEffectInstance.gameObject);
             }
             base.characterBody.GetComponent<CharacterMotor>().mass = 150;
-            // The crosshair to restore depends on the equipped primary. Only the exact token
-            // "Primary3_NAME" picks the laser crosshair.
-            var skill = base.characterBody.skillLocator.primary.skillDef;
-            if (skill.skillNameToken == "Primary3_NAME")
-            {
-                CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemLaserPrimCh, CrosshairUtils.OverridePriority.Skill);
-            }
-            else
-            {
-                CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, CrosshairUtils.OverridePriority.Skill);
-            }
+            // Releasing the breath's crosshair shows again the one LemurianMain requested for the
+            // equipped primary.
+            this.crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
         public override void FixedUpdate()

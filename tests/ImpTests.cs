@@ -141,6 +141,20 @@ namespace Lemurian.Tests
             Assert.True(Logged("state Imp_Survivor Weapon: Idle -> BleedDistance"));
         }
 
+        // Leaving the main state (for another state and back) gives back its crosshair.
+        [Fact]
+        public void TheMainStateReleasesItsCrosshairWhenLeft()
+        {
+            var imp = Pick("Imp_Survivor");
+            var machine = imp.GetComponents<EntityStateMachine>().First(m => m.customName == "Body");
+            machine.SetNextState(new EntityStates.Idle());
+            Game.Wait(0.1f);
+            machine.SetNextStateToMain();
+            Game.Wait(0.1f);
+            Assert.Equal(2, Count("crosshair Imp_Survivor", "requested"));
+            Assert.Equal(1, Count("crosshair Imp_Survivor", "released"));
+        }
+
         // The key is read at each press, so a changed setting applies at once.
         [Fact]
         public void SwitchKeyFollowsTheSetting()

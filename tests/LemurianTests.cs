@@ -239,6 +239,19 @@ namespace Lemurian.Tests
             Assert.Equal(0, body.GetBuffCount(Buff("HeavyArmorBuff")));
         }
 
+        // A skill that shows its own crosshair gives it back when it ends, so only the main
+        // state's request is left.
+        [Theory]
+        [InlineData("primary", 2)]
+        [InlineData("special", 0)]
+        public void ASkillsCrosshairIsReleasedWhenItEnds(string slot, int variant)
+        {
+            Lem((slot, variant));
+            Use(slot, 0.5f, 1f);
+            var crosshairs = World.Lines.Where(l => l.StartsWith("crosshair Lemurian_Survivor")).ToList();
+            Assert.Equal(1, crosshairs.Count(l => l.EndsWith("requested")) - crosshairs.Count(l => l.EndsWith("released")));
+        }
+
         [Fact]
         public void TheThrowLeavesOnlyWhenReleased()
         {

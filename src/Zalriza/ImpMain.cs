@@ -14,10 +14,12 @@ namespace Lemurian
 {
     public class ImpMain : GenericCharacterMain
     {
+        private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
+
         public override void OnEnter()
         {
             base.OnEnter();
-            CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.ImpChPrefab, CrosshairUtils.OverridePriority.Skill);
+            crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.ImpChPrefab, CrosshairUtils.OverridePriority.Skill);
         }
 
         public override void Update()
@@ -49,6 +51,7 @@ namespace Lemurian
 
         public override void OnExit()
         {
+            crosshairOverrideRequest.Dispose();
             base.OnExit();
         }
     }

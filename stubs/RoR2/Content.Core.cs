@@ -246,13 +246,22 @@ namespace RoR2.UI
     public static class CrosshairUtils
     {
         public enum OverridePriority { Skill, PrioritySkill }
+        // A request holds its crosshair on the body until it is disposed.
         public class OverrideRequest : IDisposable
         {
-            public void Dispose() { }
+            internal CharacterBody body;
+            internal GameObject crosshairPrefab;
+            public void Dispose()
+            {
+                if (body == null) return;
+                StandIn.World.Log($"crosshair {body.name} {crosshairPrefab?.name} released");
+                body = null;
+            }
         }
         public static OverrideRequest RequestOverrideForBody(CharacterBody body, GameObject crosshairPrefab, OverridePriority priority)
         {
-            return new OverrideRequest();
+            StandIn.World.Log($"crosshair {body.name} {crosshairPrefab?.name} requested");
+            return new OverrideRequest { body = body, crosshairPrefab = crosshairPrefab };
         }
     }
 }
