@@ -422,8 +422,8 @@ namespace Lemurian
                     if (transform && (bool)EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab)
                     {
                         this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianMonster.ChargeFireball.chargeVfxPrefab, transform.position, transform.rotation);
-                        // Parenting makes the charge effect follow the mouth muzzle; when the
-                        // state leaves, the effect is not removed here.
+                        // Parenting makes the charge effect follow the mouth muzzle; OnExit
+                        // removes it.
                         this.chargeInstance.transform.parent = transform;
                         ScaleParticleSystemDuration component2 = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
                         if ((bool)component2)
@@ -440,6 +440,10 @@ namespace Lemurian
 
         public override void OnExit()
         {
+            if (this.chargeInstance)
+            {
+                EntityStates.EntityState.Destroy(this.chargeInstance);
+            }
             base.OnExit();
         }
 

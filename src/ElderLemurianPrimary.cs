@@ -66,6 +66,10 @@ namespace Lemurian
 
         public override void OnExit()
         {
+            if (this.chargeInstance)
+            {
+                EntityState.Destroy(this.chargeInstance);
+            }
             base.OnExit();
 
 

@@ -84,8 +84,8 @@ namespace Lemurian
 
             EntityStates.Drone.DroneWeapon.Flamethrower flamethrower = new EntityStates.Drone.DroneWeapon.Flamethrower();
             // Written to a static field, so every instance of this state shares and overwrites the
-            // same prefab copy on each entry.
-            flamethrowerEffectPrefab = Instantiate(flamethrower.flamethrowerEffectPrefab);
+            // same prefab on each entry.
+            flamethrowerEffectPrefab = flamethrower.flamethrowerEffectPrefab;
 
             // Playback rate passed as twice the flame duration, 6 seconds here.
             PlayAnimation("Gesture, Additive", "FireMegaFireball", "FireMegaFireball.playbackRate", this.flamethrowerDuration * 2);

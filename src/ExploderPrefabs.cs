@@ -368,7 +368,7 @@ namespace Lemurian
         private void Explode()
         {
             EntityStates.VoidRaidCrab.DeathState helpme = new EntityStates.VoidRaidCrab.DeathState();
-            exploprefab = UnityEngine.Object.Instantiate<GameObject>(helpme.explosionEffectPrefab);
+            exploprefab = helpme.explosionEffectPrefab;
             EffectManager.SpawnEffect(helpme.explosionEffectPrefab, new EffectData
             {
                 origin = base.transform.position,

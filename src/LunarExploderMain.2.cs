@@ -70,7 +70,7 @@ namespace Lemurian
                 this.stopWatch += Time.fixedDeltaTime;
                 if (this.stopWatch >= 2f){
                     EntityStates.VoidRaidCrab.DeathState voidRaidCrabDeath = new EntityStates.VoidRaidCrab.DeathState();
-                    exploprefab = UnityEngine.Object.Instantiate<GameObject>(voidRaidCrabDeath.explosionEffectPrefab);
+                    exploprefab = voidRaidCrabDeath.explosionEffectPrefab;
                     RoR2.EffectManager.SpawnEffect(exploprefab, new EffectData { origin = base.transform.position, scale = 100f }, true);
                     RoR2.EffectManager.SpawnEffect(LegacyResourcesAPI.Load<GameObject>("Prefabs/effects/LunarGolemShieldCharge"), new EffectData { origin = base.transform.position, scale = 100f }, false);
 

@@ -105,7 +105,7 @@ namespace Lemurian
                     // This state object is created only to read its explosion effect prefab. It is
                     // never entered.
                     var totheDeathstate = new EntityStates.VoidRaidCrab.DeathState();
-                    exploprefab = Object.Instantiate(totheDeathstate.explosionEffectPrefab);
+                    exploprefab = totheDeathstate.explosionEffectPrefab;
 
                     // True transmits this effect over the network. The shield-charge effect below
                     // is spawned locally only.
@@ -206,6 +206,7 @@ namespace Lemurian
         public override void OnExit()
         {
             crosshairOverrideRequest.Dispose();
+            Destroy(aimSphere);
 
             base.OnExit();
 

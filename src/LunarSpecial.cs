@@ -65,10 +65,10 @@ namespace Lemurian
             if (Loader.LunarBlackExplo.Value)
             {
                 // The state instance is created only to read its explosion effect. The per-target
-                // bursts below then use the instantiated copy instead of LunGolDeath.
+                // bursts below then use that effect instead of LunGolDeath.
                 EntityStates.VoidRaidCrab.DeathState crabDeath = new EntityStates.VoidRaidCrab.DeathState();
 
-                exploprefab = UnityEngine.Object.Instantiate<GameObject>(crabDeath.explosionEffectPrefab);
+                exploprefab = crabDeath.explosionEffectPrefab;
                 EffectManager.SpawnEffect(crabDeath.explosionEffectPrefab, new EffectData
                 {
                     origin = base.transform.position,

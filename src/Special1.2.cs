@@ -85,9 +85,8 @@ namespace Lemurian
             characterBody._defaultCrosshairPrefab = LegacyResourcesAPI.Load<GameObject>("prefabs/crosshair/BanditCrosshairRevolver");
             
             EntityStates.Drone.DroneWeapon.Flamethrower droneFlamethrower = new EntityStates.Drone.DroneWeapon.Flamethrower();
-            // A new copy of the drone flame effect is made on every entry and stored in the static
-            // field, so later entries replace it.
-            flamethrowerEffectPrefab = UnityEngine.Object.Instantiate<GameObject>(droneFlamethrower.flamethrowerEffectPrefab);
+            // The drone flame effect is stored in the static field, so later entries replace it.
+            flamethrowerEffectPrefab = droneFlamethrower.flamethrowerEffectPrefab;
         }
         private GameObject defaultCrosshairPrefab;
 

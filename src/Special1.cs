@@ -64,9 +64,8 @@ namespace Lemurian
                 this.childLocator = modelTransform.GetComponent<ChildLocator>();
                 modelTransform.GetComponent<AimAnimator>().enabled = true;
             }
-            // DoFlameEffects spawns its visible instance from this copy, not from
-            // LemPrefabs.FlameEffect directly.
-            flamethrowerEffectPrefab = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.FlameEffect);
+            // DoFlameEffects spawns its visible instance from this prefab.
+            flamethrowerEffectPrefab = LemPrefabs.FlameEffect;
         }
         public override void OnExit()
         {

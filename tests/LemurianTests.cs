@@ -237,6 +237,8 @@ namespace Lemurian.Tests
             Assert.InRange(Count("bullet Lemurian_Survivor"), 6, 9);
             Assert.DoesNotContain(World.Lines.Skip(end), l => l.StartsWith("bullet"));
             Assert.Equal(0, body.GetBuffCount(Buff("HeavyArmorBuff")));
+            // The flame's effect goes with the breath, and no copy of it is left in the scene.
+            Assert.DoesNotContain(World.Objects, g => g.name.StartsWith("Prefabs/SpecialFlame"));
         }
 
         // A skill that shows its own crosshair gives it back when it ends, so only the main

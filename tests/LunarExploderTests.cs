@@ -122,7 +122,8 @@ namespace Lemurian.Tests
             Assert.False(near.healthComponent.alive);
             Assert.Equal(100f, far.healthComponent.health, 0);
             Assert.Equal(black, Logged("effect VoidRaidCrabDeathExplosionEffect at (0, 0, 0) scale 25"));
-            Assert.True(Logged(black ? "effect VoidRaidCrabDeathExplosionEffect(Clone) at (0, 1, 10)" : "effect Prefabs/LunGoDeath at (0, 1, 10)"));
+            Assert.True(Logged(black ? "effect VoidRaidCrabDeathExplosionEffect at (0, 1, 10)" : "effect Prefabs/LunGoDeath at (0, 1, 10)"));
+            Assert.DoesNotContain(World.Objects, g => g.name.StartsWith("VoidRaidCrabDeathExplosionEffect"));
         });
 
         // At low health it charges for 2 s, then lays a zone on and cripples every non-player body

@@ -147,6 +147,8 @@ namespace Lemurian.Tests
             Use(slot, 0.1f, 1.5f);
             Assert.Equal(count, Count("projectile ElderLemurian_Survivor fired Prefabs/Projectiles/" + projectile, $"dmg {elder.damage * coefficient:0.##} "));
             Assert.True(Logged("damage ElderLemurian_Survivor -> LemurianBody"));
+            // The primary's charge effect on the mouth goes with the skill.
+            Assert.DoesNotContain(World.Objects, g => g.name.StartsWith("ChargeLemurianFireballEffect"));
         }
 
         [Fact]
