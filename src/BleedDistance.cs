@@ -35,6 +35,7 @@ namespace Lemurian
 
 		private float duration;
 		private int spikesfired;
+		private RoR2.DamageTypeCombo damageType;
 
 		private Transform modelTransform;
 
@@ -49,9 +50,9 @@ namespace Lemurian
 
 			base.characterBody.SetAimTimer(duration);
 
-			// This writes to the shared spike prefab, so every later VoidSpike is counted as
-			// primary damage.
-			Imp.VoidSpike.GetComponent<RoR2.Projectile.ProjectileDamage>().damageType = new RoR2.DamageTypeCombo
+			// These spikes count as primary damage. The type goes with each shot, so the shared
+			// spike prefab keeps its own.
+			damageType = new RoR2.DamageTypeCombo
 			{
 				damageType = RoR2.DamageType.Generic,
 				damageSource = RoR2.DamageSource.Primary
@@ -95,7 +96,7 @@ namespace Lemurian
 			{
 				// Spikes carry zero force and a speed override of 150. Damage uses BleedSec's
 				// coefficient.
-				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 150f);
+				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 150f, damageType);
 				this.spikesfired++;
 			}
 			// If one tick passes both 40% and 50% of the duration, both spikes fire in that same
@@ -103,7 +104,7 @@ namespace Lemurian
 			bool flag2 = this.stopWatch >= this.duration * 0.5f && this.spikesfired < 2 && this.isAuthority;
 			if (flag2)
 			{
-				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 150f);
+				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 150f, damageType);
 				this.spikesfired++;
 			}
 			// The exit uses fixedAge, while the spike timing uses stopWatch.

@@ -134,9 +134,6 @@ namespace Lemurian
             // reads its position.
             this.aimSphere = UnityEngine.Object.Instantiate<GameObject>(EntityStates.Huntress.ArrowRain.areaIndicatorPrefab);
             this.projectilePrefab = LunarExploder.LunarDot;
-                // This sets the scale on the shared prefab itself, so it also changes what the
-                // other states spawn until they set their own scale.
-                this.projectilePrefab.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
         }
 
        
@@ -246,7 +243,9 @@ namespace Lemurian
                 scale = EntityStates.LunarExploderMonster.DeathState.deathExplosionRadius
             }, true);
 
-
+            // This sets the scale on the shared prefab itself, so it also changes what the
+            // other states spawn until they set their own scale.
+            this.projectilePrefab.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
             ProjectileManager.instance.FireProjectile(projectilePrefab, base.characterBody.transform.position, base.characterBody.transform.rotation, base.gameObject, this.damageStat, 0f, false, DamageColorIndex.Default, null, -1);
            
             if (NetworkServer.active)

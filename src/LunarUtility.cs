@@ -32,11 +32,6 @@ namespace Lemurian
 
             projectilePrefab = LunarExploder.LunarDot;
 
-            // This changes the shared prefab, not a copy. The secondary and special skills write
-            // their own scales before firing, so each skill must set the scale before it spawns
-            // the zone.
-            projectilePrefab.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
-
             if (base.cameraTargetParams)
             {
                 // This request is released in OnExit.
@@ -166,6 +161,11 @@ namespace Lemurian
                 origin = this.aimSphere.transform.position,
                 scale = this.radius
             }, true);
+
+            // This changes the shared prefab, not a copy. The secondary and special skills write
+            // their own scales before firing, so each skill must set the scale before it spawns
+            // the zone.
+            projectilePrefab.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(0.85f, 0.85f, 0.85f);
 
             // The damage zone is spawned at the marker, with the user's damage stat as base
             // damage.

@@ -37,16 +37,16 @@ namespace Lemurian {
         public bool hasfired;
 
         public GameObject chargeVfxInstance;
+        private DamageType damageType;
         public override void OnEnter()
         {
             base.OnEnter();
             // Windup shrinks with attack speed: 0.45 s at attack speed 1, 0.3 s at 1.5.
             this.duration = 0.45f / this.attackSpeedStat;
             
-            // The roll writes to the shared projectile prefab, so every later copy of it uses this
-            // damage type until another state rolls again. A stack of 30 gives a 30% ignite
-            // chance.
-            Lemurian.PrimProjectile.GetComponent<ProjectileDamage>().damageType = Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            // The roll goes with this state's shot, not onto the shared projectile prefab. A stack
+            // of 30 gives a 30% ignite chance.
+            this.damageType = Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
 
             base.AddRecoil(-0.25f, -0.25f, 0f, 0f);
 
@@ -91,7 +91,7 @@ namespace Lemurian {
             {
                 // The last argument is the speed override: 125 plus one per fire buff stack, so 20
                 // stacks give 145.
-                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, ((Component)((Component)base.GetModelTransform()).GetComponent<ChildLocator>().FindChild("MuzzleMouth")).transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * Primary1.damageCoefficient, Primary1.force, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 125f+base.characterBody.GetBuffCount(Buffs.FireBuff));
+                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, ((Component)((Component)base.GetModelTransform()).GetComponent<ChildLocator>().FindChild("MuzzleMouth")).transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * Primary1.damageCoefficient, Primary1.force, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 125f+base.characterBody.GetBuffCount(Buffs.FireBuff), this.damageType);
 
                 this.outer.SetNextStateToMain();
             }

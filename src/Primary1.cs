@@ -22,6 +22,7 @@ namespace Lemurian
         public GameObject projectilePrefab;
         public bool hasfired;
         public GameObject chargeVfxInstance;
+        private DamageTypeCombo damageType;
 
         public override void OnEnter()
         {
@@ -32,10 +33,8 @@ namespace Lemurian
             // stacks give 25%), adjusted by the master's luck. At 100 stacks or more the roll
             // always succeeds.
             DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
-            var projectilePrefab2 = Lemurian.PrimProjectile;
-            // This is written on the shared prefab, so every later spawn of PrimProjectile carries
-            // this roll until something writes the field again.
-            projectilePrefab2.GetComponent<ProjectileDamage>().damageType = new DamageTypeCombo
+            // The roll goes with this state's shot, not onto the shared PrimProjectile prefab.
+            this.damageType = new DamageTypeCombo
             {
                 damageType = type5,
                 damageSource = DamageSource.Primary
@@ -108,13 +107,13 @@ namespace Lemurian
 
                 // The last argument overrides the projectile speed: 125 plus one per fire stack,
                 // so 10 stacks give 135.
-                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * damageCoefficient, force, base.RollCrit(), DamageColorIndex.Default, null, 125f + characterBody.GetBuffCount(Buffs.FireBuff));
+                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * damageCoefficient, force, base.RollCrit(), DamageColorIndex.Default, null, 125f + characterBody.GetBuffCount(Buffs.FireBuff), this.damageType);
                 this.outer.SetNextStateToMain();
             }
             else
             {
                 // With nothing hit within 1000 units, the shot flies parallel to the aim ray.
-                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * damageCoefficient, force, base.RollCrit(), DamageColorIndex.Default, null, 125f + characterBody.GetBuffCount(Buffs.FireBuff));
+                ProjectileManager.instance.FireProjectile(Lemurian.PrimProjectile, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * damageCoefficient, force, base.RollCrit(), DamageColorIndex.Default, null, 125f + characterBody.GetBuffCount(Buffs.FireBuff), this.damageType);
                 this.outer.SetNextStateToMain();
             }
         }

@@ -31,6 +31,7 @@ namespace Lemurian
         private float duration;
         private float fireDuration;
         private int projectilesFired;
+        private DamageType damageType;
 
         public override void OnEnter()
         {
@@ -39,9 +40,9 @@ namespace Lemurian
             this.duration = Secondary1.baseDuration / this.attackSpeedStat;
             this.fireDuration = Secondary1.baseFireDuration / this.attackSpeedStat;
             DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
-            // This is written on the shared prefab and rolled once per use, so all five fireballs
-            // share one ignite result.
-            Lemurian.SecProjectile1.GetComponent<ProjectileDamage>().damageType = type5;
+            // Rolled once per use, so all five fireballs share one ignite result. It goes with each
+            // shot, not onto the shared prefab.
+            this.damageType = type5;
             base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", this.duration, 0f);
             Util.PlaySound(EntityStates.LemurianBruiserMonster.FireMegaFireball.attackString, base.gameObject);
         }
@@ -94,12 +95,12 @@ namespace Lemurian
             {
                 vector = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
                 vector = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, y, 0f);
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num, this.damageType);
             }
             else
             {
                 Vector3 forward = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, y, 0f);
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(forward), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(forward), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num, this.damageType);
             }
         }
 

@@ -20,6 +20,7 @@ namespace Lemurian
         private float durationBetweenShots;
         private int bulletCount = 5;
         public static float damageCoefficient = 2f;
+        private DamageType damageType;
 
         public override void OnEnter()
         {
@@ -29,9 +30,9 @@ namespace Lemurian
             // That is 0.5 / 5 = 0.1 s between shots. The first shot goes out after 0.1 s.
             this.durationBetweenShots = 0.5f / bulletCount;
             DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
-            // The shared prefab gets one ignite roll, so all five shots carry the same damage
-            // type.
-            Lemurian.SecProjectile2.GetComponent<ProjectileDamage>().damageType = type5;
+            // One ignite roll, so all five shots carry the same damage type. It goes with each
+            // shot, not onto the shared prefab.
+            this.damageType = type5;
         }
 
         public override void FixedUpdate()
@@ -85,11 +86,11 @@ namespace Lemurian
                 vector = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
 
                 // Speed is fixed at 200 and does not scale with fire stacks.
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
             }
             else
             {
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
             }
 
         }

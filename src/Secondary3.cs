@@ -25,6 +25,7 @@ namespace Lemurian
     {
         public GameObject chargeVfxInstance;
         private AimStunDrone goodState;
+        private DamageTypeCombo damageType;
         public override void OnEnter()
         {
             if(goodState == null)
@@ -44,8 +45,8 @@ namespace Lemurian
             this.baseMinimumDuration = 0.1f;
             this.projectileBaseSpeed = 85f;
 
-            //damageType
-            Lemurian.SecProjectile3.GetComponent<ProjectileDamage>().damageType = RoR2.Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : 0;
+            //damageType, handed to the throw in ModifyProjectile rather than set on the shared prefab
+            this.damageType = RoR2.Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : 0;
 
             //SECONDARY VFX
             Transform modelTransform = base.GetModelTransform();
@@ -109,6 +110,11 @@ namespace Lemurian
 
                 this.outer.SetNextStateToMain();
             }
+        }
+
+        protected override void ModifyProjectile(ref FireProjectileInfo fireProjectileInfo)
+        {
+            fireProjectileInfo.damageTypeOverride = this.damageType;
         }
 
         public override void OnExit()

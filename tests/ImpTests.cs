@@ -29,6 +29,19 @@ namespace Lemurian.Tests
             Assert.Equal(2, Count("blast Imp_Survivor", "BleedOnHit hits 1"));
         }
 
+        // The primary's spikes count as primary damage; the Void Burst's spikes thrown after them
+        // keep the spike prefab's own type.
+        [Fact]
+        public void OnlyThePrimarysSpikesCountAsPrimaryDamage()
+        {
+            Pick("Imp_Survivor");
+            Use("primary", 0.1f, 0.5f);
+            Use("secondary", 0.1f, 0.5f);
+            var spikes = World.Objects.Where(g => g.name == "Prefabs/Projectiles/VoidSpikeProjectile").ToList();
+            Assert.Equal(7, spikes.Count);
+            Assert.Equal(2, spikes.Count(g => g.GetComponent<RoR2.Projectile.ProjectileDamage>().damageType.damageSource == DamageSource.Primary));
+        }
+
         [Fact]
         public void VoidClawsSlashTwiceForTwelveEach()
         {

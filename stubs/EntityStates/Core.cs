@@ -201,9 +201,13 @@ namespace EntityStates
         protected virtual void FireProjectile()
         {
             if (!projectilePrefab) return;
+            var info = new RoR2.Projectile.FireProjectileInfo();
+            ModifyProjectile(ref info);
             RoR2.Projectile.ProjectileManager.instance.FireProjectile(projectilePrefab, currentTrajectoryInfo.finalRay.origin,
                 Util.QuaternionSafeLookRotation(currentTrajectoryInfo.finalRay.direction), gameObject, damageStat * damageCoefficient,
-                force, RollCrit(), DamageColorIndex.Default, null, currentTrajectoryInfo.speedOverride);
+                force, RollCrit(), DamageColorIndex.Default, null, currentTrajectoryInfo.speedOverride, info.damageTypeOverride);
         }
+
+        protected virtual void ModifyProjectile(ref RoR2.Projectile.FireProjectileInfo fireProjectileInfo) { }
     }
 }

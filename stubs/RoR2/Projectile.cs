@@ -36,6 +36,12 @@ namespace RoR2.Projectile
         }
     }
 
+    // What a throw hands to the manager besides its prefab and aim: a damage type for this shot.
+    public struct FireProjectileInfo
+    {
+        public DamageTypeCombo? damageTypeOverride;
+    }
+
     public class ProjectileController : UnityEngine.Networking.NetworkBehaviour
     {
         public GameObject ghostPrefab;
