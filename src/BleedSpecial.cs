@@ -88,7 +88,7 @@ namespace Lemurian
             // lapses shortly after release.
             if(attacktype == 0 && this.isAuthority && this.stopWatch > 0.25f && base.inputBank.skill4.down)
             {
-                base.characterBody.AddTimedBuff(RoR2Content.Buffs.CloakSpeed, 0.1f);
+                base.characterBody.AddTimedBuffAuthority(RoR2Content.Buffs.CloakSpeed.buffIndex, 0.1f);
             }    
             // XOR: this fires when exactly one of "released this tick" or "2.5 s reached" holds.
             // An early release has already set attacktype to 1 on the same tick. So the slam only

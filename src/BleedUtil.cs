@@ -111,9 +111,9 @@ namespace Lemurian
             }
             if (base.isAuthority)
             {
-                // Buffs are granted only on the authority.
-                base.characterBody.AddTimedBuff(Buffs.SlashBuff, 5f);
-                base.characterBody.AddTimedBuff(RoR2Content.Buffs.CloakSpeed, 1f);
+                // Buffs are granted only from the authority, which asks the server for them.
+                base.characterBody.AddTimedBuffAuthority(Buffs.SlashBuff.buffIndex, 5f);
+                base.characterBody.AddTimedBuffAuthority(RoR2Content.Buffs.CloakSpeed.buffIndex, 1f);
                 base.characterBody.isSprinting = true;
 
             }

@@ -172,18 +172,21 @@ namespace Lemurian
                     this.flamethrowerEffectInstance.transform.localRotation = Util.QuaternionSafeLookRotation(base.GetAimRay().direction + new Vector3(0f, 0.1f, 0f));     //This ends up with the vortex following the cursor and what the cursor does
                     this.flamethrowerEffectInstance.transform.position = this.muzzleTransform.position + base.characterMotor.characterDirection.forward * (float)1;
                     FireFlame("MuzzleMouth");
-                    FireExplosions();
-                    FireExplosions2();
+                    if (base.isAuthority)
+                    {
+                        FireExplosions();
+                        FireExplosions2();
+                    }
                 }
             }
 
-            // Only the authority ends on the timer. Releasing the special key ends the skill
-            // early, and OnExit still fires the closing blast.
+            // Only the authority ends on the timer, or early on releasing the special key; OnExit
+            // still fires the closing blast.
             if (this.stopwatch >= this.flamethrowerDuration + this.entryDuration + this.exitDuration && base.isAuthority)      //Ends Skill
             {
                 this.outer.SetNextStateToMain();
             }
-            else if (base.inputBank.skill4.justReleased)
+            else if (base.inputBank.skill4.justReleased && base.isAuthority)
             {
                 this.outer.SetNextStateToMain();
             }
@@ -236,8 +239,8 @@ namespace Lemurian
         }
 
         /// <summary>
-        /// Radius 10, 1x damageStat, proc 0.75. positioner is static, so every instance of this
-        /// state shares it, and it is only read again within this call.
+        /// Fires on the authority only. Radius 10, 1x damageStat, proc 0.75. positioner is static,
+        /// so every instance of this state shares it, and it is only read again within this call.
         /// </summary>
         protected void FireExplosions()
         {

@@ -223,7 +223,7 @@ namespace Lemurian {
                 // A hit on at least one target from the last blast grants 0.5 s of CrocoRegen.
                 if (this.detonate3().hitCount >= 1)
                 {
-                    base.characterBody.AddTimedBuff(RoR2Content.Buffs.CrocoRegen, 0.5f);
+                    base.characterBody.AddTimedBuffAuthority(RoR2Content.Buffs.CrocoRegen.buffIndex, 0.5f);
                 }
             }
         }

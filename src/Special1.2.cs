@@ -430,7 +430,7 @@ namespace Lemurian
             this.gangcount = 5f;
             this.spawnedBoys = 0;
             // Damage factor for the allies, built from FireBuff stacks.
-            this.damager = 1 + base.characterBody.GetBuffCount(Buffs.FireBuff) / 100;
+            this.damager = 1 + base.characterBody.GetBuffCount(Buffs.FireBuff) / 100f;
         }
 
         public override void OnExit()
@@ -443,8 +443,8 @@ namespace Lemurian
             base.FixedUpdate();
             this.stopwatch += Time.fixedDeltaTime;
             // Summoning waits until half the duration has passed, then spawns every remaining ally
-            // in the same tick.
-            while (this.spawnedBoys < this.gangcount && this.stopwatch >= this.duration / 2f)
+            // in the same tick, on the server only.
+            while (NetworkServer.active && this.spawnedBoys < this.gangcount && this.stopwatch >= this.duration / 2f)
             {
                 if (NetworkServer.active)
                 {
@@ -589,18 +589,16 @@ namespace Lemurian
             {
                 this.detonateNextFrame = true;
             }
-            if (this.detonateNextFrame)
+            // Restored on every peer, as OnEnter set them on every peer.
+            base.characterBody.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage;
+            base.characterMotor.airControl = this.previousAirControl;
+            base.characterBody.isSprinting = true;
+            int layerIndex = base.modelAnimator.GetLayerIndex("Impact");
+            if (layerIndex >= 0)
             {
-                base.characterBody.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage;
-                base.characterMotor.airControl = this.previousAirControl;
-                base.characterBody.isSprinting = true;
-                int layerIndex = base.modelAnimator.GetLayerIndex("Impact");
-                if (layerIndex >= 0)
-                {
-                    base.modelAnimator.SetLayerWeight(layerIndex, 2);
-                }
-                base.OnExit();
+                base.modelAnimator.SetLayerWeight(layerIndex, 2);
             }
+            base.OnExit();
         }
 
         public override void FixedUpdate()

@@ -126,14 +126,13 @@ namespace Lemurian
             }
             bool shouldexit = this.stopwatch >= this.flamethrowerDuration + this.entryDuration + this.exitDuration;
             bool keyup = this.inputBank.skill4.justReleased;
-            // The full duration ends the state only on the authority. Releasing the key ends it
-            // early, with no authority check.
+            // The full duration, or releasing the key early, ends the state only on the authority.
             if (shouldexit && base.isAuthority)
             {
                 this.outer.SetNextStateToMain();
                 return;
             }
-            else if (keyup)
+            else if (keyup && base.isAuthority)
             {
                 this.outer.SetNextStateToMain();
             }

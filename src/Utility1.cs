@@ -65,8 +65,7 @@ namespace Lemurian
     public override void OnEnter()
     {
         base.OnEnter();
-        // The previous air control is saved so OnExit can restore it. Only the authority restores
-        // it.
+        // The previous air control is saved so OnExit can restore it.
         this.previousAirControl = base.characterMotor.airControl;
         base.characterMotor.airControl = Utility1.airControl;
         Vector3 normalized = base.GetAimRay().direction;
@@ -87,7 +86,7 @@ namespace Lemurian
             base.characterMotor.velocity = (vector + vector2 + vector3) / 1.25f;
             this.isCritAuthority = base.RollCrit();
         }
-        // The flag is set on every side, but OnExit clears it only on the authority.
+        // The flag is set on every side, and OnExit clears it on every side.
         base.characterBody.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage;
         base.GetModelTransform().GetComponent<AimAnimator>().enabled = true;
         Util.PlaySound(EntityStates.Croco.BaseLeap.leapSoundString, base.gameObject);
@@ -130,16 +129,13 @@ namespace Lemurian
         {
            this.detonateNextFrame = true;
         }
-        if (isAuthority2)
+        base.characterBody.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage;
+        base.characterMotor.airControl = this.previousAirControl;
+        base.characterBody.isSprinting = true;
+        int layerIndex = base.modelAnimator.GetLayerIndex("Impact");
+        if (layerIndex >= 0)
         {
-            base.characterBody.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage;
-            base.characterMotor.airControl = this.previousAirControl;
-            base.characterBody.isSprinting = true;
-            int layerIndex = base.modelAnimator.GetLayerIndex("Impact");
-            if (layerIndex >= 0)
-            {
-                base.modelAnimator.SetLayerWeight(layerIndex, 2f);
-            }
+            base.modelAnimator.SetLayerWeight(layerIndex, 2f);
         }
 
             if (this.chargeInstance)

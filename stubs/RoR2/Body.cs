@@ -31,7 +31,14 @@ namespace RoR2
         public bool isDebuff;
         public Sprite iconSprite;
         public EliteDef eliteDef;
+
+        // The game's buff catalogue gives each definition its index; here each one made gets the next.
+        static readonly List<BuffDef> catalog = new List<BuffDef>();
+        public BuffIndex buffIndex { get; }
+        public BuffDef() { buffIndex = (BuffIndex)catalog.Count; catalog.Add(this); }
+        internal static BuffDef Find(BuffIndex index) => catalog[(int)index];
     }
+    public enum BuffIndex { None = -1 }
     public class EliteDef : ScriptableObject { }
     public class ItemDef : ScriptableObject { }
     public class EquipmentDef : ScriptableObject { }
@@ -131,6 +138,8 @@ namespace RoR2
             AddBuff(buffDef);
             StandIn.World.Log($"buff {this} {buffDef.name} for {duration:0.##}s");
         }
+        // The host is the server, so the buff is added here at once.
+        public void AddTimedBuffAuthority(BuffIndex buffType, float duration) => AddTimedBuff(BuffDef.Find(buffType), duration);
         public void ClearTimedBuffs(BuffDef buffDef)
         {
             timedBuffs.RemoveAll(t => t.def == buffDef);
