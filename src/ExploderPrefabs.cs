@@ -262,9 +262,8 @@ namespace Lemurian
                     if (component)
                     {
                         TeamComponent component2 = component.GetComponent<TeamComponent>();
-                        // Every team except Player is pulled, and that includes the user's own
-                        // team when the user is not on Player.
-                        if (component2.teamIndex != TeamIndex.Player)
+                        // Every team except the user's own is pulled.
+                        if (component2.teamIndex != base.teamComponent.teamIndex)
                         {
 
                             CharacterBody body = component.body;

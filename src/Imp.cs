@@ -263,7 +263,7 @@ namespace Lemurian
             skillFamily1.variants[skillFamily1.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = primarySkillDef1B,
-                viewableNode = new ViewablesCatalog.Node(primarySkillDef1A.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(primarySkillDef1B.skillNameToken, false, null)
             };
 
             // Entity states //
@@ -394,7 +394,7 @@ namespace Lemurian
             skillFamilyU.variants[skillFamilyU.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = utilitySkillDef2,
-                viewableNode = new ViewablesCatalog.Node(utilitySkillDef1.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(utilitySkillDef2.skillNameToken, false, null)
             };
 
             // Entity states //

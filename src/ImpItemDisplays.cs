@@ -132,7 +132,7 @@ namespace Lemurian
                             // is not cached. followerPrefabAddress gives the same display by asset
                             // reference.
                             ruleType = ItemDisplayRuleType.ParentedPrefab,
-                            followerPrefab = LoadDisplay("RoR2/Base/Jetpack/DisplayBugWings"),
+                            followerPrefab = LoadDisplay("DisplayBugWings"),
                             childName = "Neck",
                             localPos = new Vector3(0, -1, -0.5f),
                             localAngles = new Vector3(205, 0, 0),

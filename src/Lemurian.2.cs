@@ -310,7 +310,7 @@ namespace Lemurian
             newSkillFamily.variants[newSkillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef2,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef2.skillNameToken, false, null)
             };
             #endregion Primary 2
 
@@ -340,7 +340,7 @@ namespace Lemurian
             newSkillFamily.variants[newSkillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef3,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef3.skillNameToken, false, null)
             };
             #endregion Primary 3
 
@@ -422,7 +422,7 @@ namespace Lemurian
             newSkillFamily.variants[newSkillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef2,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef2.skillNameToken, false, null)
             };
             #endregion Secondary2
 
@@ -454,7 +454,7 @@ namespace Lemurian
             newSkillFamily.variants[newSkillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef3,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef3.skillNameToken, false, null)
             };
             #endregion Secondary3
 
@@ -537,7 +537,7 @@ namespace Lemurian
             newSkillFamily.variants[newSkillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef2,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef2.skillNameToken, false, null)
             };
             #endregion Utility2
 
@@ -617,7 +617,7 @@ namespace Lemurian
             skillFamily.variants[skillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef2,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef2.skillNameToken, false, null)
             };
             #endregion Special2
 
@@ -649,7 +649,7 @@ namespace Lemurian
             skillFamily.variants[skillFamily.variants.Length - 1] = new SkillFamily.Variant
             {
                 skillDef = skillDef3,
-                viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
+                viewableNode = new ViewablesCatalog.Node(skillDef3.skillNameToken, false, null)
             };
             #endregion Special3
 

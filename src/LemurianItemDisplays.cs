@@ -1033,7 +1033,7 @@ namespace Lemurian
                             localAngles = new Vector3( -70f, -50f, 0f ),
                             localScale = new Vector3( 5f, 5f, 5f ),
                             limbMask = LimbFlags.None,
-                            followerPrefabAddress = new AssetReferenceGameObject(GameAssetPathsBetter.RoR2_Base_UtilitySkillMagazine.DisplayAfterburner_prefab),
+                            followerPrefabAddress = new AssetReferenceGameObject(GameAssetPathsBetter.RoR2_Base_UtilitySkillMagazine.DisplayAfterburnerShoulderRing_prefab),
                         }
                     }
                 }

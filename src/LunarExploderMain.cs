@@ -147,8 +147,8 @@ namespace Lemurian
 
                                 TeamComponent component2 = component.GetComponent<TeamComponent>();
 
-                                // Every team except Player is affected, including neutral ones.
-                                if (component2.teamIndex != TeamIndex.Player)
+                                // Every team except the body's own is affected, including neutral ones.
+                                if (component2.teamIndex != base.teamComponent.teamIndex)
                                 {
                                     CharacterBody componentBody = component.body;
                                     if ((bool)componentBody)

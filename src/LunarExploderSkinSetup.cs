@@ -727,6 +727,7 @@ Addressables.LoadAssetAsync<Material>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_
                 new UnityEngine.Color(1f, 0.4f, 0.003921569f),
                 new UnityEngine.Color(0.8039216f, 0f, 0.03529412f),
                 new UnityEngine.Color(0.6313726f, 0.19215687f, 0f));
+            LanguageAPI.Add("LunarExploder_Scorch_SKIN", "Scorching");
             scorchSkin.name = "LunarExploder_Scorch_SKIN";
             scorchSkin.nameToken = "LunarExploder_Scorch_SKIN";
 

@@ -93,8 +93,7 @@ namespace Lemurian
                 this.aimSphere.transform.position = raycastHit.point + Vector3.up;
                 this.aimSphere.transform.up = raycastHit.normal;
                 this.aimSphere.transform.forward = -base.GetAimRay().direction;
-                // Only a hit moves the blast point. A miss moves the marker but leaves
-                // `explosition` at the last hit point.
+                // The blast point follows the marker, on a hit as on a miss.
                 this.explosition = raycastHit.point + Vector3.up;
             }
             else
@@ -106,6 +105,7 @@ namespace Lemurian
                 this.aimSphere.transform.position = position;
                 this.aimSphere.transform.up = raycastHit.normal;
                 this.aimSphere.transform.forward = -base.GetAimRay().direction;
+                this.explosition = position;
             }
         }
 

@@ -14,7 +14,7 @@ namespace Lemurian
     /// <summary>
     /// Targeted skill held on the utility input. While held, an aura camera and a 10-unit marker
     /// follow the aim. On release, the body is moved to the marker. OnExit then blasts there, pulls
-    /// nearby non-player bodies toward it, nullifies them and armors the user.
+    /// nearby bodies of other teams toward it, nullifies them and armors the user.
     /// </summary>
     public class LunarUtility : BaseState
     {
@@ -188,7 +188,7 @@ namespace Lemurian
                     if (component)
                     {
                         TeamComponent tc = component.GetComponent<TeamComponent>();
-                        if(tc.teamIndex != TeamIndex.Player)
+                        if(tc.teamIndex != base.teamComponent.teamIndex)
                         {
                         CharacterBody body = component.body;
                         if (body)

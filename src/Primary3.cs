@@ -60,6 +60,8 @@ namespace Lemurian
             damageCoefficient = 0.7f;
             bool aa = Loader.aimAssist.Value;
             this.enemyFinder = new BullseyeSearch();
+            // Only the user's enemies can be locked.
+            this.enemyFinder.teamMaskFilter = TeamMask.GetEnemyTeams(base.teamComponent.teamIndex);
             if (aa) this.enemyFinder.maxDistanceFilter = Primary3.maxDistance;
             // With a maximum distance of 0 and a minimum of 15, no candidate can pass the distance
             // filter. The beam then follows the raycast instead.

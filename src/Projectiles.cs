@@ -55,9 +55,9 @@ namespace Lemurian
             Lemurian.SecProjectile2.GetComponent<ProjectileImpactExplosion>().falloffModel = RoR2.BlastAttack.FalloffModel.None;
             Lemurian.SecProjectile2.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             Lemurian.SecProjectile2.GetComponent<SphereCollider>().transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-            Lemurian.SecProjectile2.GetComponent<ProjectileController>().ghostPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/FireballsOnHit/FireMeatBallGhost.prefab").WaitForCompletion();
-            // ghostPrefab now holds the loaded asset itself, not a copy, so this scale is set on
-            // that shared ghost asset.
+            Lemurian.SecProjectile2.GetComponent<ProjectileController>().ghostPrefab = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/FireballsOnHit/FireMeatBallGhost.prefab").WaitForCompletion(), "Prefabs/Projectiles/SecFlameProjectile2Ghost", false);
+            // ghostPrefab holds a copy of the loaded asset, so this scale leaves the shared ghost
+            // asset alone.
             Lemurian.SecProjectile2.GetComponent<ProjectileController>().ghostPrefab.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
 
             Lemurian.SecProjectile3 = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/MagmaWorm/MagmaOrbProjectile.prefab").WaitForCompletion(), "Prefabs/Projectiles/SecFlameProjectile3", true);

@@ -213,7 +213,7 @@ namespace RoR2BepInExPack.GameAssetPathsBetter
     }
     public static class RoR2_Base_UtilitySkillMagazine
     {
-        public static string DisplayAfterburner_prefab = "RoR2/Base/UtilitySkillMagazine/DisplayAfterburner.prefab";
+        public static string DisplayAfterburnerShoulderRing_prefab = "RoR2/Base/UtilitySkillMagazine/DisplayAfterburnerShoulderRing.prefab";
     }
     public static class RoR2_DLC1_VoidSurvivor
     {

@@ -70,6 +70,18 @@ namespace Lemurian.Tests
             Assert.True(Logged("blast Lemurian_Survivor", blast));
         });
 
+        // An ally nearer the crosshair is passed over for the foe.
+        [Fact]
+        public void LaserAimAssistLocksOntoFoesOnly() => With(Loader.aimAssist, true, () =>
+        {
+            Lem(("primary", 2));
+            Enemy(30f).GetComponent<TeamComponent>().teamIndex = TeamIndex.Player;
+            Enemy(60f).transform.position = new Vector3(2f, 0f, 60f);
+            Use("primary", 0.4f, 0.1f);
+            Assert.True(Logged("blast Lemurian_Survivor", "at (2, 0, 60) r 3.5 dmg 7 proc 0.75 Generic hits 1"));
+            Assert.False(Logged("blast Lemurian_Survivor", "at (0, 0, 30)"));
+        });
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

@@ -53,6 +53,17 @@ namespace Lemurian.Tests
             Assert.True(Logged("damage LunarExploder_Survivor -> LemurianBody 20 proc 1"));
         });
 
+        // Aimed at open sky, it blasts at the marker at full range, not at the world's origin.
+        [Fact]
+        public void PrimaryAimedAtNothingBlastsAtTheMarker()
+        {
+            PickMe();
+            Enemy(10).transform.position = new Vector3(5f, 0f, 0f);
+            Use("primary", 0.8f, 0.2f);
+            Assert.Equal(1, Count("blast"));
+            Assert.True(Logged("blast LunarExploder_Survivor at (0, 1.5, 1000) r 7.5", "hits 0"));
+        }
+
         [Fact]
         public void PrimaryReleasedBeforeItsHoldEndsFiresNothing()
         {

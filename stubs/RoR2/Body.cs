@@ -15,6 +15,15 @@ namespace RoR2
 {
     public enum TeamIndex : sbyte { None = -1, Neutral = 0, Player, Monster, Lunar, Void }
 
+    // The teams a search keeps, one bit a team.
+    public struct TeamMask
+    {
+        uint bits;
+        internal static readonly TeamMask all = new TeamMask { bits = ~0u };
+        public bool HasTeam(TeamIndex team) => (bits & (1u << (int)team)) != 0;
+        public static TeamMask GetEnemyTeams(TeamIndex team) => new TeamMask { bits = all.bits & ~(1u << (int)team) };
+    }
+
     public class TeamComponent : NetworkBehaviour
     {
         public TeamIndex teamIndex { get; set; } = TeamIndex.Neutral;

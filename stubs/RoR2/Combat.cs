@@ -176,6 +176,7 @@ namespace RoR2
         public float minDistanceFilter, maxDistanceFilter = float.PositiveInfinity, maxAngleFilter = 180f;
         public bool filterByLoS = true;
         public SortMode sortMode = SortMode.Distance;
+        public TeamMask teamMaskFilter = TeamMask.all;
         List<HurtBox> candidates = new List<HurtBox>();
 
         public void RefreshCandidates()
@@ -184,7 +185,7 @@ namespace RoR2
             foreach (var body in StandIn.World.Bodies())
             {
                 var box = body.mainHurtBox;
-                if (!box) continue;
+                if (!box || !teamMaskFilter.HasTeam(TeamComponent.GetObjectTeam(body.gameObject))) continue;
                 var to = body.corePosition - searchOrigin;
                 float d = to.magnitude, a = Vector3.Angle(searchDirection, to);
                 if (d < minDistanceFilter || d > maxDistanceFilter || a > maxAngleFilter) continue;
