@@ -324,6 +324,7 @@ namespace Lemurian
         {
             base.OnEnter();
             duration = 0.66f;
+            modelAnimator = GetModelAnimator();
             // The casting to int drops fractions, so attack speed 1.9 adds just 1 shot, making 6;
             // a higher speed adds shots rather than shortening the burst.
             bulletCount = baseBulletCount + (int)attackSpeedStat;

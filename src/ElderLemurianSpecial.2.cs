@@ -43,12 +43,13 @@ namespace Lemurian
         private GameObject flamethrowerEffectInstance;
         public static int igniter;
         private GameObject defaultdefaultCrosshairPrefab;
-        public static Vector3 positioner;
+        public Vector3 positioner;
 
         public override void OnEnter()
         {
             base.OnEnter();
             stopwatch = 0f;
+            positioner = base.transform.position;
             // Entry and exit windows shrink with attack speed, for example 0.1 / 2.0 = 0.05
             // seconds at double attack speed; the flame phase does not scale.
             entryDuration = baseEntryDuration / attackSpeedStat;
@@ -107,9 +108,8 @@ namespace Lemurian
             // on every client.
             if (isAuthority)
             {
-                // Centred on the last random blast point chosen in FireFlame, not on the body; if
-                // no tick ever fired it uses whatever positioner last held, which is a static
-                // shared by all instances.
+                // Centred on the last random blast point chosen in FireFlame, or on the body if no
+                // tick fired.
                 BlastAttack blastAttack = new BlastAttack()
                 {
                     attacker = base.gameObject,

@@ -79,6 +79,7 @@ namespace Lemurian
             private CharacterModel model;
             private ChildLocator childLocator;
             private DisplayRuleGroup Horns;
+            private readonly List<GameObject> hornInstances = new List<GameObject>();
 
             public void OnEnable()
             {
@@ -141,6 +142,16 @@ namespace Lemurian
                 }
             }
 
+            // The horns go with the component, so enabling it again does not add a second set.
+            public void OnDisable()
+            {
+                foreach (GameObject instance in hornInstances)
+                {
+                    Destroy(instance);
+                }
+                hornInstances.Clear();
+            }
+
 
             public void AddHorns()
             {
@@ -193,6 +204,7 @@ namespace Lemurian
                 // The prefab is parented without keeping its world position, and the rule's values
                 // then replace its local transform.
                 GameObject instance = Object.Instantiate(prefab, parent);
+                hornInstances.Add(instance);
                 
                 instance.transform.localPosition = localPosition;
                 instance.transform.localRotation = localRotation;

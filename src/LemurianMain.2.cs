@@ -31,11 +31,8 @@ namespace Lemurian
 				base.characterBody.AddBuff(Buffs.FireBuff);
 				i++;
 			}
-		}
 
-		public override void FixedUpdate()
-		{
-			base.FixedUpdate();
+			// Read every frame, as the key is down for one frame only.
 			var doSwitch = UnityEngine.Input.GetKeyDown(Lemurian.switchKey.Value)
 			&& base.characterBody.HasBuff(Buffs.TransformBuff) && base.isAuthority ;
 			if (doSwitch)
@@ -46,6 +43,11 @@ namespace Lemurian
 				   Switch switchState = new Switch();
 				   outer.SetNextState(switchState);
 			}
+		}
+
+		public override void FixedUpdate()
+		{
+			base.FixedUpdate();
 		}
 
         public override void OnExit()

@@ -49,7 +49,6 @@ namespace Lemurian
             {
                 this.Explode();
                 this.detonateAuthority();
-                Util.PlaySound(EntityStates.GolemMonster.FireLaser.attackSoundString, base.gameObject);
             }
 
             this.outer.SetNextStateToMain();

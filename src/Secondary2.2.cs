@@ -44,6 +44,7 @@ namespace Lemurian {
         {
             base.OnEnter();
             this.duration = 0.5f;
+            this.modelAnimator = base.GetModelAnimator();
             // Count is 5 plus one per 15 stacks, floored: 0 stacks give 5, 45 give 8, 75 give 10.
             // Above 75 it stays at 10.
             if (this.characterBody.GetBuffCount(Buffs.FireBuff) <= 75)

@@ -26,6 +26,7 @@ namespace Lemurian
         {
             base.OnEnter();
             this.duration = 0.5f;
+            this.modelAnimator = base.GetModelAnimator();
             base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", this.duration + 0.15f, 0f);
             // That is 0.5 / 5 = 0.1 s between shots. The first shot goes out after 0.1 s.
             this.durationBetweenShots = 0.5f / bulletCount;

@@ -421,6 +421,7 @@ namespace Lemurian
             // The duration is fixed and does not scale with attack speed. The shots themselves are
             // spread over 0.5 seconds.
             this.duration = 0.66f;
+            this.modelAnimator = base.GetModelAnimator();
             base.characterBody.SetAimTimer(this.duration);
             // Attack speed is truncated. A value of 1.0 gives 6 shots, 1.9 still gives 6, and 2.0
             // gives 7.
