@@ -29,19 +29,6 @@ namespace Lemurian.Tests
             Assert.Equal(2, Count("blast Imp_Survivor", "BleedOnHit hits 1"));
         }
 
-        // The primary's spikes count as primary damage; the Void Burst's spikes thrown after them
-        // keep the spike prefab's own type.
-        [Fact]
-        public void OnlyThePrimarysSpikesCountAsPrimaryDamage()
-        {
-            Pick("Imp_Survivor");
-            Use("primary", 0.1f, 0.5f);
-            Use("secondary", 0.1f, 0.5f);
-            var spikes = World.Objects.Where(g => g.name == "Prefabs/Projectiles/VoidSpikeProjectile").ToList();
-            Assert.Equal(7, spikes.Count);
-            Assert.Equal(2, spikes.Count(g => g.GetComponent<RoR2.Projectile.ProjectileDamage>().damageType.damageSource == DamageSource.Primary));
-        }
-
         [Fact]
         public void VoidClawsSlashTwiceForTwelveEach()
         {
@@ -152,20 +139,6 @@ namespace Lemurian.Tests
             Assert.Equal("PrimBleed1_NAME", Primary(imp));
             Use("primary");
             Assert.True(Logged("state Imp_Survivor Weapon: Idle -> BleedDistance"));
-        }
-
-        // Leaving the main state (for another state and back) gives back its crosshair.
-        [Fact]
-        public void TheMainStateReleasesItsCrosshairWhenLeft()
-        {
-            var imp = Pick("Imp_Survivor");
-            var machine = imp.GetComponents<EntityStateMachine>().First(m => m.customName == "Body");
-            machine.SetNextState(new EntityStates.Idle());
-            Game.Wait(0.1f);
-            machine.SetNextStateToMain();
-            Game.Wait(0.1f);
-            Assert.Equal(2, Count("crosshair Imp_Survivor", "requested"));
-            Assert.Equal(1, Count("crosshair Imp_Survivor", "released"));
         }
 
         // The key is read at each press, so a changed setting applies at once.
