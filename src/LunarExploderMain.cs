@@ -206,7 +206,10 @@ namespace Lemurian
         public override void OnExit()
         {
             crosshairOverrideRequest.Dispose();
-            Destroy(aimSphere);
+            if (aimSphere)
+            {
+                Destroy(aimSphere);
+            }
 
             base.OnExit();
 

@@ -137,8 +137,8 @@ namespace Lemurian.Tests
             Assert.DoesNotContain(World.Objects, g => g.name.StartsWith("VoidRaidCrabDeathExplosionEffect"));
         });
 
-        // At low health it charges for 2 s, then lays a zone on and cripples every non-player body
-        // within 100.
+        // At low health it charges for 2 s, then lays a zone on and cripples every body of another
+        // team within 100.
         [Fact]
         public void LowHealthChargesThenBurnsAndCripplesTheBodiesAround()
         {
