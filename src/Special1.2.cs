@@ -585,10 +585,6 @@ namespace Lemurian
             {
                 base.characterMotor.onMovementHit -= this.OnMovementHit;
             }
-            if (base.isAuthority)
-            {
-                this.detonateNextFrame = true;
-            }
             // Restored on every peer, as OnEnter set them on every peer.
             base.characterBody.bodyFlags &= ~CharacterBody.BodyFlags.IgnoreFallDamage;
             base.characterMotor.airControl = this.previousAirControl;

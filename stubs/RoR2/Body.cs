@@ -47,7 +47,7 @@ namespace RoR2
         public BuffDef() { buffIndex = (BuffIndex)catalog.Count; catalog.Add(this); }
         internal static BuffDef Find(BuffIndex index) => catalog[(int)index];
     }
-    public enum BuffIndex { None = -1 }
+    public enum BuffIndex { }
     public class EliteDef : ScriptableObject { }
     public class ItemDef : ScriptableObject { }
     public class EquipmentDef : ScriptableObject { }
