@@ -53,15 +53,15 @@ namespace Lemurian
                         // Crits give a 20 s stack and other hits 15 s. FireBuff stacks, so each
                         // qualifying hit adds its own stack.
                         di.attacker.GetComponent<CharacterBody>().AddTimedBuff(Buffs.FireBuff, 20f);
-                        var modelTransform6 = di.attacker.GetComponent<ModelLocator>().modelTransform;
-                        if (modelTransform6)
+                        var modelTransform = di.attacker.GetComponent<ModelLocator>().modelTransform;
+                        if (modelTransform)
                         {
-                            TemporaryOverlayInstance temporaryOverlayInstance = TemporaryOverlayManager.AddOverlay(modelTransform6.GetComponent<Animator>().gameObject);
+                            TemporaryOverlayInstance temporaryOverlayInstance = TemporaryOverlayManager.AddOverlay(modelTransform.GetComponent<Animator>().gameObject);
                             // Overlay lifetime matches the buff duration granted above.
                             temporaryOverlayInstance.duration = 20f;
                             temporaryOverlayInstance.destroyComponentOnEnd = true;
                             temporaryOverlayInstance.originalMaterial = LemPrefabs.FireBuffMat;
-                            temporaryOverlayInstance.inspectorCharacterModel = modelTransform6.GetComponent<Animator>().gameObject.GetComponent<CharacterModel>();
+                            temporaryOverlayInstance.inspectorCharacterModel = modelTransform.GetComponent<Animator>().gameObject.GetComponent<CharacterModel>();
                             // Overlay alpha eases from 1 to 0 across its duration.
                             temporaryOverlayInstance.alphaCurve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
                             temporaryOverlayInstance.animateShaderAlpha = true;
@@ -70,14 +70,14 @@ namespace Lemurian
                     else if (!di.crit)
                     {
                         di.attacker.GetComponent<CharacterBody>().AddTimedBuff(Buffs.FireBuff, 15f);
-                        var modelTransform6 = di.attacker.GetComponent<ModelLocator>().modelTransform;
-                        if (modelTransform6)
+                        var modelTransform = di.attacker.GetComponent<ModelLocator>().modelTransform;
+                        if (modelTransform)
                         {
-                            TemporaryOverlayInstance temporaryOverlayInstance = TemporaryOverlayManager.AddOverlay(modelTransform6.GetComponent<Animator>().gameObject);
+                            TemporaryOverlayInstance temporaryOverlayInstance = TemporaryOverlayManager.AddOverlay(modelTransform.GetComponent<Animator>().gameObject);
                             temporaryOverlayInstance.duration = 15f;
                             temporaryOverlayInstance.destroyComponentOnEnd = true;
                             temporaryOverlayInstance.originalMaterial = LemPrefabs.FireBuffMat;
-                            temporaryOverlayInstance.inspectorCharacterModel = modelTransform6.GetComponent<Animator>().gameObject.GetComponent<CharacterModel>();
+                            temporaryOverlayInstance.inspectorCharacterModel = modelTransform.GetComponent<Animator>().gameObject.GetComponent<CharacterModel>();
                             temporaryOverlayInstance.alphaCurve = AnimationCurve.EaseInOut(0f, 1f, 1f, 0f);
                             temporaryOverlayInstance.animateShaderAlpha = true;
                         }
