@@ -93,11 +93,11 @@ namespace Lemurian
             Lemurian.UtilProjectile.GetComponent<RoR2.Projectile.ProjectileDotZone>().transform.localScale = new Vector3(10, 10, 10);
             Lemurian.UtilProjectile.GetComponent<RoR2.Projectile.ProjectileDotZone>().damageCoefficient = 0.5f;
 
-            var util = Lemurian.UtilProjectile.transform.Find("FX");
+            var utilProjectileFx = Lemurian.UtilProjectile.transform.Find("FX");
             // Only shrinks the FX child if the source prefab has one.
-            if ((bool)util)
+            if ((bool)utilProjectileFx)
             {
-                util.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                utilProjectileFx.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
             Lemurian.UtilFlameDot = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/Projectiles/FireTornado"), "Prefabs/Projectiles/UtilFlameProjectile2", true);
             Lemurian.UtilFlameDot.GetComponent<ProjectileDamage>().damageType = 0;

@@ -87,12 +87,12 @@ namespace Lemurian
             // visuals.
             Lemurian.UtilProjectile.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(10f, 10f, 10f);
             Lemurian.UtilProjectile.GetComponent<ProjectileDotZone>().damageCoefficient = 0.5f;
-            Transform utilProjectileFx2 = Lemurian.UtilProjectile.transform.Find("FX");
+            Transform utilProjectileFx = Lemurian.UtilProjectile.transform.Find("FX");
             // The Unity bool conversion is false when Find returned nothing, so the FX rescale is
             // skipped if that child is absent.
-            if ((bool)utilProjectileFx2)
+            if ((bool)utilProjectileFx)
             {
-                utilProjectileFx2.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                utilProjectileFx.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
             // GetComponentInChildren checks the Decal object itself first, so this is the Decal's
             // own transform: 2.3 wide, 2.3 deep, 1 high. Unlike "FX" above, a missing path here
