@@ -63,8 +63,8 @@ namespace Lemurian
 
 			// The options menu is a soft dependency, so the menu calls stay behind this check and
 			// run only when that plugin is loaded.
-			IsBUDefined = Chainloader.PluginInfos.ContainsKey("com.rune580.riskofoptions");
-			if (IsBUDefined)
+			IsRiskOfOptionsLoaded = Chainloader.PluginInfos.ContainsKey("com.rune580.riskofoptions");
+			if (IsRiskOfOptionsLoaded)
 				SetRiskOfOptions();
 
             // Buffs are created before the hooks are installed, so the hooks find their BuffDef
@@ -202,7 +202,7 @@ namespace Lemurian
         /// <summary>
         /// True only when the options-menu plugin was found in the chainloader.
         /// </summary>
-        public static bool IsBUDefined { get; private set; }
+        public static bool IsRiskOfOptionsLoaded { get; private set; }
 
         /// <summary>
         /// BepInEx stores enum settings by name. Renaming a member invalidates saved choices;
