@@ -176,19 +176,16 @@ namespace Lemurian
         public static void CreateEffect(GameObject effectPrfab)
         {
             // Unity's bool conversion of a component is false when the component is absent, so the
-            // flag is set only when one must be added.
-            bool flag = !effectPrfab.GetComponent<EffectComponent>();
-            if (flag)
+            // negated check holds only when one must be added.
+            if (!effectPrfab.GetComponent<EffectComponent>())
             {
                 effectPrfab.AddComponent<EffectComponent>();
             }
-            bool flag2 = !effectPrfab.GetComponent<VFXAttributes>();
-            if (flag2)
+            if (!effectPrfab.GetComponent<VFXAttributes>())
             {
                 effectPrfab.AddComponent<VFXAttributes>();
             }
-            bool flag3 = !effectPrfab.GetComponent<NetworkIdentity>();
-            if (flag3)
+            if (!effectPrfab.GetComponent<NetworkIdentity>())
             {
                 effectPrfab.AddComponent<NetworkIdentity>();
             }
