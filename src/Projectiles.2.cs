@@ -28,11 +28,10 @@ namespace Lemurian
             // The third argument registers the clone for networking, so each clone name must be
             // unique.
             Lemurian.PrimProjectile = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/Projectiles/FireBall"), "Prefabs/Projectiles/PrimFlameProjectile", true);
-            var primController = Lemurian.PrimProjectile.GetComponent<ProjectileController>();
             // A proc coefficient slightly above one appears on most player projectiles here; it
             // marks them apart from the originals, which the loader list below also relies on
             // keeping distinct.
-            primController.procCoefficient = 1.01f;
+            Lemurian.PrimProjectile.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             #endregion
 
             #region Secondary
@@ -42,8 +41,7 @@ namespace Lemurian
             Lemurian.SecProjectile1.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().blastProcCoefficient = 1f;
             Lemurian.SecProjectile1.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().blastDamageCoefficient = 1f;
             Lemurian.SecProjectile1.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().falloffModel = BlastAttack.FalloffModel.None;
-            var secController1 = Lemurian.SecProjectile1.GetComponent<ProjectileController>();
-            secController1.procCoefficient = 1.01f;
+            Lemurian.SecProjectile1.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             // Scaling the collider's transform scales the whole projectile object, visuals
             // included.
             Lemurian.SecProjectile1.GetComponent<SphereCollider>().transform.localScale = new Vector3(1, 1, 1);
@@ -58,8 +56,7 @@ namespace Lemurian
             Lemurian.SecProjectile2.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().destroyOnEnemy = true;
             Lemurian.SecProjectile2.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().falloffModel = BlastAttack.FalloffModel.None;
             Lemurian.SecProjectile2.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().explosionSoundString = EntityStates.LemurianBruiserMonster.FireMegaFireball.attackString;
-            var secController2 = Lemurian.SecProjectile2.GetComponent<ProjectileController>();
-            secController2.procCoefficient = 1.01f;
+            Lemurian.SecProjectile2.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             // Clears the source's damage type so hits carry no special effect such as ignite.
             Lemurian.SecProjectile2.GetComponent<ProjectileDamage>().damageType = 0;
             Lemurian.SecProjectile2.GetComponent<SphereCollider>().transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
@@ -75,8 +72,7 @@ namespace Lemurian
             Lemurian.SecProjectile3.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().bonusBlastForce = new Vector3(0f, 0f, 0f);
             // This clone keeps falling under gravity, unlike the second one.
             Lemurian.SecProjectile3.GetComponent<Rigidbody>().useGravity = true;
-            var secController3 = Lemurian.SecProjectile3.GetComponent<ProjectileController>();
-            secController3.procCoefficient = 1.01f;
+            Lemurian.SecProjectile3.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             #endregion
 
             #region Utility
@@ -106,8 +102,7 @@ namespace Lemurian
             Lemurian.UtilFlameDot.GetComponent<ProjectileDamage>().damage = 1f;
             Lemurian.UtilFlameDot.GetComponent<ProjectileSimple>().lifetime = 3;
             Lemurian.UtilFlameDot.GetComponent<ProjectileDamage>().crit = false;
-            var utilDotController = Lemurian.UtilFlameDot.GetComponent<ProjectileController>();
-            utilDotController.procCoefficient = 0f;
+            Lemurian.UtilFlameDot.GetComponent<ProjectileController>().procCoefficient = 0f;
             #endregion
 
             #region ElderLemurian
@@ -120,8 +115,7 @@ namespace Lemurian
             ElderLemurian.ElderSecProjectile.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().lifetimeAfterImpact = 0.01f;
             ElderLemurian.ElderSecProjectile.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().falloffModel = BlastAttack.FalloffModel.None;
             ElderLemurian.ElderSecProjectile.GetComponent<RoR2.Projectile.ProjectileImpactExplosion>().explosionSoundString = EntityStates.LemurianBruiserMonster.FireMegaFireball.attackString;
-            var elderSecController = ElderLemurian.ElderSecProjectile.GetComponent<ProjectileController>();
-            elderSecController.procCoefficient = 1f;
+            ElderLemurian.ElderSecProjectile.GetComponent<ProjectileController>().procCoefficient = 1f;
             ElderLemurian.ElderSecProjectile.GetComponent<ProjectileDamage>().damageType = 0;
             ElderLemurian.ElderSecProjectile.GetComponent<SphereCollider>().transform.localScale = new Vector3(1, 1, 1);
 
@@ -135,8 +129,7 @@ namespace Lemurian
             #region Imp
 
             Imp.VoidSpike = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/Projectiles/ImpVoidspikeProjectile"), "Prefabs/Projectiles/VoidSpikeProjectile", true);
-            var voidSpikeController = Imp.VoidSpike.GetComponent<ProjectileController>();
-            voidSpikeController.procCoefficient = 1.01f;
+            Imp.VoidSpike.GetComponent<ProjectileController>().procCoefficient = 1.01f;
             Imp.VoidSpike.GetComponent<ProjectileDamage>().damageType = 0;
             // Lives for 15 seconds in flight and another 15 after impact.
             Imp.VoidSpike.GetComponent<ProjectileImpactExplosion>().lifetime = 15f;
