@@ -58,8 +58,7 @@ namespace Lemurian
 				damageSource = RoR2.DamageSource.Primary
 			};
 			Util.PlayAttackSpeedSound(DoubleSlash.enterSoundString, base.gameObject, attackSpeedStat);
-			bool flag = this.modelAnimator;
-			if (flag)
+			if (this.modelAnimator)
 			{
 				base.PlayAnimation("Gesture, Additive", "DoubleSlash", "DoubleSlash.playbackRate", duration * 0.9f, 0f);
 				base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", duration * 0.9f, 0f);
@@ -75,8 +74,7 @@ namespace Lemurian
 
 		private void HandleSlash(string animatorParamName, string muzzleName, string hitBoxGroupName)
 		{
-			bool flag = this.modelAnimator.GetFloat(animatorParamName) > 0.1f;
-			if (flag)
+			if (this.modelAnimator.GetFloat(animatorParamName) > 0.1f)
 			{
 				Util.PlaySound(DoubleSlash.slashSoundString, base.gameObject);
 				EffectManager.SimpleMuzzleFlash(DoubleSlash.swipeEffectPrefab, base.gameObject, muzzleName, true);
@@ -91,8 +89,7 @@ namespace Lemurian
 			Ray aimRay = this.GetAimRay();
 
 			// The spike counter keeps each threshold from firing more than once.
-			bool flag = this.stopWatch >= this.duration * 0.4f && this.spikesfired == 0 && this.isAuthority;
-			if (flag)
+			if (this.stopWatch >= this.duration * 0.4f && this.spikesfired == 0 && this.isAuthority)
 			{
 				// Spikes carry zero force and a speed override of 150. Damage uses BleedSec's
 				// coefficient.
@@ -101,15 +98,13 @@ namespace Lemurian
 			}
 			// If one tick passes both 40% and 50% of the duration, both spikes fire in that same
 			// tick.
-			bool flag2 = this.stopWatch >= this.duration * 0.5f && this.spikesfired < 2 && this.isAuthority;
-			if (flag2)
+			if (this.stopWatch >= this.duration * 0.5f && this.spikesfired < 2 && this.isAuthority)
 			{
 				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, 150f, damageType);
 				this.spikesfired++;
 			}
 			// The exit uses fixedAge, while the spike timing uses stopWatch.
-			bool flag3 = base.fixedAge >= this.duration && base.isAuthority;
-			if (flag3)
+			if (base.fixedAge >= this.duration && base.isAuthority)
 			{
 
 				this.outer.SetNextStateToMain();
