@@ -41,8 +41,7 @@ namespace Lemurian
 			this.modelTransform = base.GetModelTransform();
 			base.characterBody.SetAimTimer(duration);
 			Util.PlayAttackSpeedSound(EntityStates.ImpMonster.DoubleSlash.enterSoundString, base.gameObject, this.attackSpeedStat);
-			bool enableInterpolation = this.modelAnimator;
-			if (enableInterpolation)
+			if (this.modelAnimator)
 			{
 				base.PlayAnimation("Gesture, Additive", "DoubleSlash", "DoubleSlash.playbackRate", this.duration * 0.9f);
 				base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", this.duration * 0.9f);
@@ -61,8 +60,7 @@ namespace Lemurian
 
 		private void HandleSlash(string animatorParamName, string muzzleName, string hitBoxGroupName)
 		{
-			bool flag = this.modelAnimator.GetFloat(animatorParamName) > 0.1f;
-			if (flag)
+			if (this.modelAnimator.GetFloat(animatorParamName) > 0.1f)
 			{
 				Util.PlaySound(DoubleSlash.slashSoundString, base.gameObject);
 				EffectManager.SimpleMuzzleFlash(DoubleSlash.swipeEffectPrefab, base.gameObject, muzzleName, true);
@@ -78,22 +76,19 @@ namespace Lemurian
 			Ray aimRay = base.GetAimRay();
 			// The first spike needs none fired yet. If one tick passes both thresholds, both
 			// spikes fire in that tick.
-			bool flag6 = stopWatch >= this.duration * 0.4f && spikesfired == 0 && base.isAuthority;
-			if (flag6)
+			if (stopWatch >= this.duration * 0.4f && spikesfired == 0 && base.isAuthority)
 			{
 				// Damage uses BleedSec's coefficient, not this class's damageCoefficient.
 				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, -1f);
 				spikesfired = spikesfired + 1;
 			}
 			// Capped at two; spikes are fired only on the authority.
-			bool flag7 = stopWatch >= this.duration * 0.5f && spikesfired < 2 && base.isAuthority;
-			if (flag7)
+			if (stopWatch >= this.duration * 0.5f && spikesfired < 2 && base.isAuthority)
 			{
 				ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), base.gameObject, this.damageStat * BleedSec.damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, -1f);
 				spikesfired = spikesfired + 1;
 			}
-			bool flag8 = base.fixedAge >= this.duration && base.isAuthority;
-			if (flag8)
+			if (base.fixedAge >= this.duration && base.isAuthority)
 			{
 				this.outer.SetNextStateToMain();
 			}
