@@ -29,15 +29,15 @@ namespace Lemurian
             projectileCount = 5;
             // The charge effect is parented to "Center" so it follows the model, and its particles
             // are stretched to the charge time.
-            Transform transform2 = GetModelTransform().GetComponent<ChildLocator>().FindChild("Center");
-            if (transform2)
+            Transform centerTransform = GetModelTransform().GetComponent<ChildLocator>().FindChild("Center");
+            if (centerTransform)
             {
-                this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab, transform2.position, transform2.rotation);
-                this.chargeInstance.transform.parent = transform2;
-                ScaleParticleSystemDuration component2 = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
-                if (component2)
+                this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab, centerTransform.position, centerTransform.rotation);
+                this.chargeInstance.transform.parent = centerTransform;
+                ScaleParticleSystemDuration durationScaler = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
+                if (durationScaler)
                 {
-                    component2.newDuration = duration;
+                    durationScaler.newDuration = duration;
                 }
             }
             Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.enterSoundString, gameObject);
@@ -62,16 +62,16 @@ namespace Lemurian
         public override void FixedUpdate()
         {
             base.FixedUpdate();
-            float num;
+            float chargeThreshold;
             // The charge threshold is 0.5 s above attack speed 4 and equals duration at or below
             // it. At exactly 4 both give 2 / 4 = 0.5 s, so the threshold never drops below 0.5 s.
             if (attackSpeedStat > 4)
             {
-                num = 0.5f;
+                chargeThreshold = 0.5f;
             }
             else
             {
-                num = duration;
+                chargeThreshold = duration;
             }
             stopwatch += Time.fixedDeltaTime;
             Ray aimRay = GetAimRay();
@@ -94,7 +94,7 @@ namespace Lemurian
                     outer.SetNextStateToMain();
                 }
             }
-            else if (this.isAuthority && base.inputBank.skill2.down && stopwatch >= num)
+            else if (this.isAuthority && base.inputBank.skill2.down && stopwatch >= chargeThreshold)
             {
                 Util.PlaySound(EntityStates.GolemMonster.FireLaser.attackSoundString, gameObject);
                 FireLaser(aimRay.direction);
@@ -218,10 +218,10 @@ namespace Lemurian
         private void FireSpike(Ray aimRay, float bonusPitch, float bonusYaw, float speed)
         {
             // Spreads the shot up to 5 degrees around the aim, with no extra pitch or yaw.
-            Vector3 vector = Util.ApplySpread(aimRay.direction, 0f, 5f, 1f, 1f, 0f, 0f);
+            Vector3 spreadDirection = Util.ApplySpread(aimRay.direction, 0f, 5f, 1f, 1f, 0f, 0f);
             // Each spike deals 0.75 × damage. The speed argument, 175 from FixedUpdate, overrides
             // the prefab's speed.
-            ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, speed, null);
+            ProjectileManager.instance.FireProjectile(Imp.VoidSpike, aimRay.origin, Util.QuaternionSafeLookRotation(spreadDirection), base.gameObject, this.damageStat * damageCoefficient, 0f, Util.CheckRoll(this.critStat, base.characterBody.master), DamageColorIndex.Default, null, speed, null);
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()
