@@ -85,8 +85,7 @@ namespace Lemurian
                     base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", baseDuration / this.attackSpeedStat, 0f);
                     EffectManager.SimpleMuzzleFlash(EntityStates.ImpBossMonster.FireVoidspikes.swipeEffectPrefab, gameObject, "FireVoidspikesL", true);
                     Util.PlaySound(EntityStates.ImpBossMonster.FireVoidspikes.attackSoundString, gameObject);
-                    Ray aimRay2 = GetAimRay();
-                    FireSpike(aimRay2, 0f, 0f, 175f);
+                    FireSpike(GetAimRay(), 0f, 0f, 175f);
                     projectilesfired++;
                 }
                 if (projectilesfired >= projectileCount && this.isAuthority)
