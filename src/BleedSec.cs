@@ -121,7 +121,7 @@ namespace Lemurian
                 falloffModel = BulletAttack.FalloffModel.None,
                 stopperMask = LayerIndex.world.mask,
                 procCoefficient = 1.01f,
-                damage = damagecoeff * this.damageStat,
+                damage = laserDamageCoefficient * this.damageStat,
                 force = 1000f,
                 tracerEffectPrefab = LemPrefabs.ImpSecLaser,
                 hitEffectPrefab = EntityStates.GolemMonster.FireLaser.hitEffectPrefab,
@@ -142,7 +142,7 @@ namespace Lemurian
                 falloffModel = BulletAttack.FalloffModel.None,
                 stopperMask = LayerIndex.world.mask,
                 procCoefficient = 1.01f,
-                damage = damagecoeff * this.damageStat,
+                damage = laserDamageCoefficient * this.damageStat,
                 force = 1000f,
                 tracerEffectPrefab = LemPrefabs.ImpSecLaser,
                 hitEffectPrefab = EntityStates.GolemMonster.FireLaser.hitEffectPrefab,
@@ -163,7 +163,7 @@ namespace Lemurian
                 falloffModel = BulletAttack.FalloffModel.None,
                 stopperMask = LayerIndex.world.mask,
                 procCoefficient = 1.01f,
-                damage = damagecoeff * this.damageStat,
+                damage = laserDamageCoefficient * this.damageStat,
                 force = 1000f,
                 hitEffectPrefab = EntityStates.GolemMonster.FireLaser.hitEffectPrefab,
                 isCrit = Util.CheckRoll(this.critStat, base.characterBody.master),
@@ -183,7 +183,7 @@ namespace Lemurian
                 falloffModel = BulletAttack.FalloffModel.None,
                 stopperMask = LayerIndex.world.mask,
                 procCoefficient = 1.01f,
-                damage = damagecoeff * this.damageStat,
+                damage = laserDamageCoefficient * this.damageStat,
                 force = 1000f,
                 hitEffectPrefab = EntityStates.GolemMonster.FireLaser.hitEffectPrefab,
                 isCrit = Util.CheckRoll(this.critStat, base.characterBody.master),
@@ -202,7 +202,7 @@ namespace Lemurian
                 falloffModel = BulletAttack.FalloffModel.None,
                 stopperMask = LayerIndex.world.mask,
                 procCoefficient = 1.01f,
-                damage = damagecoeff * this.damageStat,
+                damage = laserDamageCoefficient * this.damageStat,
                 force = 1000f,
                 hitEffectPrefab = EntityStates.GolemMonster.FireLaser.hitEffectPrefab,
                 isCrit = Util.CheckRoll(this.critStat, base.characterBody.master),
@@ -235,7 +235,7 @@ namespace Lemurian
 
         public static float baseDuration = 0.2f;
 
-        public static float damagecoeff = 0.5f;
+        public static float laserDamageCoefficient = 0.5f;
 
         public static GameObject hitEffectPrefab;
 
