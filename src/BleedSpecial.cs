@@ -34,9 +34,7 @@ namespace Lemurian
             }
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter + 1;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter++;
             }
             attacktype = 0;
             this.blastCount = 5f;
@@ -205,9 +203,7 @@ namespace Lemurian
             base.characterBody.baseJumpPower = 18f;
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter - 1;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter--;
             }
             if (this.characterModel)
             {

@@ -30,9 +30,7 @@ namespace Lemurian
             }
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter + 1;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter++;
             }
             // The direction is read once, so turning mid-dash does not steer it.
             this.blinkVector = GetBlinkVector();
@@ -105,9 +103,7 @@ namespace Lemurian
             }
             if (this.hurtboxGroup)
             {
-                HurtBoxGroup hurtBoxGroup = this.hurtboxGroup;
-                int hurtBoxesDeactivatorCounter = hurtBoxGroup.hurtBoxesDeactivatorCounter - 1;
-                hurtBoxGroup.hurtBoxesDeactivatorCounter = hurtBoxesDeactivatorCounter;
+                this.hurtboxGroup.hurtBoxesDeactivatorCounter--;
             }
             if (base.isAuthority)
             {
