@@ -119,7 +119,7 @@ namespace Lemurian
             // Releasing at 0.5 s fires a blast at once. Subtracting the interval instead of
             // resetting lets more blasts follow on consecutive ticks until the backlog drops below
             // 0.2 s.
-            if (this.stopwatchBetweenShots >= this.durationBetweenShots && this.totalBulletsFired < blastCount && attacktype == 1)
+            if (this.stopwatchBetweenShots >= this.durationBetweenShots && this.totalBlastsFired < blastCount && attacktype == 1)
             {
                 Util.PlaySound(EntityStates.ImpBossMonster.GroundPound.initialAttackSoundString, base.gameObject);
                 // The motor stays disabled from the first blast until the fifth. It is re-enabled
@@ -146,8 +146,8 @@ namespace Lemurian
                 }, true);
 
                 base.PlayAnimation("Gesture, Override", "DoubleSlash", "DoubleSlash.playbackRate", duration / blastCount, 0f);
-                totalBulletsFired++;
-                if (totalBulletsFired == blastCount && this.isAuthority)
+                totalBlastsFired++;
+                if (totalBlastsFired == blastCount && this.isAuthority)
                 {
                     base.characterMotor.enabled = true;
                     outer.SetNextStateToMain();
@@ -245,7 +245,7 @@ namespace Lemurian
         public float stopwatchBetweenShots;
         public float durationBetweenShots;
         public float blastCount;
-        public float totalBulletsFired;
+        public float totalBlastsFired;
 
         public int attacktype;
     }
