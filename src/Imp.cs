@@ -110,33 +110,33 @@ namespace Lemurian
             myCharacter.GetComponent<DeathRewards>().logUnlockableDef = null;
 
             // body
-            CharacterBody component4 = myCharacter.GetComponent<CharacterBody>();
-            component4.SetSpreadBloom(0f, false);
-            component4.spreadBloomCurve = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomCurve;
-            component4.spreadBloomDecayTime = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomDecayTime;
-            component4.name = "Imp_Survivor";
-            component4.subtitleNameToken = "Imp";
-            component4.baseNameToken = "Imp_Survivor";
-            component4.tag = "Player";
+            CharacterBody bodyComponent = myCharacter.GetComponent<CharacterBody>();
+            bodyComponent.SetSpreadBloom(0f, false);
+            bodyComponent.spreadBloomCurve = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomCurve;
+            bodyComponent.spreadBloomDecayTime = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomDecayTime;
+            bodyComponent.name = "Imp_Survivor";
+            bodyComponent.subtitleNameToken = "Imp";
+            bodyComponent.baseNameToken = "Imp_Survivor";
+            bodyComponent.tag = "Player";
 
 
             // body flags
-            component4.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
-            component4.baseMaxHealth = Imp.baseHealth.Value;
-            component4.levelMaxHealth = Imp.healthGrowth.Value;
-            component4.baseRegen = Imp.baseRegen.Value;
-            component4.levelRegen = Imp.regenGrowth.Value;
-            component4.baseDamage = Imp.baseDamage.Value;
-            component4.levelDamage = Imp.damageGrowth.Value;
-            component4.baseArmor = Imp.baseArmor.Value;
-            component4.baseJumpPower = Imp.baseJumpPower.Value;
-            component4.baseCrit = 1;
-            component4.baseMoveSpeed = 8;
+            bodyComponent.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
+            bodyComponent.baseMaxHealth = Imp.baseHealth.Value;
+            bodyComponent.levelMaxHealth = Imp.healthGrowth.Value;
+            bodyComponent.baseRegen = Imp.baseRegen.Value;
+            bodyComponent.levelRegen = Imp.regenGrowth.Value;
+            bodyComponent.baseDamage = Imp.baseDamage.Value;
+            bodyComponent.levelDamage = Imp.damageGrowth.Value;
+            bodyComponent.baseArmor = Imp.baseArmor.Value;
+            bodyComponent.baseJumpPower = Imp.baseJumpPower.Value;
+            bodyComponent.baseCrit = 1;
+            bodyComponent.baseMoveSpeed = 8;
 
             // new environment
-            component4.preferredPodPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Croco/CrocoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().preferredPodPrefab;
-            component4.levelMoveSpeed = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().levelMoveSpeed;
-            component4.sprintingSpeedMultiplier = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().sprintingSpeedMultiplier;
+            bodyComponent.preferredPodPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Croco/CrocoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().preferredPodPrefab;
+            bodyComponent.levelMoveSpeed = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().levelMoveSpeed;
+            bodyComponent.sprintingSpeedMultiplier = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().sprintingSpeedMultiplier;
             myCharacter.GetComponent<CharacterMotor>().mass = 125f;
 
             // codebase stuff
