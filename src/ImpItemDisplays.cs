@@ -185,19 +185,19 @@ namespace Lemurian
             // The displays come from the Commando body's rule set, so only prefabs it uses can be
             // found by name.
             ItemDisplayRuleSet itemDisplaySet = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
-            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup rules in itemDisplaySet.keyAssetRuleGroups)
+            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup ruleGroup in itemDisplaySet.keyAssetRuleGroups)
             {
-                foreach (ItemDisplayRule rule in rules.displayRuleGroup.rules)
+                foreach (ItemDisplayRule rule in ruleGroup.displayRuleGroup.rules)
                 {
-                    GameObject gameObject = rule.followerPrefab;
+                    GameObject followerPrefab = rule.followerPrefab;
                     // Unity's bool check skips rules whose prefab is unassigned or destroyed.
-                    if (gameObject)
+                    if (followerPrefab)
                     {
-                        string gameObjectName = gameObject.name;
+                        string prefabName = followerPrefab.name;
                         // When two rules share a prefab name, the first one found is kept.
-                        if (!itemDisplayPrefabs.ContainsKey(gameObjectName?.ToLower()))
+                        if (!itemDisplayPrefabs.ContainsKey(prefabName?.ToLower()))
                         {
-                            itemDisplayPrefabs[gameObjectName?.ToLower()] = gameObject;
+                            itemDisplayPrefabs[prefabName?.ToLower()] = followerPrefab;
                         }
                     }
                 }
