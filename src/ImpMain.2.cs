@@ -20,21 +20,18 @@ namespace Lemurian
             base.Update();
             // Only the client with authority over the body reads the key, so each player's press
             // affects only their own imp.
-            bool keyswitch = base.isAuthority && Input.GetKeyDown(Imp.switchKey.Value);
-            if (keyswitch)
+            if (base.isAuthority && Input.GetKeyDown(Imp.switchKey.Value))
             {
                 SkillDef primary = base.characterBody.skillLocator.primary.skillDef;
 
                 // Both checks compare against the primary read before either swap. This way a
                 // single key press toggles the skill once instead of swapping it back again.
-                bool isSkill1 = primary.skillNameToken == "PrimBleed1_NAME";
-                if (isSkill1)
+                if (primary.skillNameToken == "PrimBleed1_NAME")
                 {
                     base.characterBody.skillLocator.primary.SetBaseSkill(base.characterBody.skillLocator.primary.skillFamily.variants[1].skillDef);
                 }
 
-                bool isSkill2 = primary.skillNameToken == "PrimBleed2_NAME";
-                if (isSkill2)
+                if (primary.skillNameToken == "PrimBleed2_NAME")
                 {
                     base.characterBody.skillLocator.primary.SetBaseSkill(base.characterBody.skillLocator.primary.skillFamily.variants[0].skillDef);
                 }
