@@ -44,31 +44,31 @@ namespace Lemurian
             GameObject myCharacter = Imp.myCharacter;
 
             GameObject gameObject = myCharacter.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
-            var component = gameObject.GetComponent<CharacterModel>();
+            var characterModel = gameObject.GetComponent<CharacterModel>();
             ModelSkinController modelSkinController = gameObject.AddComponent<ModelSkinController>();
             ChildLocator childLocator = gameObject.GetComponent<ChildLocator>();
 
             // The main skinned mesh renderer is read through reflection because the field is not
             // public.
-            SkinnedMeshRenderer val = component.GetFieldValue<SkinnedMeshRenderer>("mainSkinnedMeshRenderer");
+            SkinnedMeshRenderer mainRenderer = characterModel.GetFieldValue<SkinnedMeshRenderer>("mainSkinnedMeshRenderer");
 
             LanguageAPI.Add("Imp_DEFAULT_SKIN", "Imp");
 
-            SkinDefInfo skinDefInfo9 = default(SkinDefInfo);
-            skinDefInfo9.BaseSkins = Array.Empty<SkinDef>();
-			skinDefInfo9.MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0];
-			skinDefInfo9.ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[0];
-            skinDefInfo9.Icon = CreateSkinIcon(new Color(0.2f, 0f, 00f), new Color(0.5019608f, 0f, 0f), new Color(0.2f, 0f, 00f), new Color(0.5019608f, 0f, 0f));
-			skinDefInfo9.MeshReplacements = new SkinDef.MeshReplacement[0];
-			skinDefInfo9.Name = "Imp_DEFAULT_SKIN";
-			skinDefInfo9.NameToken = "Imp_DEFAULT_SKIN";
+            SkinDefInfo defaultSkinInfo = default(SkinDefInfo);
+            defaultSkinInfo.BaseSkins = Array.Empty<SkinDef>();
+			defaultSkinInfo.MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0];
+			defaultSkinInfo.ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[0];
+            defaultSkinInfo.Icon = CreateSkinIcon(new Color(0.2f, 0f, 00f), new Color(0.5019608f, 0f, 0f), new Color(0.2f, 0f, 00f), new Color(0.5019608f, 0f, 0f));
+			defaultSkinInfo.MeshReplacements = new SkinDef.MeshReplacement[0];
+			defaultSkinInfo.Name = "Imp_DEFAULT_SKIN";
+			defaultSkinInfo.NameToken = "Imp_DEFAULT_SKIN";
             // Copied before editing below so that swapping the material on one skin does not
             // change the base renderer infos shared with the model.
-            skinDefInfo9.RendererInfos = component.baseRendererInfos;
-            skinDefInfo9.RootObject = gameObject;
+            defaultSkinInfo.RendererInfos = characterModel.baseRendererInfos;
+            defaultSkinInfo.RootObject = gameObject;
 
 
-            CharacterModel.RendererInfo[] baseRenderers = skinDefInfo9.RendererInfos;
+            CharacterModel.RendererInfo[] baseRenderers = defaultSkinInfo.RendererInfos;
             CharacterModel.RendererInfo[] array = new CharacterModel.RendererInfo[baseRenderers.Length];
             baseRenderers.CopyTo(array, 0);
             // Only slot 0 is swapped; when it has no default material the skin keeps the base
@@ -83,29 +83,29 @@ namespace Lemurian
                 array[0].defaultMaterial = headMat;
             }
 
-            skinDefInfo9.RendererInfos = array;
+            defaultSkinInfo.RendererInfos = array;
 
-            SkinDef item9 = CreateNewSkinDef(skinDefInfo9);
+            SkinDef defaultSkin = CreateNewSkinDef(defaultSkinInfo);
 
             LanguageAPI.Add("Imp_Lunar_SKIN", "Lunar");
 
-            SkinDefInfo skinDefInfo10 = default(SkinDefInfo);
-            skinDefInfo10.BaseSkins = Array.Empty<SkinDef>();
-			skinDefInfo10.MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0];
-			skinDefInfo10.ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[0];
-            skinDefInfo10.Icon = CreateSkinIcon(new Color(0.6f, 0.4f, 1f), new Color(0.8f, 0.7019608f, 1f), new Color(0.6f, 0.4f, 1f), new Color(0.8f, 0.7019608f, 1f));
-			skinDefInfo10.MeshReplacements = new SkinDef.MeshReplacement[0];
+            SkinDefInfo lunarSkinInfo = default(SkinDefInfo);
+            lunarSkinInfo.BaseSkins = Array.Empty<SkinDef>();
+			lunarSkinInfo.MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0];
+			lunarSkinInfo.ProjectileGhostReplacements = new SkinDef.ProjectileGhostReplacement[0];
+            lunarSkinInfo.Icon = CreateSkinIcon(new Color(0.6f, 0.4f, 1f), new Color(0.8f, 0.7019608f, 1f), new Color(0.6f, 0.4f, 1f), new Color(0.8f, 0.7019608f, 1f));
+			lunarSkinInfo.MeshReplacements = new SkinDef.MeshReplacement[0];
 
-            skinDefInfo10.Name = "Imp_Lunar_SKIN";
-            skinDefInfo10.NameToken = "Imp_Lunar_SKIN";
-            skinDefInfo10.RendererInfos = component.baseRendererInfos;
-            skinDefInfo10.RootObject = gameObject;
+            lunarSkinInfo.Name = "Imp_Lunar_SKIN";
+            lunarSkinInfo.NameToken = "Imp_Lunar_SKIN";
+            lunarSkinInfo.RendererInfos = characterModel.baseRendererInfos;
+            lunarSkinInfo.RootObject = gameObject;
 
 
             // The source is the default skin's renderer infos, which at this point already hold
             // the copied array built above, so the Lunar skin starts from that copy and then
             // replaces slot 0.
-            baseRenderers = skinDefInfo9.RendererInfos;
+            baseRenderers = defaultSkinInfo.RendererInfos;
             array = new CharacterModel.RendererInfo[baseRenderers.Length];
             baseRenderers.CopyTo(array, 0);
             headMat = array[0].defaultMaterial;
@@ -118,12 +118,12 @@ namespace Lemurian
                 array[0].defaultMaterial = headMat;
             }
 
-            skinDefInfo10.RendererInfos = array;
+            lunarSkinInfo.RendererInfos = array;
 
-            SkinDef item10 = CreateNewSkinDef(skinDefInfo10);
+            SkinDef lunarSkin = CreateNewSkinDef(lunarSkinInfo);
 
 
-            var list = new List<SkinDef>{item9, item10};
+            var list = new List<SkinDef>{defaultSkin, lunarSkin};
 
             // Skin order sets the loadout index: 0 is the default skin and 1 is Lunar.
             modelSkinController.skins = list.ToArray();
