@@ -75,14 +75,14 @@ namespace Lemurian
             characterDisplay.AddComponent<NetworkIdentity>();
             // A dedicated camera asset sits 10 units behind and 1.5 units up, with pitch held to
             // ±75°, which suits the larger model.
-            CharacterCameraParams tmpParam = ScriptableObject.CreateInstance<CharacterCameraParams>();
-            tmpParam.name = "ImpCam";
-            tmpParam.data.minPitch = -75f;
-            tmpParam.data.maxPitch = 75f;
-            tmpParam.data.wallCushion = 0.1f;
-            tmpParam.data.pivotVerticalOffset = 0f;
-            tmpParam.data.idealLocalCameraPos = new Vector3(0f, 1.5f, -10f);
-            myCharacter.GetComponent<CameraTargetParams>().cameraParams = tmpParam;
+            CharacterCameraParams cameraParams = ScriptableObject.CreateInstance<CharacterCameraParams>();
+            cameraParams.name = "ImpCam";
+            cameraParams.data.minPitch = -75f;
+            cameraParams.data.maxPitch = 75f;
+            cameraParams.data.wallCushion = 0.1f;
+            cameraParams.data.pivotVerticalOffset = 0f;
+            cameraParams.data.idealLocalCameraPos = new Vector3(0f, 1.5f, -10f);
+            myCharacter.GetComponent<CameraTargetParams>().cameraParams = cameraParams;
 
             // The collision capsule grows to match the bigger model. The radius is multiplied by
             // 1.6 and the height by 0.7 × 2.0 = 1.4, so a capsule 2 units tall becomes 2.8.
@@ -160,10 +160,10 @@ namespace Lemurian
         internal static void SkillSetup()
         {
             //Remove all Base Skills
-            GenericSkill[] gensk = myCharacter.GetComponentsInChildren<GenericSkill>();
+            GenericSkill[] skills = myCharacter.GetComponentsInChildren<GenericSkill>();
             // DestroyImmediate is used instead of Destroy. This removes the components right away,
             // so the new GenericSkill components added afterwards are the only ones on the prefab.
-            for (int i = 0; i < gensk.Length; i++) UnityEngine.Object.DestroyImmediate(gensk[i]);
+            for (int i = 0; i < skills.Length; i++) UnityEngine.Object.DestroyImmediate(skills[i]);
 
             //PrimarySkills
             PrimarySetup();
@@ -437,9 +437,9 @@ namespace Lemurian
 
             // Add Skill to Character //
             skillLocator.special = myCharacter.AddComponent<GenericSkill>();
-            SkillFamily newFamilyU = ScriptableObject.CreateInstance<SkillFamily>();
-            newFamilyU.variants = new SkillFamily.Variant[1];
-            R2API.Utils.Reflection.SetFieldValue(skillLocator.special, "_skillFamily", newFamilyU);
+            SkillFamily newFamilyS = ScriptableObject.CreateInstance<SkillFamily>();
+            newFamilyS.variants = new SkillFamily.Variant[1];
+            R2API.Utils.Reflection.SetFieldValue(skillLocator.special, "_skillFamily", newFamilyS);
             skillLocator.special.skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = specialSkillDef1,
@@ -459,11 +459,11 @@ namespace Lemurian
         /// </summary>
         internal static void PassiveSetup()
         {
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
-            component.passiveSkill.enabled = true;
-            component.passiveSkill.skillNameToken = "BleedPassive_NAME";
-            component.passiveSkill.skillDescriptionToken = "BleedPassive_DESCRIPTION";
-            component.passiveSkill.icon = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/TreeBotBody").GetComponentInChildren<SkillLocator>().secondary.skillFamily.variants[0].skillDef.icon;
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+            skillLocator.passiveSkill.enabled = true;
+            skillLocator.passiveSkill.skillNameToken = "BleedPassive_NAME";
+            skillLocator.passiveSkill.skillDescriptionToken = "BleedPassive_DESCRIPTION";
+            skillLocator.passiveSkill.icon = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/TreeBotBody").GetComponentInChildren<SkillLocator>().secondary.skillFamily.variants[0].skillDef.icon;
         }
 
         /// <summary>
