@@ -41,21 +41,21 @@ namespace Lemurian
             RoR2.Util.PlayAttackSpeedSound(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.attackString, this.gameObject, this.attackSpeedStat);    //Plays Charging Sound
             if (modelTransform)
             {
-                ChildLocator component0 = modelTransform.GetComponent<ChildLocator>();
-                if (component0)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component0.FindChild("MuzzleMouth");      //Fires from Lemurian's MuzzleMouth
-                    if (transform && EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab)
+                    Transform muzzleTransform = childLocator.FindChild("MuzzleMouth");      //Fires from Lemurian's MuzzleMouth
+                    if (muzzleTransform && EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab)
 
                     {
-                        this.chargeInstance = GameObject.Instantiate(EntityStates.LemurianMonster.ChargeFireball.chargeVfxPrefab, transform.position, transform.rotation);
-                        this.chargeInstance.transform.parent = transform;           //Forms Fireball at said Mouth
+                        this.chargeInstance = GameObject.Instantiate(EntityStates.LemurianMonster.ChargeFireball.chargeVfxPrefab, muzzleTransform.position, muzzleTransform.rotation);
+                        this.chargeInstance.transform.parent = muzzleTransform;           //Forms Fireball at said Mouth
                         // The charge effect is stretched to the charge time, so it lasts until the
                         // first fireball leaves.
-                        ScaleParticleSystemDuration component = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
-                        if (component)
+                        ScaleParticleSystemDuration durationScaler = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
+                        if (durationScaler)
                         {
-                            component.newDuration = this.duration;                  //Delays Fireball Forming
+                            durationScaler.newDuration = this.duration;                  //Delays Fireball Forming
                         }
                     }
                 }
@@ -79,11 +79,11 @@ namespace Lemurian
         {
             base.FixedUpdate();
             string muzzleString = "MuzzleMouth";
-            int num = Mathf.FloorToInt((base.fixedAge / this.fireDuration) * (float)(projectileCount));      //Number of Fireballs fired
-            // Once fixedAge reaches duration, num is already at least floor(3.25 * 3) = 9. The
+            int shotsDue = Mathf.FloorToInt((base.fixedAge / this.fireDuration) * (float)(projectileCount));      //Number of Fireballs fired
+            // Once fixedAge reaches duration, shotsDue is already at least floor(3.25 * 3) = 9. The
             // count gate therefore never holds fire back, and the fireballs leave one per fixed
             // tick on three consecutive ticks.
-            if (this.projectilesFired <= num && this.projectilesFired < projectileCount && base.fixedAge >= this.duration)
+            if (this.projectilesFired <= shotsDue && this.projectilesFired < projectileCount && base.fixedAge >= this.duration)
             {
                 if (EntityStates.LemurianBruiserMonster.FireMegaFireball.muzzleflashEffectPrefab)
                 {
@@ -121,14 +121,14 @@ namespace Lemurian
             // Yaw offset in degrees. With 3 fireballs and a spread of 12.5, shots 0, 1 and 2 give
             // floor(-1, 0, 1) / 2 * 12.5 / 1.5, which is -4.17, 0 and +4.17. The divisor
             // projectileCount - 1 needs a count of at least 2.
-            float num = (float)Mathf.FloorToInt(this.projectilesFired - ((float)(projectileCount - 1) / 2f)) / ((float)(projectileCount - 1)) * totalYawSpread / 1.5f;
+            float yawOffset = (float)Mathf.FloorToInt(this.projectilesFired - ((float)(projectileCount - 1) / 2f)) / ((float)(projectileCount - 1)) * totalYawSpread / 1.5f;
             // Whether or not the raycast hits, the fireball's heading is the aim ray plus the yaw
             // offset.
             if (Util.CharacterRaycast(this.gameObject, aimRay, out RaycastHit hit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore))
             {
                 Vector3 velocity = hit.point - GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position;
 
-                velocity = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, num, 0f);
+                velocity = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, yawOffset, 0f);
 
                 ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1,                       //Fires the Projectile
                     GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position,
@@ -144,7 +144,7 @@ namespace Lemurian
             }
             else
             {
-                Vector3 velocity = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, num, 0f); 
+                Vector3 velocity = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, yawOffset, 0f); 
                 ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1,
                     GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position,
                     Util.QuaternionSafeLookRotation(velocity),
