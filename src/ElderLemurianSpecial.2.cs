@@ -42,7 +42,7 @@ namespace Lemurian
         private const float flamethrowerEffectBaseDistance = 30f;
         private GameObject flamethrowerEffectInstance;
         public static int igniter;
-        private GameObject defaultdefaultCrosshairPrefab;
+        private GameObject defaultCrosshairPrefab;
         public Vector3 positioner;
 
         public override void OnEnter()
@@ -80,7 +80,7 @@ namespace Lemurian
 
             // Stored so OnExit can put the crosshair back after the temporary one is swapped in
             // below.
-            this.defaultdefaultCrosshairPrefab = characterBody.defaultCrosshairPrefab;
+            this.defaultCrosshairPrefab = characterBody.defaultCrosshairPrefab;
             characterBody._defaultCrosshairPrefab = LegacyResourcesAPI.Load<GameObject>("prefabs/crosshair/BanditCrosshairRevolver");
 
             EntityStates.Drone.DroneWeapon.Flamethrower flamethrower = new EntityStates.Drone.DroneWeapon.Flamethrower();
@@ -138,7 +138,7 @@ namespace Lemurian
             // overwrote it.
             base.characterBody.GetComponent<CharacterMotor>().mass = 500f;
 
-            base.characterBody._defaultCrosshairPrefab = defaultdefaultCrosshairPrefab;
+            base.characterBody._defaultCrosshairPrefab = defaultCrosshairPrefab;
 
             base.OnExit();
         }

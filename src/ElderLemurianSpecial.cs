@@ -40,7 +40,7 @@ namespace Lemurian
         private Transform muzzleTransform;
         private GameObject flamethrowerEffectInstance;
         public static int igniter;
-        private GameObject defaultdefaultCrosshairPrefab;                               //sets crosshair onto normal default
+        private GameObject defaultCrosshairPrefab;                               //sets crosshair onto normal default
         private CrosshairUtils.OverrideRequest crosshairOverrideRequest;
 
 
@@ -74,7 +74,7 @@ namespace Lemurian
                 modelTransform.GetComponent<AimAnimator>().enabled = true;
             }
             this.tickDamageCoefficient = ElderLemurianSpecial.totalDamageCoefficient;
-            this.defaultdefaultCrosshairPrefab = base.characterBody.defaultCrosshairPrefab;
+            this.defaultCrosshairPrefab = base.characterBody.defaultCrosshairPrefab;
             flamethrowerEffectPrefab = LemPrefabs.FlameEffect;
             // Playback length is twice the flame window, 6 s.
             base.PlayAnimation("Gesture, Additive", "FireMegaFireball", "FireMegaFireball.playbackRate", this.flamethrowerDuration * (float)2, 0f);
