@@ -26,9 +26,8 @@ namespace Lemurian
             // level / 5 adds a fifth of a second per level, so at level 10 the buff lasts 32 s.
             base.characterBody.AddTimedBuff(Buffs.TransformBuff, 30f + base.characterBody.level /5); //Buff which runs for 30 seconds, duration increases by 1 second for each 5 levels
             base.characterBody.AddBuff(RoR2Content.Buffs.AffixRed);
-            RoR2.UI.CrosshairUtils.OverridePriority placeholderPriority = RoR2.UI.CrosshairUtils.OverridePriority.Skill;
 
-            crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, placeholderPriority); //Changes Crosshair
+            crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemChprefab, CrosshairUtils.OverridePriority.Skill); //Changes Crosshair
 
             if(base.GetModelTransform())
             {
@@ -60,8 +59,7 @@ namespace Lemurian
             bool shouldExit = base.isAuthority && this.stopWatch >= (30f + base.characterBody.level / 5f);
             if (shouldExit)
             {
-                Switch temp = new Switch();
-                outer.SetNextState(temp);
+                outer.SetNextState(new Switch());
             }
 
         }

@@ -54,8 +54,7 @@ namespace Lemurian
             
             
             base.OnEnter();
-            RoR2.UI.CrosshairUtils.OverridePriority placeholderPriority = RoR2.UI.CrosshairUtils.OverridePriority.Skill;
-            this.crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, placeholderPriority);
+            this.crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemSpecialCh, CrosshairUtils.OverridePriority.Skill);
             this.stopwatch = 0f;
             this.entryDuration = ElderLemurianSpecial.baseEntryDuration / this.attackSpeedStat;
             this.exitDuration = ElderLemurianSpecial.baseExitDuration / this.attackSpeedStat;
@@ -77,7 +76,7 @@ namespace Lemurian
             this.defaultCrosshairPrefab = base.characterBody.defaultCrosshairPrefab;
             flamethrowerEffectPrefab = LemPrefabs.FlameEffect;
             // Playback length is twice the flame window, 6 s.
-            base.PlayAnimation("Gesture, Additive", "FireMegaFireball", "FireMegaFireball.playbackRate", this.flamethrowerDuration * (float)2, 0f);
+            base.PlayAnimation("Gesture, Additive", "FireMegaFireball", "FireMegaFireball.playbackRate", this.flamethrowerDuration * 2f, 0f);
 
         }
 
@@ -170,7 +169,7 @@ namespace Lemurian
                     // DoFlameEffects sets, and that only runs when childLocator was found. The aim
                     // direction is tilted 0.1 upward.
                     this.flamethrowerEffectInstance.transform.localRotation = Util.QuaternionSafeLookRotation(base.GetAimRay().direction + new Vector3(0f, 0.1f, 0f));     //This ends up with the vortex following the cursor and what the cursor does
-                    this.flamethrowerEffectInstance.transform.position = this.muzzleTransform.position + base.characterMotor.characterDirection.forward * (float)1;
+                    this.flamethrowerEffectInstance.transform.position = this.muzzleTransform.position + base.characterMotor.characterDirection.forward * 1f;
                     FireFlame("MuzzleMouth");
                     if (base.isAuthority)
                     {

@@ -32,8 +32,7 @@ namespace Lemurian
             {
                 crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemLaserPrimCh, CrosshairUtils.OverridePriority.Skill);
             }
-            bool lemPrimZero = !lemLaserprim;
-            if (lemPrimZero)
+            if (!lemLaserprim)
             {
                 crosshairOverrideRequest = CrosshairUtils.RequestOverrideForBody(characterBody, LemPrefabs.LemChprefab, CrosshairUtils.OverridePriority.Skill);
             }
@@ -54,8 +53,7 @@ namespace Lemurian
                 // Storing the current loop count here blocks the buff check in OnEnter until the
                 // next loop clear.
                 transformer = Run.instance.loopClearCount;
-                Switch SwitchState = new Switch();
-                outer.SetNextState(SwitchState);
+                outer.SetNextState(new Switch());
             }
         }
         public override void FixedUpdate()
