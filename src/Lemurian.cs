@@ -92,9 +92,9 @@ namespace Lemurian
             // its settings.
             myCharacter.GetComponent<CameraTargetParams>().cameraParams = LemCam;
 
-            KinematicCharacterMotor motor1 = myCharacter.GetComponent<KinematicCharacterMotor>();
+            KinematicCharacterMotor bodyMotor = myCharacter.GetComponent<KinematicCharacterMotor>();
             // Marks the cloned monster motor as player-driven.
-            motor1.playerCharacter = true;
+            bodyMotor.playerCharacter = true;
 
             // Widens every motor's capsule by 20%, so a radius of 0.5 becomes 0.6, while the
             // height is multiplied by 1 and stays as it was. The third argument sets the capsule's
@@ -121,57 +121,57 @@ namespace Lemurian
             characterDisplay.AddComponent<NetworkIdentity>();
             // Passing true also finds AimAnimators on inactive children. All of them are removed
             // from the display model.
-            foreach (AimAnimator component in characterDisplay.GetComponentsInChildren<AimAnimator>(true))
+            foreach (AimAnimator aimAnimator in characterDisplay.GetComponentsInChildren<AimAnimator>(true))
             {
-                UnityEngine.Object.Destroy(component);
+                UnityEngine.Object.Destroy(aimAnimator);
             }
             // Spread bloom starts at zero, and its curve and decay time are taken from the vanilla
             // Commando body.
-            CharacterBody component2 = myCharacter.GetComponent<CharacterBody>();
-            component2.SetSpreadBloom(0f, false);
-            component2.spreadBloomCurve = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomCurve;
-            component2.spreadBloomDecayTime = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomDecayTime;
-            component2.name = "Lemurian_Survivor";
-            component2.baseNameToken = "Lemurian_Survivor";
-            component2.subtitleNameToken = "Master of Fire";
-            component2.tag = "Player";
+            CharacterBody characterBody = myCharacter.GetComponent<CharacterBody>();
+            characterBody.SetSpreadBloom(0f, false);
+            characterBody.spreadBloomCurve = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomCurve;
+            characterBody.spreadBloomDecayTime = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().spreadBloomDecayTime;
+            characterBody.name = "Lemurian_Survivor";
+            characterBody.baseNameToken = "Lemurian_Survivor";
+            characterBody.subtitleNameToken = "Master of Fire";
+            characterBody.tag = "Player";
             // This is an assignment, not an OR. Every flag the cloned monster carried is replaced,
             // and only ImmuneToExecutes is left.
-            component2.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
-            component2.baseMaxHealth = baseHealth.Value;
-            component2.levelMaxHealth = healthGrowth.Value;
-            component2.baseRegen = baseRegen.Value;
-            component2.levelRegen = regenGrowth.Value;
-            component2.baseDamage = baseDamage.Value;
-            component2.levelDamage = damageGrowth.Value;
-            component2.baseArmor = baseArmor.Value;
-            component2.baseJumpPower = baseJumpPower.Value;
+            characterBody.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
+            characterBody.baseMaxHealth = baseHealth.Value;
+            characterBody.levelMaxHealth = healthGrowth.Value;
+            characterBody.baseRegen = baseRegen.Value;
+            characterBody.levelRegen = regenGrowth.Value;
+            characterBody.baseDamage = baseDamage.Value;
+            characterBody.levelDamage = damageGrowth.Value;
+            characterBody.baseArmor = baseArmor.Value;
+            characterBody.baseJumpPower = baseJumpPower.Value;
             // baseCrit is a percentage, so this is a 1% base crit chance.
-            component2.baseCrit = 1;
-            component2.baseAcceleration = 80f;
-            component2.baseMoveSpeed = 7f;
+            characterBody.baseCrit = 1;
+            characterBody.baseAcceleration = 80f;
+            characterBody.baseMoveSpeed = 7f;
             // autoCalculateLevelStats derives the per-level values from the base values, so the
             // level... fields set here may be overwritten.
-            component2.autoCalculateLevelStats = true;
+            characterBody.autoCalculateLevelStats = true;
             // Per-level move speed and the sprint multiplier are copied from the vanilla Loader
             // survivor's body.
-            component2.levelMoveSpeed = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().levelMoveSpeed;
-            component2.sprintingSpeedMultiplier = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().sprintingSpeedMultiplier;
+            characterBody.levelMoveSpeed = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().levelMoveSpeed;
+            characterBody.sprintingSpeedMultiplier = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Loader/LoaderBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().sprintingSpeedMultiplier;
             myCharacter.GetComponent<CharacterMotor>().mass = 175f;
             // LemPod is a bool, so exactly one of these two branches always runs. If it is false,
             // the body uses the vanilla Acrid drop pod.
             if (Loader.LemPod.Value == true)
             {
-                component2.preferredPodPrefab = LemPrefabs.LemPodprefab;
+                characterBody.preferredPodPrefab = LemPrefabs.LemPodprefab;
             }
             else if (Loader.LemPod.Value == false)
             {
-                component2.preferredPodPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Croco/CrocoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().preferredPodPrefab;
+                characterBody.preferredPodPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Croco/CrocoBody.prefab").WaitForCompletion().GetComponent<CharacterBody>().preferredPodPrefab;
             }
             // The body's state machine goes to LemurianMain instead of the monster's main state.
             // LemurianMain is queued for registration further down.
-            EntityStateMachine component3 = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
-            component3.mainStateType = new SerializableEntityStateType(typeof(LemurianMain));
+            EntityStateMachine stateMachine = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
+            stateMachine.mainStateType = new SerializableEntityStateType(typeof(LemurianMain));
 
             // Horns are added to both the body and the display, because the display was cloned
             // before this point and does not inherit components added later.
@@ -181,21 +181,21 @@ namespace Lemurian
             // LemurianPrefab is the same object as myCharacter, not a copy.
             LemurianPrefab = myCharacter;
 
-            SurvivorDef survivorDef2 = ScriptableObject.CreateInstance<SurvivorDef>();
-            survivorDef2.cachedName = "Lemurian_Survivor";
-            survivorDef2.descriptionToken = "Lemurian_Description";
-            survivorDef2.primaryColor = CHAR_COLOR;
-            survivorDef2.bodyPrefab = LemurianPrefab;
-            survivorDef2.displayPrefab = characterDisplay;
-            survivorDef2.outroFlavorToken = "LEMURIAN_ENDING";
-            survivorDef2.mainEndingEscapeFailureFlavorToken = "LEMURIAN_FAIL_ENDING";
+            SurvivorDef survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
+            survivorDef.cachedName = "Lemurian_Survivor";
+            survivorDef.descriptionToken = "Lemurian_Description";
+            survivorDef.primaryColor = CHAR_COLOR;
+            survivorDef.bodyPrefab = LemurianPrefab;
+            survivorDef.displayPrefab = characterDisplay;
+            survivorDef.outroFlavorToken = "LEMURIAN_ENDING";
+            survivorDef.mainEndingEscapeFailureFlavorToken = "LEMURIAN_FAIL_ENDING";
             // Sets where the character appears in the character select order.
-            survivorDef2.desiredSortPosition = 20f;
+            survivorDef.desiredSortPosition = 20f;
 
             // These lists are only collected here and are not registered in this method.
             Loader.entityStates.Add(typeof(LemurianMain));
             Loader.entityStates.Add(typeof(Switch));
-            Loader.survivorDefs.Add(survivorDef2);
+            Loader.survivorDefs.Add(survivorDef);
             Loader.bodyPrefabs.Add(myCharacter);
         }
 
@@ -205,14 +205,14 @@ namespace Lemurian
         /// </summary>
         internal static void SkillSetup()
         {
-            foreach (GenericSkill obj in myCharacter.GetComponentsInChildren<GenericSkill>())
+            foreach (GenericSkill genericSkill in myCharacter.GetComponentsInChildren<GenericSkill>())
             {
                 // DestroyImmediate is needed because Destroy waits until the end of the frame.
                 // Until then, the old components would still be found next to the new ones added
                 // below.
-                UnityEngine.Object.DestroyImmediate(obj);
+                UnityEngine.Object.DestroyImmediate(genericSkill);
             }
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
 
             PrimarySetup();
             SecondarySetup();
@@ -225,7 +225,7 @@ namespace Lemurian
 
         internal static void PrimarySetup()
         {
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
             // With 0 max, required and consumed stock, the primary never waits on charges and
             // never starts a cooldown. It can be held down because mustKeyPress is false.
             SkillDef primary1 = ScriptableObject.CreateInstance<SkillDef>();
@@ -253,18 +253,18 @@ namespace Lemurian
             primary1.keywordTokens = new string[] { "IgniteKeyword" };
             primary1.name = "LemurianPrimary1";
             // The skill slot is a new component on the body root. The family must be attached
-            // before variants are written through component.primary.skillFamily.
-            component.primary = myCharacter.AddComponent<GenericSkill>();
-            component.primary.skillName = "LemurianPrimary";
+            // before variants are written through skillLocator.primary.skillFamily.
+            skillLocator.primary = myCharacter.AddComponent<GenericSkill>();
+            skillLocator.primary.skillName = "LemurianPrimary";
             SkillFamily primary1Family = ScriptableObject.CreateInstance<SkillFamily>();
             primary1Family.name = "LemurianPrimaryFamily";
             primary1Family.variants = new SkillFamily.Variant[1];
             // _skillFamily has no public setter, so it is written by reflection using R2API's
             // SetFieldValue. The field name must match exactly.
-            component.primary.SetFieldValue("_skillFamily", primary1Family);
+            skillLocator.primary.SetFieldValue("_skillFamily", primary1Family);
             // Variant 0 is the default loadout choice. The ViewablesCatalog node is keyed by the
             // skill's name token.
-            component.primary.skillFamily.variants[0] = new SkillFamily.Variant
+            skillLocator.primary.skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = primary1,
                 viewableNode = new ViewablesCatalog.Node(primary1.skillNameToken, false, null)
@@ -344,7 +344,7 @@ namespace Lemurian
 
         internal static void SecondarySetup()
         {
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
             // This holds 1 charge with a 5s recharge that starts when the key is pressed, because
             // beginSkillCooldownOnSkillEnd is false. Priority skills cannot be interrupted by
             // Any-priority states such as the primaries.
@@ -369,13 +369,13 @@ namespace Lemurian
             secondary1.skillNameToken = "Secondary1_NAME";
             secondary1.keywordTokens = new string[] { "IgniteKeyword", "Sec1Keyword" };
             secondary1.name = "LemurianSecondary1";
-            component.secondary = myCharacter.AddComponent<GenericSkill>();
-            component.secondary.skillName = "LemurianSecondary";
+            skillLocator.secondary = myCharacter.AddComponent<GenericSkill>();
+            skillLocator.secondary.skillName = "LemurianSecondary";
             SkillFamily secondary1Family = ScriptableObject.CreateInstance<SkillFamily>();
             secondary1Family.name = "LemurianSecondaryFamily";
             secondary1Family.variants = new SkillFamily.Variant[1];
-            component.secondary.SetFieldValue("_skillFamily", secondary1Family);
-            component.secondary.skillFamily.variants[0] = new SkillFamily.Variant
+            skillLocator.secondary.SetFieldValue("_skillFamily", secondary1Family);
+            skillLocator.secondary.skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = secondary1,
                 viewableNode = new ViewablesCatalog.Node(secondary1.skillNameToken, false, null)
@@ -451,7 +451,7 @@ namespace Lemurian
 
         internal static void UtilitySetup()
         {
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
             // isCombatSkill is false, so using it does not count as a combat action for
             // out-of-combat effects.
             SkillDef utility1 = ScriptableObject.CreateInstance<SkillDef>();
@@ -477,13 +477,13 @@ namespace Lemurian
             utility1.skillNameToken = "Util1_NAME";
             utility1.keywordTokens = new string[] { "IgniteKeyword", "Util1Keyword" };
             utility1.name = "LemurianUtility1";
-            component.utility = myCharacter.AddComponent<GenericSkill>();
-            component.utility.skillName = "LemurianUtility";
+            skillLocator.utility = myCharacter.AddComponent<GenericSkill>();
+            skillLocator.utility.skillName = "LemurianUtility";
             SkillFamily utility1Family = ScriptableObject.CreateInstance<SkillFamily>();
             utility1Family.name = "LemurianUtilityFamily";
             utility1Family.variants = new SkillFamily.Variant[1];
-            component.utility.SetFieldValue("_skillFamily", utility1Family);
-            component.utility.skillFamily.variants[0] = new SkillFamily.Variant
+            skillLocator.utility.SetFieldValue("_skillFamily", utility1Family);
+            skillLocator.utility.skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = utility1,
                 viewableNode = new ViewablesCatalog.Node(utility1.skillNameToken, false, null)
@@ -529,7 +529,7 @@ namespace Lemurian
 
         internal static void SpecialSetup()
         {
-            SkillLocator component = myCharacter.GetComponent<SkillLocator>();
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
             // This has a 10s cooldown that starts when the key is pressed.
             SkillDef special1 = ScriptableObject.CreateInstance<SkillDef>();
             special1.activationState = new SerializableEntityStateType(typeof(Special1));
@@ -552,13 +552,13 @@ namespace Lemurian
             special1.skillNameToken = "Special1_NAME";
             special1.keywordTokens = new string[] { "Special1Keyword" };
             special1.name = "LemurianSpecial1";
-            component.special = myCharacter.AddComponent<GenericSkill>();
-            component.special.skillName = "LemurianSpecial";
+            skillLocator.special = myCharacter.AddComponent<GenericSkill>();
+            skillLocator.special.skillName = "LemurianSpecial";
             SkillFamily special1Family = ScriptableObject.CreateInstance<SkillFamily>();
             special1Family.name = "LemurianSpecialFamily";
             special1Family.variants = new SkillFamily.Variant[1];
-            component.special.SetFieldValue("_skillFamily", special1Family);
-            component.special.skillFamily.variants[0] = new SkillFamily.Variant
+            skillLocator.special.SetFieldValue("_skillFamily", special1Family);
+            skillLocator.special.skillFamily.variants[0] = new SkillFamily.Variant
             {
                 skillDef = special1,
                 viewableNode = new ViewablesCatalog.Node(special1.skillNameToken, false, null)
@@ -622,12 +622,12 @@ namespace Lemurian
             // passiveSkill is changed in place through the SkillLocator field, so the body prefab
             // itself carries the passive text and icon. The icon is the vanilla Artificer's
             // passive icon.
-            SkillLocator skill = myCharacter.GetComponent<SkillLocator>();
-            skill.passiveSkill.enabled = true;
-            skill.passiveSkill.skillNameToken = "PASSIVE_NAME";
-            skill.passiveSkill.skillDescriptionToken = "PASSIVE_DESCRIPTION";
-            skill.passiveSkill.icon = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Mage/MageBody.prefab").WaitForCompletion().GetComponentInChildren<SkillLocator>().passiveSkill.icon;
-            skill.passiveSkill.keywordToken = "PassiveKeyword";
+            SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
+            skillLocator.passiveSkill.enabled = true;
+            skillLocator.passiveSkill.skillNameToken = "PASSIVE_NAME";
+            skillLocator.passiveSkill.skillDescriptionToken = "PASSIVE_DESCRIPTION";
+            skillLocator.passiveSkill.icon = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Mage/MageBody.prefab").WaitForCompletion().GetComponentInChildren<SkillLocator>().passiveSkill.icon;
+            skillLocator.passiveSkill.keywordToken = "PassiveKeyword";
         }
 
         public static bool IsBUDefined { get; private set; }
