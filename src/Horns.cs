@@ -78,7 +78,7 @@ namespace Lemurian
         {
             private CharacterModel model;
             private ChildLocator childLocator;
-            private DisplayRuleGroup Horns;
+            private DisplayRuleGroup hornGroup;
             private readonly List<GameObject> hornInstances = new List<GameObject>();
 
             public void OnEnable()
@@ -89,49 +89,49 @@ namespace Lemurian
                 if (model == null || childLocator == null)
                     return;
 
-                // If the setting matches no branch, Horns keeps its default value with null rules,
-                // and AddHorns returns at its rules check.
+                // If the setting matches no branch, hornGroup keeps its default value with null
+                // rules, and AddHorns returns at its rules check.
                 if (Loader.Hornchoser.Value == Loader.HornChoser.Fire)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixRed);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixRed);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Ice)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixWhite);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixWhite);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Thunder)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixBlue);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixBlue);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Haunted)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixHaunted);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixHaunted);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Poison)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixPoison);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixPoison);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Gold)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC2Content.Equipment.EliteAurelioniteEquipment);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC2Content.Equipment.EliteAurelioniteEquipment);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Lunar)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixLunar);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixLunar);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Void)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC1Content.Equipment.EliteVoidEquipment);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC1Content.Equipment.EliteVoidEquipment);
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Antler)
                 {
                     // This group is fetched by address and loaded synchronously each time the
                     // component is enabled.
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(Addressables.LoadAssetAsync<EquipmentDef>("RoR2/DLC1/EliteEarth/EliteEarthEquipment.asset").WaitForCompletion());
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(Addressables.LoadAssetAsync<EquipmentDef>("RoR2/DLC1/EliteEarth/EliteEarthEquipment.asset").WaitForCompletion());
                 }
                 else if (Loader.Hornchoser.Value == Loader.HornChoser.Bead)
                 {
-                    Horns = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC2Content.Equipment.EliteBeadEquipment);
+                    hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(DLC2Content.Equipment.EliteBeadEquipment);
                 }
 
                 // The group is resolved even when horns are off; only the instantiation depends on
@@ -159,10 +159,10 @@ namespace Lemurian
                     return;
 
                 // A group with no rules has nothing to attach.
-                if (Horns.rules == null)
+                if (hornGroup.rules == null)
                     return;
 
-                foreach (ItemDisplayRule rule in Horns.rules)
+                foreach (ItemDisplayRule rule in hornGroup.rules)
                 {
                     // A rule whose childName is absent from this model's ChildLocator is skipped,
                     // so the other horns still attach.
@@ -226,31 +226,31 @@ namespace Lemurian
     /// </summary>
     public class ApplyElderHorns : MonoBehaviour
     {
-        private CharacterModel model2;
-        private ChildLocator childLocator2;
+        private CharacterModel model;
+        private ChildLocator childLocator;
 
         public void Start()
         {
-            model2 = GetComponentInChildren<CharacterModel>();
-            childLocator2 = GetComponentInChildren<ChildLocator>();
+            model = GetComponentInChildren<CharacterModel>();
+            childLocator = GetComponentInChildren<ChildLocator>();
 
-            AddHorns2();
+            AddHorns();
         }
 
-        public void AddHorns2()
+        public void AddHorns()
         {
             // Unlike ApplyLemurianHorns, this also stops when the model has no display rule set.
-            if (model2 == null || childLocator2 == null || model2.itemDisplayRuleSet == null)
+            if (model == null || childLocator == null || model.itemDisplayRuleSet == null)
                 return;
 
-            var Horns = model2.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixRed);
+            var hornGroup = model.itemDisplayRuleSet.FindDisplayRuleGroup(RoR2Content.Equipment.AffixRed);
 
-            if (Horns.rules == null)
+            if (hornGroup.rules == null)
                 return;
 
-            foreach (ItemDisplayRule rule in Horns.rules)
+            foreach (ItemDisplayRule rule in hornGroup.rules)
             {
-                var parent = childLocator2.FindChild(rule.childName);
+                var parent = childLocator.FindChild(rule.childName);
                 if (parent == null)
                 {
                     continue;
@@ -262,8 +262,8 @@ namespace Lemurian
                     continue;
                 }
 
-                Apply2(
-                    model2,
+                Apply(
+                    model,
                     prefab,
                     parent,
                     rule.localPos,
@@ -274,9 +274,10 @@ namespace Lemurian
         }
 
             /// <summary>
-            /// Same steps as Apply, but it hands any LimbMatcher this component's childLocator2.
+            /// Same steps as ApplyLemurianHorns.Apply, but it hands any LimbMatcher this component's
+            /// childLocator.
             /// </summary>
-            public void Apply2(
+            public void Apply(
 CharacterModel characterModel,
 GameObject prefab,
 Transform parent,
@@ -293,9 +294,9 @@ Vector3 localScale)
                 instance.transform.localScale = localScale;
 
                 var lm = instance.GetComponent<LimbMatcher>();
-                if (lm && childLocator2)
+                if (lm && childLocator)
                 {
-                    lm.SetChildLocator(childLocator2);
+                    lm.SetChildLocator(childLocator);
                 }
             }
         }
