@@ -31,8 +31,8 @@ namespace Lemurian
         public static void BuildTheFuckingSkins()
         {
             // This may find the CharacterModel on the character root or on any child. If none
-            // exists, master is null and the lookup below throws.
-            CharacterModel master = Lemurian.myCharacter.GetComponentInChildren<CharacterModel>();
+            // exists, model is null and the lookup below throws.
+            CharacterModel model = Lemurian.myCharacter.GetComponentInChildren<CharacterModel>();
             // WaitForCompletion blocks the calling thread until the asset is loaded. Every later
             // load in this method does the same, so the method returns only when all skins are
             // fully built.
@@ -40,7 +40,7 @@ namespace Lemurian
             SkinDefParams baseSkinParams = Addressables.LoadAssetAsync<SkinDefParams>(GameAssetPathsBetter.RoR2_Base_Lemurian.skinLemurianBodyDefault_params_asset).WaitForCompletion();
             // Find only matches a direct child with this exact name. If the mesh is renamed or
             // nested deeper, it returns null and GetComponent throws.
-            Renderer rend = master.transform.Find("LemurianMesh").GetComponent<Renderer>();
+            Renderer rend = model.transform.Find("LemurianMesh").GetComponent<Renderer>();
             Debug.Log("rendname:  " + rend.name);
             var rendererinfo = new CharacterModel.RendererInfo[]
             {
@@ -52,10 +52,10 @@ namespace Lemurian
                     ignoreOverlays = false
                 }
             };
-            // This call returns master itself, since GetComponentInChildren checks the object it
+            // This call returns model itself, since GetComponentInChildren checks the object it
             // is called on first. Setting baseRendererInfos gives the model a renderer and
             // material before any skin is applied, and the skins below reuse the same renderer.
-            master.GetComponentInChildren<CharacterModel>().baseRendererInfos = rendererinfo;
+            model.GetComponentInChildren<CharacterModel>().baseRendererInfos = rendererinfo;
             // The token string doubles as the skin's name and nameToken. It must match exactly
             // where it is assigned below, or the display name will not resolve.
             LanguageAPI.Add("Lemurian_Default_SKIN", "Lemurian");
@@ -73,7 +73,7 @@ namespace Lemurian
             defaultSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
             // rootObject ties the skin to this model's object, so applying it affects this
             // character's hierarchy.
-            defaultSkin.rootObject = master.gameObject;
+            defaultSkin.rootObject = model.gameObject;
             // This is the same array instance as baseRendererInfos, not a copy. Changing an entry
             // through the skin also changes the model's base renderer info.
             defaultSkin.skinDefParams.rendererInfos = rendererinfo;
@@ -88,7 +88,7 @@ namespace Lemurian
             SkinDef bruiserSkin = GameObject.Instantiate(baseSkin);
             bruiserSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             bruiserSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            bruiserSkin.rootObject = master.gameObject;
+            bruiserSkin.rootObject = model.gameObject;
             bruiserSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -111,7 +111,7 @@ namespace Lemurian
             SkinDef impSkin = GameObject.Instantiate(baseSkin);
             impSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             impSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            impSkin.rootObject = master.gameObject;
+            impSkin.rootObject = model.gameObject;
             impSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -131,7 +131,7 @@ namespace Lemurian
             SkinDef newtSkin = GameObject.Instantiate(baseSkin);
             newtSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             newtSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            newtSkin.rootObject = master.gameObject;
+            newtSkin.rootObject = model.gameObject;
             newtSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -151,7 +151,7 @@ namespace Lemurian
             SkinDef glowFaceSkin = GameObject.Instantiate(baseSkin);
             glowFaceSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             glowFaceSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            glowFaceSkin.rootObject = master.gameObject;
+            glowFaceSkin.rootObject = model.gameObject;
             glowFaceSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -171,7 +171,7 @@ namespace Lemurian
             SkinDef corruptedSkin = GameObject.Instantiate(baseSkin);
             corruptedSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             corruptedSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            corruptedSkin.rootObject = master.gameObject;
+            corruptedSkin.rootObject = model.gameObject;
             corruptedSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -191,7 +191,7 @@ namespace Lemurian
             SkinDef aureliSkin = GameObject.Instantiate(baseSkin);
             aureliSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             aureliSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            aureliSkin.rootObject = master.gameObject;
+            aureliSkin.rootObject = model.gameObject;
             aureliSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -213,7 +213,7 @@ namespace Lemurian
             SkinDef engineerSkin = GameObject.Instantiate(baseSkin);
             engineerSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             engineerSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            engineerSkin.rootObject = master.gameObject;
+            engineerSkin.rootObject = model.gameObject;
             engineerSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -233,7 +233,7 @@ namespace Lemurian
             SkinDef falseSkin = GameObject.Instantiate(baseSkin);
             falseSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             falseSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            falseSkin.rootObject = master.gameObject;
+            falseSkin.rootObject = model.gameObject;
             falseSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -253,7 +253,7 @@ namespace Lemurian
             SkinDef scrochSkin = GameObject.Instantiate(baseSkin);
             scrochSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
             scrochSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            scrochSkin.rootObject = master.gameObject;
+            scrochSkin.rootObject = model.gameObject;
             scrochSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
@@ -286,7 +286,7 @@ namespace Lemurian
             // The list order becomes the skin index, with index 0 as the default. This replaces
             // whatever skins array the controller already had. It throws if ModelSkinController is
             // not on the same object as the CharacterModel.
-            master.gameObject.GetComponent<ModelSkinController>().skins = list.ToArray();
+            model.gameObject.GetComponent<ModelSkinController>().skins = list.ToArray();
         }
     }
 
