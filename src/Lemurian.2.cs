@@ -37,7 +37,7 @@ namespace Lemurian
 
         private static readonly Color CHAR_COLOR = new Color(0.78431374f, 0.29411766f, 0.05882353f);
 
-        public static float transformer = 0f;
+        public static float lastSwitchLoopCount = 0f;
         
         public static ConfigEntry<string> switchKey;
         public static float BurnMultiplier = 0f;

@@ -59,7 +59,7 @@ namespace Lemurian
         /// </summary>
         private static readonly Color CHAR_COLOR = new Color(0.78431374f, 0.29411766f, 0.05882353f);
 
-        public static float transformer = 0;
+        public static float lastSwitchLoopCount = 0;
 
         internal static void LemurianSurvivor()
         {

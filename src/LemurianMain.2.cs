@@ -14,7 +14,7 @@ namespace Lemurian
             base.OnEnter();
 				// Grants TransformBuff only when more loops are cleared than at the last
 				// transform, which limits it to once per loop.
-				if (Lemurian.transformer < Run.instance.loopClearCount)
+				if (Lemurian.lastSwitchLoopCount < Run.instance.loopClearCount)
 				{
 						   base.characterBody.AddBuff(Buffs.TransformBuff);
 				}
@@ -39,7 +39,7 @@ namespace Lemurian
 			{
 				   // Records the current loop so TransformBuff is not granted again before the
 				   // next loop clear.
-				   Lemurian.transformer = Run.instance.loopClearCount;
+				   Lemurian.lastSwitchLoopCount = Run.instance.loopClearCount;
 				   Switch switchState = new Switch();
 				   outer.SetNextState(switchState);
 			}

@@ -16,9 +16,9 @@ namespace Lemurian
         {
             base.OnEnter();
             // The transform buff is granted only once a loop has been cleared since the last
-            // switch. At the first switch transformer equals the current loop count, so the buff
-            // is not added again until loopClearCount increases.
-            if (Lemurian.transformer < Run.instance.loopClearCount)
+            // switch. At the first switch lastSwitchLoopCount equals the current loop count, so the
+            // buff is not added again until loopClearCount increases.
+            if (Lemurian.lastSwitchLoopCount < Run.instance.loopClearCount)
             {
                 base.characterBody.AddBuff(Buffs.TransformBuff);
             }
@@ -52,7 +52,7 @@ namespace Lemurian
             {
                 // Storing the current loop count here blocks the buff check in OnEnter until the
                 // next loop clear.
-                transformer = Run.instance.loopClearCount;
+                lastSwitchLoopCount = Run.instance.loopClearCount;
                 outer.SetNextState(new Switch());
             }
         }

@@ -17,12 +17,12 @@ namespace Lemurian.Tests
         static EntityState BodyState(CharacterBody body) => body.GetComponents<EntityStateMachine>().First(m => m.customName == "Body").state;
         static int Count(string start, string contains) => World.Lines.Count(l => l.StartsWith(start) && l.Contains(contains));
 
-        // Lemurian.transformer is never reset (jobs.md (c) #7), so loops are cleared until one is
-        // left that the Lemurian has not transformed in yet.
+        // Lemurian.lastSwitchLoopCount is never reset (jobs.md (c) #7), so loops are cleared until
+        // one is left that the Lemurian has not transformed in yet.
         static CharacterBody ReadyLemurian()
         {
             Pick("Lemurian_Survivor");
-            while (Lemurian.transformer >= Run.instance.loopClearCount) Game.ClearLoop();
+            while (Lemurian.lastSwitchLoopCount >= Run.instance.loopClearCount) Game.ClearLoop();
             return Game.Player;
         }
 
@@ -57,7 +57,7 @@ namespace Lemurian.Tests
         public void KeyDoesNothingWithoutTheTransformBuff()
         {
             // A loop clear not yet used is spent first, so the Lemurian starts as before a loop clear.
-            if (Lemurian.transformer < Run.instance.loopClearCount) Elder();
+            if (Lemurian.lastSwitchLoopCount < Run.instance.loopClearCount) Elder();
             World.Clear();
             var body = Pick("Lemurian_Survivor");
             Assert.False(HasBuff(body, "TransformBuff"));
@@ -76,7 +76,7 @@ namespace Lemurian.Tests
             var enemy = Enemy(10f);
             Game.PressKey(KeyCode.T);
             Assert.IsType<Switch>(BodyState(lemurian));
-            Assert.Equal(Run.instance.loopClearCount, Lemurian.transformer);
+            Assert.Equal(Run.instance.loopClearCount, Lemurian.lastSwitchLoopCount);
             Game.Wait(0.2f);
 
             Assert.True(Logged("blast Lemurian_Survivor", "r 25 dmg 1 proc 0 Generic hits 1"));
