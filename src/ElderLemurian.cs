@@ -72,22 +72,22 @@ namespace Lemurian
             myCharacter.GetComponent<ModelLocator>().modelBaseTransform.gameObject.transform.Translate(new Vector3(0f, 2.5f, 0f) + myCharacter.transform.forward);
             // Lowers the aim origin and moves it forward to suit the smaller model.
             myCharacter.GetComponent<CharacterBody>().aimOriginTransform.Translate(new Vector3(0f, -1.75f, .75f));
-            foreach (KinematicCharacterMotor i in myCharacter.GetComponentsInChildren<KinematicCharacterMotor>())
+            foreach (KinematicCharacterMotor motor in myCharacter.GetComponentsInChildren<KinematicCharacterMotor>())
             {
                 // Halving the radius and height keeps the collision shape in proportion with the
                 // 0.5 scale model.
-                i.SetCapsuleDimensions(i.Capsule.radius * 0.5f, i.Capsule.height * 0.5f, 0f);
+                motor.SetCapsuleDimensions(motor.Capsule.radius * 0.5f, motor.Capsule.height * 0.5f, 0f);
             }
 
             CharacterModel charModel = myCharacter.GetComponentInChildren<CharacterModel>();
-            var sd = Addressables.LoadAssetAsync<SkinDef>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_asset).WaitForCompletion();
+            var baseSkin = Addressables.LoadAssetAsync<SkinDef>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_asset).WaitForCompletion();
             // The skin and its params are edited as copies, so the base monster's shared skin
             // assets stay untouched.
-            SkinDef instance = UnityEngine.Object.Instantiate(sd);
-            SkinDefParams sdp = Addressables.LoadAssetAsync<SkinDefParams>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_params_asset).WaitForCompletion();
-            instance.skinDefParams = UnityEngine.Object.Instantiate(sdp);
-            instance.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            instance.rootObject = charModel.gameObject;
+            SkinDef elderSkin = UnityEngine.Object.Instantiate(baseSkin);
+            SkinDefParams baseSkinParams = Addressables.LoadAssetAsync<SkinDefParams>(GameAssetPathsBetter.RoR2_Base_LemurianBruiser.skinLemurianBruiserBodyDefault_params_asset).WaitForCompletion();
+            elderSkin.skinDefParams = UnityEngine.Object.Instantiate(baseSkinParams);
+            elderSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
+            elderSkin.rootObject = charModel.gameObject;
 
             Renderer bodyMesh = charModel.transform.Find("LemurianBruiserMesh").GetComponent<Renderer>();
             Debug.Log("rendname:  " + bodyMesh.name);
@@ -103,15 +103,15 @@ namespace Lemurian
             };
 
 
-            instance.skinDefParams.rendererInfos = rendInfo;
-            instance.icon = Skins.CreateSkinIcon(new Color(1f, 1f, 1f), new Color(0.4f, 0f, 0.4f), new Color(1f, 1f, 1f), new Color(0.4f, 0f, 0.4f));
+            elderSkin.skinDefParams.rendererInfos = rendInfo;
+            elderSkin.icon = Skins.CreateSkinIcon(new Color(1f, 1f, 1f), new Color(0.4f, 0f, 0.4f), new Color(1f, 1f, 1f), new Color(0.4f, 0f, 0.4f));
             // This expects the params to hold at least one mesh replacement. The first one is
             // pointed at the clone's renderer.
-            instance.skinDefParams.meshReplacements[0].renderer = bodyMesh;
+            elderSkin.skinDefParams.meshReplacements[0].renderer = bodyMesh;
 
 
             // Replaces the default skin slot on the clone only.
-            charModel.gameObject.GetComponent<ModelSkinController>().skins[0] = instance;
+            charModel.gameObject.GetComponent<ModelSkinController>().skins[0] = elderSkin;
             // Uses the same renderer array as the skin, so the model shows the new material even
             // before a skin is applied.
             charModel.GetComponentInChildren<CharacterModel>().baseRendererInfos = rendInfo;
