@@ -37,16 +37,16 @@ namespace Lemurian
         {
             PopulateDisplays();
             // GetComponentInChildren searches the object and its active children and returns the
-            // first match. If no active CharacterModel exists, disp is null and the assignment
-            // below throws NullReferenceException.
-            var disp = Lemurian.myCharacter.GetComponentInChildren<CharacterModel>();
+            // first match. If no active CharacterModel exists, characterModel is null and the
+            // assignment below throws NullReferenceException.
+            var characterModel = Lemurian.myCharacter.GetComponentInChildren<CharacterModel>();
 
             itemDisplayRuleSet = ScriptableObject.CreateInstance<ItemDisplayRuleSet>();
             itemDisplayRuleSet.name = "idrsLemurian";
 
             // The model keeps a reference to this same instance, so groups written into it later
             // by SetItemDisplays show up without assigning it again.
-            disp.itemDisplayRuleSet = itemDisplayRuleSet;
+            characterModel.itemDisplayRuleSet = itemDisplayRuleSet;
         }
 
         internal static void SetItemDisplays()
