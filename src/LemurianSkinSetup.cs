@@ -250,11 +250,11 @@ namespace Lemurian
             falseSkin.name = "Lemurian_False_SKIN";
             falseSkin.nameToken = "Lemurian_False_SKIN";
 
-            SkinDef scrochSkin = GameObject.Instantiate(baseSkin);
-            scrochSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
-            scrochSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
-            scrochSkin.rootObject = model.gameObject;
-            scrochSkin.skinDefParams.rendererInfos = new[]
+            SkinDef scorchSkin = GameObject.Instantiate(baseSkin);
+            scorchSkin.skinDefParams = GameObject.Instantiate(baseSkinParams);
+            scorchSkin.skinDefParamsAddress = new AssetReferenceT<SkinDefParams>("");
+            scorchSkin.rootObject = model.gameObject;
+            scorchSkin.skinDefParams.rendererInfos = new[]
             {
                 new CharacterModel.RendererInfo
                 {
@@ -264,11 +264,11 @@ namespace Lemurian
                     ignoreOverlays = false
                 }
             };
-            scrochSkin.skinDefParams.meshReplacements[0].renderer = rend;
-            scrochSkin.icon = Skins.CreateSkinIcon(new Color(0.99607843f, 0.827451f, 0.41960785f), new Color(1f, 0.4f, 0.003921569f), new Color(0.8039216f, 0f, 0.03529412f), new Color(0.6313726f, 0.19215687f, 0));
+            scorchSkin.skinDefParams.meshReplacements[0].renderer = rend;
+            scorchSkin.icon = Skins.CreateSkinIcon(new Color(0.99607843f, 0.827451f, 0.41960785f), new Color(1f, 0.4f, 0.003921569f), new Color(0.8039216f, 0f, 0.03529412f), new Color(0.6313726f, 0.19215687f, 0));
             LanguageAPI.Add("Lemurian_Scorch_SKIN", "Scorching");
-            scrochSkin.name = "Lemurian_Scorch_SKIN";
-            scrochSkin.nameToken = "Lemurian_Scorch_SKIN";
+            scorchSkin.name = "Lemurian_Scorch_SKIN";
+            scorchSkin.nameToken = "Lemurian_Scorch_SKIN";
 
             List<SkinDef> list = new List<SkinDef>
             {
@@ -281,7 +281,7 @@ namespace Lemurian
                 aureliSkin,
                 engineerSkin,
                 falseSkin,
-                scrochSkin
+                scorchSkin
             };
             // The list order becomes the skin index, with index 0 as the default. This replaces
             // whatever skins array the controller already had. It throws if ModelSkinController is
