@@ -416,22 +416,22 @@ namespace Lemurian
             Util.PlayAttackSpeedSound(EntityStates.LemurianBruiserMonster.ChargeMegaFireball.attackString, base.gameObject, this.attackSpeedStat);
             if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("MuzzleMouth");
-                    if (transform && (bool)EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab)
+                    Transform muzzleTransform = childLocator.FindChild("MuzzleMouth");
+                    if (muzzleTransform && (bool)EntityStates.LemurianBruiserMonster.ChargeMegaFireball.chargeEffectPrefab)
                     {
-                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianMonster.ChargeFireball.chargeVfxPrefab, transform.position, transform.rotation);
+                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(EntityStates.LemurianMonster.ChargeFireball.chargeVfxPrefab, muzzleTransform.position, muzzleTransform.rotation);
                         // Parenting makes the charge effect follow the mouth muzzle; OnExit
                         // removes it.
-                        this.chargeInstance.transform.parent = transform;
-                        ScaleParticleSystemDuration component2 = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
-                        if ((bool)component2)
+                        this.chargeInstance.transform.parent = muzzleTransform;
+                        ScaleParticleSystemDuration durationScaler = this.chargeInstance.GetComponent<ScaleParticleSystemDuration>();
+                        if ((bool)durationScaler)
                         {
                             // Stretches the charge particles to the whole charge time so they end
                             // as firing begins.
-                            component2.newDuration = this.duration;
+                            durationScaler.newDuration = this.duration;
                         }
                     }
                 }
@@ -454,11 +454,11 @@ namespace Lemurian
             string muzzleName = "MuzzleMouth";
             // Index of the shot due by now: at base attack speed fireDuration is 0.25 s, so at 0.5
             // s this gives floor(0.5/0.25*3) = 6.
-            int num = Mathf.FloorToInt(base.fixedAge / this.fireDuration * (float)ElderLemurianPrimary.projectileCount);
+            int shotsDue = Mathf.FloorToInt(base.fixedAge / this.fireDuration * (float)ElderLemurianPrimary.projectileCount);
             // No shot fires before fixedAge reaches duration; after that one shot fires per tick
-            // until all three are out. The num bound is already met by then, since fireDuration is
-            // shorter than duration.
-            if (this.projectilesFired <= num && this.projectilesFired < ElderLemurianPrimary.projectileCount && base.fixedAge >= this.duration)
+            // until all three are out. The shotsDue bound is already met by then, since
+            // fireDuration is shorter than duration.
+            if (this.projectilesFired <= shotsDue && this.projectilesFired < ElderLemurianPrimary.projectileCount && base.fixedAge >= this.duration)
             {
                 if (EntityStates.LemurianBruiserMonster.FireMegaFireball.muzzleflashEffectPrefab)
                 {
@@ -471,8 +471,8 @@ namespace Lemurian
                 // floor(-1)/2, floor(0)/2 and floor(1)/2, that is -0.5, 0 and 0.5, times 12.5/1.5,
                 // giving about -4.17, 0 and 4.17 degrees. The count must stay above 1 or this
                 // divides by zero.
-                float num2 = ((float)Mathf.FloorToInt((float)this.projectilesFired - ((float)ElderLemurianPrimary.projectileCount - 1f) / 2f) / ((float)ElderLemurianPrimary.projectileCount - 1)) * totalYawSpread / 1.5f;
-                Vector3 forward = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, num2, 0f);
+                float yawOffset = ((float)Mathf.FloorToInt((float)this.projectilesFired - ((float)ElderLemurianPrimary.projectileCount - 1f) / 2f) / ((float)ElderLemurianPrimary.projectileCount - 1)) * totalYawSpread / 1.5f;
+                Vector3 forward = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, yawOffset, 0f);
                 if (base.isAuthority)
                 {
                     ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position,
