@@ -137,53 +137,53 @@ namespace Lemurian
                 kinematicCharacterMotor.SetCapsuleDimensions(kinematicCharacterMotor.Capsule.radius*1.5f, kinematicCharacterMotor.Capsule.height * 1.05f, 0f);
             }
 
-            CharacterBody component = myCharacter.GetComponent<CharacterBody>();
+            CharacterBody characterBody = myCharacter.GetComponent<CharacterBody>();
             // Spread bloom starts at zero, and the curve and decay time are taken from the
             // commando body so the crosshair spread behaves like commando's.
-            component.SetSpreadBloom(0f, false);
-            component.spreadBloomCurve = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomCurve;
-            component.spreadBloomDecayTime = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomDecayTime;
+            characterBody.SetSpreadBloom(0f, false);
+            characterBody.spreadBloomCurve = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomCurve;
+            characterBody.spreadBloomDecayTime = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<CharacterBody>().spreadBloomDecayTime;
 
-            component.name = "Lemurian_Survivor";
+            characterBody.name = "Lemurian_Survivor";
             // This token must match the key registered in TokenSetup; subtitleNameToken is given
             // literal text instead of a token key.
-            component.baseNameToken = "Lemurian_Survivor";
-            component.subtitleNameToken = "Master of Fire";
+            characterBody.baseNameToken = "Lemurian_Survivor";
+            characterBody.subtitleNameToken = "Master of Fire";
             // Assigning the flags replaces any flags the cloned body carried, leaving only
             // ImmuneToExecutes.
-            component.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
+            characterBody.bodyFlags = CharacterBody.BodyFlags.ImmuneToExecutes;
             // Base and per-level stats come from config entries, which must be bound before this
             // method is reached or .Value will throw on a null entry.
-            component.baseMaxHealth = baseHealth.Value;
-            component.levelMaxHealth = healthGrowth.Value;
-            component.baseRegen = baseRegen.Value;
-            component.levelRegen = regenGrowth.Value;
-            component.baseDamage = baseDamage.Value;
-            component.levelDamage = damageGrowth.Value;
-            component.baseArmor = baseArmor.Value;
-            component.baseJumpPower = baseJumpPower.Value;
+            characterBody.baseMaxHealth = baseHealth.Value;
+            characterBody.levelMaxHealth = healthGrowth.Value;
+            characterBody.baseRegen = baseRegen.Value;
+            characterBody.levelRegen = regenGrowth.Value;
+            characterBody.baseDamage = baseDamage.Value;
+            characterBody.levelDamage = damageGrowth.Value;
+            characterBody.baseArmor = baseArmor.Value;
+            characterBody.baseJumpPower = baseJumpPower.Value;
 
-            component.baseCrit = 1;
-            component.baseAcceleration = 80;
-            component.baseMoveSpeed = 7;
+            characterBody.baseCrit = 1;
+            characterBody.baseAcceleration = 80;
+            characterBody.baseMoveSpeed = 7;
             // With autoCalculateLevelStats set, the level* values above are added per level on top
             // of the base values.
-            component.autoCalculateLevelStats = true;
-            component._defaultCrosshairPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().defaultCrosshairPrefab;
-            component.preferredPodPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().preferredPodPrefab;
+            characterBody.autoCalculateLevelStats = true;
+            characterBody._defaultCrosshairPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().defaultCrosshairPrefab;
+            characterBody.preferredPodPrefab = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CrocoBody").GetComponent<CharacterBody>().preferredPodPrefab;
 
             // Per-level move speed and the sprint multiplier are copied from the loader body
             // rather than set by hand.
-            component.levelMoveSpeed = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().levelMoveSpeed;
-            component.sprintingSpeedMultiplier = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().sprintingSpeedMultiplier;
+            characterBody.levelMoveSpeed = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().levelMoveSpeed;
+            characterBody.sprintingSpeedMultiplier = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LoaderBody").GetComponent<CharacterBody>().sprintingSpeedMultiplier;
 
             // A heavier motor so the body is pushed less by knockback.
-            component.GetComponent<CharacterMotor>().mass = 175f;
+            characterBody.GetComponent<CharacterMotor>().mass = 175f;
 
-            EntityStateMachine component2 = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
+            EntityStateMachine stateMachine = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
             // The body's EntityStateMachine starts in LemurianMain; that type is registered in
             // Loader.entityStates below so the state catalog can resolve it.
-            component2.mainStateType = new SerializableEntityStateType(typeof(LemurianMain));
+            stateMachine.mainStateType = new SerializableEntityStateType(typeof(LemurianMain));
 
             // Added to both the playable body and the display so the horn followers appear in game
             // and in the character select screen.
@@ -216,11 +216,11 @@ namespace Lemurian
         /// </summary>
         internal static void SkillSetup()
         {
-            foreach (GenericSkill obj in myCharacter.GetComponentsInChildren<GenericSkill>())
+            foreach (GenericSkill genericSkill in myCharacter.GetComponentsInChildren<GenericSkill>())
             {
                 // DestroyImmediate is needed because the prefab is edited at load time, so the old
                 // components must be gone before new ones are added in the same frame.
-                UnityEngine.Object.DestroyImmediate(obj);
+                UnityEngine.Object.DestroyImmediate(genericSkill);
             }
 
             SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
@@ -932,12 +932,12 @@ namespace Lemurian
                 followerInstance.transform.localPosition = localPosition;
                 followerInstance.transform.localRotation = localRotation;
                 followerInstance.transform.localScale = localScale;
-                LimbMatcher component = followerInstance.GetComponent<LimbMatcher>();
+                LimbMatcher limbMatcher = followerInstance.GetComponent<LimbMatcher>();
                 // LimbMatcher followers need the child locator to follow the limbs; instances
                 // without one are left as they are.
-                if ((bool)component && (bool)childLocator)
+                if ((bool)limbMatcher && (bool)childLocator)
                 {
-                    component.SetChildLocator(childLocator);
+                    limbMatcher.SetChildLocator(childLocator);
                 }
             }
         }
