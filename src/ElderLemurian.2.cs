@@ -539,8 +539,7 @@ namespace Lemurian
 
             if (transform)
             {
-                Switch transformBack = new Switch();
-                outer.SetNextState(transformBack);
+                outer.SetNextState(new Switch());
             }
         }
         public override void OnExit()

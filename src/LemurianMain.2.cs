@@ -40,8 +40,7 @@ namespace Lemurian
 				   // Records the current loop so TransformBuff is not granted again before the
 				   // next loop clear.
 				   Lemurian.lastSwitchLoopCount = Run.instance.loopClearCount;
-				   Switch switchState = new Switch();
-				   outer.SetNextState(switchState);
+				   outer.SetNextState(new Switch());
 			}
 		}
 
