@@ -535,9 +535,9 @@ namespace Lemurian
             // Reverts at 30 s plus level/5, one second after the 29 s plus level/5 buff expires;
             // level/5 is float division, so at level 10 the buff lasts 31 s and the switch fires
             // at 32 s. Only the authority switches, so the body changes once, not once per peer.
-            bool transform = base.isAuthority && stopWatch >= 30 + base.characterBody.level / 5;
+            bool shouldExit = base.isAuthority && stopWatch >= 30 + base.characterBody.level / 5;
 
-            if (transform)
+            if (shouldExit)
             {
                 outer.SetNextState(new Switch());
             }
