@@ -32,33 +32,33 @@ namespace Lemurian
             // CheckRoll takes a percent, so each fire stack adds one percent of ignite chance (25
             // stacks give 25%), adjusted by the master's luck. At 100 stacks or more the roll
             // always succeeds.
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            DamageType rolledDamageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             // The roll goes with this state's shot, not onto the shared PrimProjectile prefab.
             this.damageType = new DamageTypeCombo
             {
-                damageType = type5,
+                damageType = rolledDamageType,
                 damageSource = DamageSource.Primary
             };
 
             this.AddRecoil(-0.25f, -0.25f, 0f, 0f);
             Animator modelAnimator = base.GetModelAnimator();
-            Transform transform = base.GetModelTransform();
-            if (transform)
+            Transform modelTransform = base.GetModelTransform();
+            if (modelTransform)
             {
-                ChildLocator component = transform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform2 = component.FindChild("MuzzleMouth");
-                    if (transform2)
+                    Transform muzzleTransform = childLocator.FindChild("MuzzleMouth");
+                    if (muzzleTransform)
                     {
                         // The charge effect is only created when its prefab has loaded. OnExit
                         // destroys it if it exists.
                         if (LemPrefabs.LemFireCharge)
                         {
-                            this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemFireCharge, transform2.position, transform2.rotation);
+                            this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemFireCharge, muzzleTransform.position, muzzleTransform.rotation);
                             // Parenting the effect to the muzzle keeps it on the mouth while the
                             // head moves during the charge.
-                            this.chargeVfxInstance.transform.parent = transform2;
+                            this.chargeVfxInstance.transform.parent = muzzleTransform;
                         }
                     }
                 }
@@ -85,7 +85,7 @@ namespace Lemurian
             base.FixedUpdate();
             // Only the authority spawns the shot. ProjectileManager sends the projectile to the
             // other clients.
-            if ((double)base.fixedAge >= (double)this.duration && base.isAuthority)
+            if (base.fixedAge >= this.duration && base.isAuthority)
             {
                 this.FireBullet();
                 this.outer.SetNextStateToMain();
@@ -96,14 +96,14 @@ namespace Lemurian
             Ray aimRay = base.GetAimRay();
             Util.PlayAttackSpeedSound(EntityStates.LemurianMonster.FireFireball.attackString, base.gameObject, this.attackSpeedStat);
 
-            RaycastHit hitRay;
+            RaycastHit raycastHit;
             Vector3 direction;
 
             // The shot is aimed from the muzzle at the point under the crosshair, so it lands
             // where the camera aims even though the mouth is offset from the camera.
-            if (Util.CharacterRaycast(base.gameObject, aimRay, out hitRay, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
+            if (Util.CharacterRaycast(base.gameObject, aimRay, out raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
-                direction = (hitRay.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
+                direction = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
 
                 // The last argument overrides the projectile speed: 125 plus one per fire stack,
                 // so 10 stacks give 135.
