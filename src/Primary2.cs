@@ -34,19 +34,19 @@ namespace Lemurian
             this.muzzleString = "MuzzleMouth";
             base.characterBody.SetAimTimer(this.duration);
             this.fired = false;
-            Transform transform2 = base.GetModelTransform();
-            if (transform2)
+            Transform modelTransform = base.GetModelTransform();
+            if (modelTransform)
             {
-                ChildLocator component = transform2.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform3 = component.FindChild("MuzzleMouth");
-                    if (transform3)
+                    Transform muzzle = childLocator.FindChild("MuzzleMouth");
+                    if (muzzle)
                     {
                         if (LemPrefabs.LemFireCharge)
                         {
-                            this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemFireCharge, transform3.position, transform3.rotation);
-                            this.chargeVfxInstance.transform.parent = transform3;
+                            this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemFireCharge, muzzle.position, muzzle.rotation);
+                            this.chargeVfxInstance.transform.parent = muzzle;
                         }
                     }
                 }
@@ -116,25 +116,25 @@ namespace Lemurian
         private void FireNovaBomb()
         {
             this.hasFiredBomb = true;
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            DamageType rolledDamageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             if (base.isAuthority)
             {
                 Ray aimRay = base.GetAimRay();
                 // Blast centres are measured from the aim ray's origin, not from the muzzle.
-                Vector3 vector = aimRay.origin + 2f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 2f * aimRay.direction;
                 this.explodamage = 1.5f;
-                this.position = vector;
+                this.position = blastCenter;
                 // The radius grows by 1/250 per fire stack: 100 stacks give 2.5 × 1.4 = 3.5. The
                 // effect scale stays at the base radius.
                 this.radius = 2.5f * (1f + characterBody.GetBuffCount(Buffs.FireBuff) / 250f);
                 EffectManager.SpawnEffect(LemPrefabs.LemPrim2Explo, new EffectData
                 {
-                    origin = vector,
+                    origin = blastCenter,
                     scale = 2.5f
                 }, true);
                 // A hop only happens when the blast hit something while the character is airborne,
                 // which keeps it in the air while it attacks.
-                if (Detonate(this.radius, 1, this.position, type5).hitCount >= 1)
+                if (Detonate(this.radius, 1, this.position, rolledDamageType).hitCount >= 1)
                 {
                     if (base.characterMotor && !base.characterMotor.isGrounded)
                     {
@@ -146,20 +146,20 @@ namespace Lemurian
         private void FireNovaBomb2()
         {
             this.hasFiredBomb2 = true;
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            DamageType rolledDamageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             if (base.isAuthority)
             {
                 Ray aimRay = base.GetAimRay();
-                Vector3 vector = aimRay.origin + 4f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 4f * aimRay.direction;
                 this.explodamage = 1.5f;
-                this.position = vector;
+                this.position = blastCenter;
                 this.radius = 3.25f * (1f + characterBody.GetBuffCount(Buffs.FireBuff) / 250f);
                 EffectManager.SpawnEffect(LemPrefabs.LemPrim2Explo, new EffectData
                 {
-                    origin = vector,
+                    origin = blastCenter,
                     scale = 3.25f
                 }, true);
-                if (Detonate(this.radius, 1.01f, this.position, type5).hitCount >= 1)
+                if (Detonate(this.radius, 1.01f, this.position, rolledDamageType).hitCount >= 1)
                 {
                     if (base.characterMotor && !base.characterMotor.isGrounded)
                     {
@@ -172,20 +172,20 @@ namespace Lemurian
         private void FireNovaBomb3()
         {
             this.hasFiredBomb = true;
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            DamageType rolledDamageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             if (base.isAuthority)
             {
                 Ray aimRay = base.GetAimRay();
-                Vector3 vector = aimRay.origin + 6f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 6f * aimRay.direction;
                 this.explodamage = 1.5f;
-                this.position = vector;
+                this.position = blastCenter;
                 this.radius = 4f * (1f + characterBody.GetBuffCount(Buffs.FireBuff) / 250f);
                 EffectManager.SpawnEffect(LemPrefabs.LemPrim2Explo, new EffectData
                 {
-                    origin = vector,
+                    origin = blastCenter,
                     scale = 4f
                 }, true);
-                if (Detonate(this.radius, 1f, this.position, type5).hitCount >= 1)
+                if (Detonate(this.radius, 1f, this.position, rolledDamageType).hitCount >= 1)
                 {
                     if (base.characterMotor && !base.characterMotor.isGrounded)
                     {
@@ -199,7 +199,7 @@ namespace Lemurian
         /// Blasts have no falloff. Crit is rolled separately for each blast from the body's crit
         /// chance, and the caster is never hit.
         /// </summary>
-        protected BlastAttack.Result Detonate(float radius, float proccoeff, Vector3 position, DamageType damageType)
+        protected BlastAttack.Result Detonate(float radius, float procCoefficient, Vector3 position, DamageType damageType)
         {
             return new BlastAttack
             {
@@ -213,7 +213,7 @@ namespace Lemurian
                     damageSource = DamageSource.Primary
                 },
                 falloffModel = BlastAttack.FalloffModel.None,
-                procCoefficient = proccoeff,
+                procCoefficient = procCoefficient,
                 radius = radius,
                 position = position,
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
