@@ -52,20 +52,20 @@ namespace Lemurian
             this.crosshairOverrideRequest = RoR2.UI.CrosshairUtils.RequestOverrideForBody(base.characterBody, LemPrefabs.LemLaserPrimCh, RoR2.UI.CrosshairUtils.OverridePriority.Skill);
             // Both states are built only to read their laserPrefab fields. This code never enters
             // them.
-            var lau = new EntityStates.TitanMonster.FireMegaLaser();
+            var titanLaserState = new EntityStates.TitanMonster.FireMegaLaser();
             // Attack speed 2 gives 10 blasts per second, one every 0.1 s.
             this.fireFrequency = 5f * attackSpeedStat;
-            var laf = new EntityStates.FalseSon.LaserFatherCharged();
+            var falseSonLaserState = new EntityStates.FalseSon.LaserFatherCharged();
             // This writes the static field, so 0.7 applies to every beam blast from then on.
             damageCoefficient = 0.7f;
-            bool aa = Loader.aimAssist.Value;
+            bool useAimAssist = Loader.aimAssist.Value;
             this.enemyFinder = new BullseyeSearch();
             // Only the user's enemies can be locked.
             this.enemyFinder.teamMaskFilter = TeamMask.GetEnemyTeams(base.teamComponent.teamIndex);
-            if (aa) this.enemyFinder.maxDistanceFilter = Primary3.maxDistance;
+            if (useAimAssist) this.enemyFinder.maxDistanceFilter = Primary3.maxDistance;
             // With a maximum distance of 0 and a minimum of 15, no candidate can pass the distance
             // filter. The beam then follows the raycast instead.
-            if (!aa) this.enemyFinder.maxDistanceFilter = 0f;
+            if (!useAimAssist) this.enemyFinder.maxDistanceFilter = 0f;
             // The search uses a 2.5° cone and ignores foes closer than 15 units. It is sorted by
             // angle, so the first result is the one nearest the crosshair.
             this.enemyFinder.maxAngleFilter = 2.5f;
@@ -78,20 +78,20 @@ namespace Lemurian
             this.enemyFinder.sortMode = BullseyeSearch.SortMode.Angle;
             this.aimRay = base.GetAimRay();
             base.PlayAnimation("Gesture", Animator.StringToHash("ChargeFireball"), Animator.StringToHash("ChargeFireball.playbackRate"), 1f);
-            Ray r = base.GetAimRay();
+            Ray enterAimRay = base.GetAimRay();
             this.modelTransform = base.GetModelTransform();
             if (this.modelTransform)
             {
-                ChildLocator component = this.modelTransform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = this.modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    this.muzzleTransform = component.FindChild("MuzzleMouth");
+                    this.muzzleTransform = childLocator.FindChild("MuzzleMouth");
                     if (this.muzzleTransform)
                     {
-                        this.laserEffect = UnityEngine.Object.Instantiate<GameObject>(laf.laserPrefab, this.muzzleTransform.position, Quaternion.LookRotation(GetAimRay().direction));
+                        this.laserEffect = UnityEngine.Object.Instantiate<GameObject>(falseSonLaserState.laserPrefab, this.muzzleTransform.position, Quaternion.LookRotation(GetAimRay().direction));
                         // The end effect starts at full range and faces back toward the caster.
                         // Both ends are repositioned every tick after the warm-up.
-                        this.laserEndEffect = UnityEngine.Object.Instantiate<GameObject>(lau.laserPrefab, r.origin + maxDistance * r.direction, Quaternion.LookRotation(-base.GetAimRay().direction));
+                        this.laserEndEffect = UnityEngine.Object.Instantiate<GameObject>(titanLaserState.laserPrefab, enterAimRay.origin + maxDistance * enterAimRay.direction, Quaternion.LookRotation(-base.GetAimRay().direction));
                         this.laserEffect.transform.parent = this.muzzleTransform;
                         this.laserEndEffect.transform.parent = this.muzzleTransform;
                         this.laserChildLocator = this.laserEffect.GetComponent<ChildLocator>();
@@ -145,31 +145,31 @@ namespace Lemurian
                     // the beam to the raycast point.
                     this.foundAnyTarget = hurtBox;
                 }
-                Vector3 point = this.aimRay.origin;
+                Vector3 beamStart = this.aimRay.origin;
                 if (this.muzzleTransform)
                 {
-                    point = this.muzzleTransform.position;
+                    beamStart = this.muzzleTransform.position;
                 }
-                Vector3 vector;
+                Vector3 beamEnd;
                 RaycastHit raycastHit;
                 // The end point is chosen in order: the locked target, then the first world or
                 // hurtbox hit, then the point at maxDistance.
                 if (this.foundAnyTarget)
                 {
-                    vector = this.foundAnyTarget.transform.position;
+                    beamEnd = this.foundAnyTarget.transform.position;
                 }
                 else if (Util.CharacterRaycast(base.gameObject, this.aimRay, out raycastHit, Primary3.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                 {
-                    vector = raycastHit.point;
+                    beamEnd = raycastHit.point;
                 }
-                else vector = this.aimRay.GetPoint(Primary3.maxDistance);
+                else beamEnd = this.aimRay.GetPoint(Primary3.maxDistance);
 
                 this.laserEffect.transform.rotation = Quaternion.LookRotation(GetAimRay().direction);
-                this.laserEffect.transform.position = point;
-                this.laserEffectEnd.transform.position = vector;
+                this.laserEffect.transform.position = beamStart;
+                this.laserEffectEnd.transform.position = beamEnd;
                 this.laserEndEffect.transform.rotation = Quaternion.LookRotation(-base.GetAimRay().direction);
-                this.laserEndEffect.transform.position = vector;
-                this.laserEndEffectEnd.transform.position = point;
+                this.laserEndEffect.transform.position = beamEnd;
+                this.laserEndEffectEnd.transform.position = beamStart;
 
                 // Each tick fires at most one blast. The interval is subtracted rather than reset,
                 // so time left over, including the warm-up, carries forward and keeps the average
@@ -179,7 +179,7 @@ namespace Lemurian
                     base.characterBody.SetAimTimer(0.25f);
                     if (base.isAuthority)
                     {
-                        DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+                        DamageType rolledDamageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
                         new BlastAttack
                         {
                             attacker = base.gameObject,
@@ -188,13 +188,13 @@ namespace Lemurian
                             crit = Util.CheckRoll(base.characterBody.crit, base.characterBody.master),
                             damageType = new DamageTypeCombo()
                             {
-                                damageType = type5,
+                                damageType = rolledDamageType,
                                 damageSource = DamageSource.Primary
                             },
                             falloffModel = BlastAttack.FalloffModel.None,
                             procCoefficient = 0.75f,
                             radius = 3.5f,
-                            position = vector,
+                            position = beamEnd,
                             attackerFiltering = AttackerFiltering.NeverHitSelf,
                             teamIndex = base.teamComponent.teamIndex
                         }.Fire();
@@ -216,7 +216,7 @@ namespace Lemurian
                             falloffModel = BlastAttack.FalloffModel.None,
                             procCoefficient = 1.01f,
                             radius = 2f,
-                            position = vector,
+                            position = beamEnd,
                             attackerFiltering = AttackerFiltering.NeverHitSelf,
                             teamIndex = base.teamComponent.teamIndex
                         }.Fire();
