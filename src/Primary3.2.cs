@@ -74,7 +74,7 @@ namespace Lemurian
 
         private BullseyeSearch enemyFinder;
 
-        private HurtBox foundAnyTarget;
+        private HurtBox lockedTarget;
 
         public override void OnEnter()
         {
@@ -142,7 +142,7 @@ namespace Lemurian
             fireStopwatch2 += Time.fixedDeltaTime;
             this.stopwatch += Time.fixedDeltaTime;
             this.aimRay = base.GetAimRay();
-            // Only the authority searches, so on other clients foundAnyTarget stays as it was and
+            // Only the authority searches, so on other clients lockedTarget stays as it was and
             // the beam falls back to the raycast.
             if (base.isAuthority)
             {
@@ -150,7 +150,7 @@ namespace Lemurian
                 this.enemyFinder.searchDirection = this.aimRay.direction;
                 this.enemyFinder.RefreshCandidates();
                 HurtBox hurtBox = enemyFinder.GetResults().FirstOrDefault<HurtBox>();
-                foundAnyTarget = hurtBox;
+                lockedTarget = hurtBox;
 
             }
             Vector3 vector = this.aimRay.origin;
@@ -161,10 +161,10 @@ namespace Lemurian
             Vector3 vector2;
             // With a target the beam ignores terrain, since the search does not check line of
             // sight. Without one it ends at the first world or entity hit, or at maxDistance.
-            if (foundAnyTarget)
+            if (lockedTarget)
             {
                
-                vector2 = foundAnyTarget.transform.position;
+                vector2 = lockedTarget.transform.position;
             }
             else
             {

@@ -41,7 +41,7 @@ namespace Lemurian
         protected Transform muzzleTransform;
         public float fireStopwatch2;
         private BullseyeSearch enemyFinder;
-        private HurtBox foundAnyTarget;
+        private HurtBox lockedTarget;
         private RoR2.UI.CrosshairUtils.OverrideRequest crosshairOverrideRequest;
 
         public override void OnEnter()
@@ -143,7 +143,7 @@ namespace Lemurian
                                         .FirstOrDefault<HurtBox>();
                     // Only the authority searches. On other machines this stays null, so they draw
                     // the beam to the raycast point.
-                    this.foundAnyTarget = hurtBox;
+                    this.lockedTarget = hurtBox;
                 }
                 Vector3 beamStart = this.aimRay.origin;
                 if (this.muzzleTransform)
@@ -154,9 +154,9 @@ namespace Lemurian
                 RaycastHit raycastHit;
                 // The end point is chosen in order: the locked target, then the first world or
                 // hurtbox hit, then the point at maxDistance.
-                if (this.foundAnyTarget)
+                if (this.lockedTarget)
                 {
-                    beamEnd = this.foundAnyTarget.transform.position;
+                    beamEnd = this.lockedTarget.transform.position;
                 }
                 else if (Util.CharacterRaycast(base.gameObject, this.aimRay, out raycastHit, Primary3.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
                 {
