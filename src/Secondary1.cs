@@ -58,8 +58,8 @@ namespace Lemurian
             string muzzleName = "MuzzleMouth";
             // This schedules shot n at n × fireDuration / 5, which is every 0.05 s at attack speed
             // 1. One shot per tick at most, so slow ticks delay later shots but none are dropped.
-            int num = Mathf.FloorToInt(base.fixedAge / this.fireDuration * (float)projectileCount);
-            if (this.projectilesFired <= num && this.projectilesFired < projectileCount)
+            int shotsDue = Mathf.FloorToInt(base.fixedAge / this.fireDuration * projectileCount);
+            if (this.projectilesFired <= shotsDue && this.projectilesFired < projectileCount)
             {
                 // The flash and the shot counter run on every machine. Only the authority spawns
                 // projectiles.
@@ -84,23 +84,23 @@ namespace Lemurian
             Ray aimRay = base.GetAimRay();
             // Speed and spread come from the monster state's statics, not from this class's
             // projectileSpeed or totalYawSpread.
-            float num = EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileSpeed;
+            float speedOverride = EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileSpeed;
             // The offset of the shot index from the centre of the monster's projectile count is
             // normalised to ±0.5 and multiplied by its yaw spread / 1.5. With matching counts the
             // fan spans ±1/3 of that spread.
-            float y = (float)Mathf.FloorToInt((float)(this.projectilesFired - (EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileCount - 1) / 2f)) / (float)(EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileCount - 1) * EntityStates.LemurianBruiserMonster.FireMegaFireball.totalYawSpread / 1.5f;
-            Vector3 vector;
+            float yawOffset = (float)Mathf.FloorToInt(this.projectilesFired - (EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileCount - 1) / 2f) / (float)(EntityStates.LemurianBruiserMonster.FireMegaFireball.projectileCount - 1) * EntityStates.LemurianBruiserMonster.FireMegaFireball.totalYawSpread / 1.5f;
+            Vector3 direction;
             RaycastHit raycastHit;
             if (Util.CharacterRaycast(base.gameObject, aimRay, out raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
-                vector = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
-                vector = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, y, 0f);
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num, this.damageType);
+                direction = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
+                direction = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, yawOffset, 0f);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, speedOverride, this.damageType);
             }
             else
             {
-                Vector3 forward = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, y, 0f);
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(forward), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, num, this.damageType);
+                Vector3 forward = Util.ApplySpread(aimRay.direction, 0f, 0f, 1f, 1f, yawOffset, 0f);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile1, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(forward), base.gameObject, this.damageStat * Secondary1.damageCoefficient, Secondary1.force, base.RollCrit(), DamageColorIndex.Default, null, speedOverride, this.damageType);
             }
         }
 
