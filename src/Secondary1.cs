@@ -39,10 +39,9 @@ namespace Lemurian
             // At attack speed 1 the state lasts 0.5 s and the shots are spread over 0.25 s.
             this.duration = Secondary1.baseDuration / this.attackSpeedStat;
             this.fireDuration = Secondary1.baseFireDuration / this.attackSpeedStat;
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             // Rolled once per use, so all five fireballs share one ignite result. It goes with each
             // shot, not onto the shared prefab.
-            this.damageType = type5;
+            this.damageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
             base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", this.duration, 0f);
             Util.PlaySound(EntityStates.LemurianBruiserMonster.FireMegaFireball.attackString, base.gameObject);
         }
