@@ -79,14 +79,14 @@ namespace Lemurian
 
             Util.PlayAttackSpeedSound(EntityStates.LemurianMonster.FireFireball.attackString, base.gameObject, this.attackSpeedStat);
 
-            Vector3 vector;
+            Vector3 direction;
             RaycastHit raycastHit;
             if (Util.CharacterRaycast(base.gameObject, aimRay, out raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
-                vector = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
+                direction = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
 
                 // Speed is fixed at 200 and does not scale with fire stacks.
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
             }
             else
             {
