@@ -56,7 +56,7 @@ namespace Lemurian {
                 this.bulletCount = 10;
             }
             // Shots are spread evenly over 0.5 s: 10 shots means one every 0.05 s.
-            this.durationBetweenShots = 0.5f / bulletCount;
+            this.durationBetweenShots = this.duration / bulletCount;
             Lemurian.SecProjectile2.GetComponent<ProjectileDamage>().damageType = Util.CheckRoll(base.characterBody.GetBuffCount(Buffs.FireBuff), base.characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
         }
         public override void FixedUpdate()

@@ -29,7 +29,7 @@ namespace Lemurian
             this.modelAnimator = base.GetModelAnimator();
             base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", this.duration + 0.15f, 0f);
             // That is 0.5 / 5 = 0.1 s between shots. The first shot goes out after 0.1 s.
-            this.durationBetweenShots = 0.5f / bulletCount;
+            this.durationBetweenShots = this.duration / bulletCount;
             // One ignite roll, so all five shots carry the same damage type. It goes with each
             // shot, not onto the shared prefab.
             this.damageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
