@@ -50,17 +50,17 @@ namespace Lemurian
 
             //SECONDARY VFX
             Transform modelTransform = base.GetModelTransform();
-            if ((bool)(UnityEngine.Object)modelTransform)
+            if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if ((bool)(UnityEngine.Object)component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("MuzzleMouth");
-                    if ((bool)(UnityEngine.Object)transform && (UnityEngine.Object)LemPrefabs.LemFireCharge)
+                    Transform muzzle = childLocator.FindChild("MuzzleMouth");
+                    if (muzzle && LemPrefabs.LemFireCharge)
                     {
-                        this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
+                        this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, muzzle.position, muzzle.rotation);
                         // Parented to the mouth so the effect follows it; OnExit destroys it.
-                        this.chargeVfxInstance.transform.parent = transform;
+                        this.chargeVfxInstance.transform.parent = muzzle;
                         // A prefab at scale 1 ends up at 0.3.
                         this.chargeVfxInstance.transform.localScale *= 0.3f;
                     }
@@ -102,7 +102,7 @@ namespace Lemurian
                 Util.PlaySound(EntityStates.Commando.DodgeState.dodgeSoundString, this.gameObject);
 
                 string muzzleName = "MuzzleMouth";
-                if ((bool)(UnityEngine.Object)EntityStates.LemurianMonster.FireFireball.effectPrefab)
+                if (EntityStates.LemurianMonster.FireFireball.effectPrefab)
                 {
                     // transmit false keeps the flash local instead of sending it over the network.
                     EffectManager.SimpleMuzzleFlash(EntityStates.LemurianMonster.FireFireball.effectPrefab, base.gameObject, muzzleName, transmit: false);
@@ -119,7 +119,7 @@ namespace Lemurian
 
         public override void OnExit()
         {
-            if ((bool)(UnityEngine.Object)this.chargeVfxInstance)
+            if (this.chargeVfxInstance)
             {
                 Destroy(this.chargeVfxInstance);
             }
