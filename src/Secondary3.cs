@@ -80,22 +80,21 @@ namespace Lemurian
         {
             base.characterBody.SetAimTimer(0.15f);
             this.fixedAge += Time.fixedDeltaTime;
-            bool flag = false;
+            bool performCast = false;
             // Key release fires only on the authority and only once fixedAge reaches
             // minimumDuration, so a quick tap still holds the aim briefly.
             if (base.isAuthority && !this.KeyIsDown() && fixedAge >= this.minimumDuration)
             {
-                flag = true;
+                performCast = true;
             }
 
             // Sprinting fires at once, without the authority check or the minimum duration.
-            bool flag2 = base.characterBody && base.characterBody.isSprinting;
-            if (flag2)
+            if (base.characterBody && base.characterBody.isSprinting)
             {
-                flag = true;
+                performCast = true;
             }
 
-            if (flag)
+            if (performCast)
             {
                 // Recomputed on the firing tick so the trajectory matches the current aim.
                 this.UpdateTrajectoryInfo(out this.currentTrajectoryInfo);
