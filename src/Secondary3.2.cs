@@ -8,21 +8,21 @@ namespace Lemurian
     public class Secondary3 : AimThrowableBase
     {
 
-        private EntityStates.Toolbot.AimStunDrone goodState;
+        private EntityStates.Toolbot.AimStunDrone stunDroneAim;
 
         public override void OnEnter()
         {
-            if (goodState == null)
+            if (stunDroneAim == null)
             {
-                goodState = new EntityStates.Toolbot.AimStunDrone();
+                stunDroneAim = new EntityStates.Toolbot.AimStunDrone();
             }
 
             maxDistance = 75f;
             rayRadius = 2f;
 
-            arcVisualizerPrefab = goodState.arcVisualizerPrefab;
+            arcVisualizerPrefab = stunDroneAim.arcVisualizerPrefab;
             projectilePrefab = Lemurian.SecProjectile3;
-            endpointVisualizerPrefab = goodState.endpointVisualizerPrefab;
+            endpointVisualizerPrefab = stunDroneAim.endpointVisualizerPrefab;
             endpointVisualizerRadiusScale = 0.25f;
 
             setFuse = false;

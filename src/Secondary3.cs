@@ -24,21 +24,21 @@ namespace Lemurian
     public class Secondary3 : AimThrowableBase 
     {
         public GameObject chargeVfxInstance;
-        private AimStunDrone goodState;
+        private AimStunDrone stunDroneAim;
         private DamageTypeCombo damageType;
         public override void OnEnter()
         {
-            if(goodState == null)
+            if(stunDroneAim == null)
             {
                 // Created only to borrow its arc and endpoint visualizer prefabs.
-                goodState = new AimStunDrone();
+                stunDroneAim = new AimStunDrone();
             }
 
             this.maxDistance = 75f;
             this.rayRadius = 2f;
-            this.arcVisualizerPrefab = this.goodState.arcVisualizerPrefab;
+            this.arcVisualizerPrefab = this.stunDroneAim.arcVisualizerPrefab;
             this.projectilePrefab = Lemurian.SecProjectile3;
-            this.endpointVisualizerPrefab = this.goodState.endpointVisualizerPrefab;
+            this.endpointVisualizerPrefab = this.stunDroneAim.endpointVisualizerPrefab;
             this.endpointVisualizerRadiusScale = 1f;
             this.setFuse = false;
             this.damageCoefficient = 5f;
