@@ -62,30 +62,25 @@ namespace Lemurian
         {
             base.OnExit();
             base.characterBody.GetComponent<CharacterMotor>().mass = 150;
-            bool flag = this.chargeEffectInstance;
-            if (flag)
+            if (this.chargeEffectInstance)
             {
                 EntityState.Destroy(this.chargeEffectInstance);
             }
-            bool flag2 = this.aimSphere;
-            if (flag2)
+            if (this.aimSphere)
             {
                 EntityState.Destroy(this.aimSphere.gameObject);
             }
-            bool flag3 = this.chargeInstance;
-            if (flag3)
+            if (this.chargeInstance)
             {
                 EntityState.Destroy(this.chargeInstance);
             }
-            var temp1 = this.aimRequest;
-            if (temp1 != null)
+            if (this.aimRequest != null)
             {
-                temp1.Dispose();
+                this.aimRequest.Dispose();
             }
             // This runs on every exit, so an interruption at Pain priority also leads into the
             // explosion.
-            var temp2 = new Special2Explosion();
-            this.outer.SetNextState(temp2);
+            this.outer.SetNextState(new Special2Explosion());
         }
         public override void FixedUpdate()
         {
