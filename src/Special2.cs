@@ -44,14 +44,14 @@ namespace Lemurian
             Transform modelTransform = base.GetModelTransform();
             if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("Chest");
-                    if (transform && LemPrefabs.LemExploCharge)
+                    Transform chest = childLocator.FindChild("Chest");
+                    if (chest && LemPrefabs.LemExploCharge)
                     {
-                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
-                        this.chargeInstance.transform.parent = transform;
+                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, chest.position, chest.rotation);
+                        this.chargeInstance.transform.parent = chest;
                         // The chest charge visual is shrunk to 75% of the prefab scale.
                         this.chargeInstance.transform.localScale *= 0.75f;
                     }
@@ -88,9 +88,9 @@ namespace Lemurian
             // Integer division happens before the float conversion: 25 stacks give 2, and 9 stacks
             // give 0. The same rule sets the blast radius in Special2Explosion, so the indicator
             // matches the blast.
-            float num = base.characterBody.GetBuffCount(Buffs.FireBuff) / 10;
+            float radiusBonus = base.characterBody.GetBuffCount(Buffs.FireBuff) / 10;
             this.aimSphere.transform.position = base.characterBody.transform.position;
-            this.aimSphere.transform.localScale = new Vector3(20f + num, 20f + num, 20f + num);
+            this.aimSphere.transform.localScale = new Vector3(20f + radiusBonus, 20f + radiusBonus, 20f + radiusBonus);
             // Inside FixedUpdate, Unity returns the fixed step for Time.deltaTime.
             this.stopwatch += Time.deltaTime;
             // Only the authority ends the charge.
