@@ -69,8 +69,7 @@ namespace Lemurian
         this.previousAirControl = base.characterMotor.airControl;
         base.characterMotor.airControl = Utility1.airControl;
         Vector3 normalized = base.GetAimRay().direction;
-        bool isAuthority = base.isAuthority;
-        if (isAuthority)
+        if (base.isAuthority)
         {
             base.characterBody.isSprinting = true;
             // Clamping the vertical aim guarantees an upward arc even when aiming at the ground.
@@ -91,8 +90,7 @@ namespace Lemurian
         base.GetModelTransform().GetComponent<AimAnimator>().enabled = true;
         Util.PlaySound(EntityStates.Croco.BaseLeap.leapSoundString, base.gameObject);
         base.characterDirection.moveVector = normalized;
-        bool isAuthority2 = base.isAuthority;
-        if (isAuthority2)
+        if (base.isAuthority)
         {
             // Subscribed only on the authority, matching the authority-only unsubscribe in OnExit.
             base.characterMotor.onMovementHit += this.OnMovementHit;
@@ -119,13 +117,11 @@ namespace Lemurian
     public override void OnExit()
     {
         Util.PlaySound(EntityStates.Croco.BaseLeap.soundLoopStopEvent, base.gameObject);
-        bool isAuthority = base.isAuthority;
-        if (isAuthority)
+        if (base.isAuthority)
         {
             base.characterMotor.onMovementHit -= this.OnMovementHit;
         }
-        bool isAuthority2 = base.isAuthority;
-        if (isAuthority2)
+        if (base.isAuthority)
         {
            this.detonateNextFrame = true;
         }
@@ -149,14 +145,13 @@ namespace Lemurian
     public override void FixedUpdate()
     {
         base.FixedUpdate();
-        bool flag2 = base.isAuthority && base.characterMotor;
-        if (flag2)
+        if (base.isAuthority && base.characterMotor)
         {
             base.characterMotor.moveDirection = this.inputBank.moveVector;
             // The minimum duration stops the state from landing at once while still on the takeoff
             // ground. After that, either a movement hit or stable ground counts as landing.
-            bool flag3 = base.fixedAge >= EntityStates.Croco.BaseLeap.minimumDuration && (this.detonateNextFrame || base.characterMotor.Motor.GroundingStatus.IsStableOnGround);
-            if (flag3)
+            bool hasLanded = base.fixedAge >= EntityStates.Croco.BaseLeap.minimumDuration && (this.detonateNextFrame || base.characterMotor.Motor.GroundingStatus.IsStableOnGround);
+            if (hasLanded)
             {
                 this.DoImpactAuthority();
                 DropAcidPoolAuthority();
@@ -184,8 +179,7 @@ namespace Lemurian
     protected virtual void DoImpactAuthority()
     {
         // The landing sound is optional and plays only if it is set.
-        bool flag = EntityStates.Croco.BaseLeap.landingSound;
-        if (flag)
+        if (EntityStates.Croco.BaseLeap.landingSound)
         {
             EffectManager.SimpleSoundEffect(EntityStates.Croco.BaseLeap.landingSound.index, base.characterBody.footPosition, true);
         }
