@@ -68,28 +68,28 @@ namespace Lemurian
         // The previous air control is saved so OnExit can restore it.
         this.previousAirControl = base.characterMotor.airControl;
         base.characterMotor.airControl = Utility1.airControl;
-        Vector3 normalized = base.GetAimRay().direction;
+        Vector3 aimDirection = base.GetAimRay().direction;
         if (base.isAuthority)
         {
             base.characterBody.isSprinting = true;
             // Clamping the vertical aim guarantees an upward arc even when aiming at the ground.
-            normalized.y = Mathf.Max(normalized.y, EntityStates.Croco.BaseLeap.minimumY);
-            Vector3 vector = normalized.normalized * 3f * this.moveSpeedStat;
-            Vector3 vector2 = Vector3.up * 1.25f * EntityStates.Croco.BaseLeap.upwardVelocity;
-            Vector3 vector3 = new Vector3(normalized.x, 0f, normalized.z).normalized * EntityStates.Croco.BaseLeap.forwardVelocity;
+            aimDirection.y = Mathf.Max(aimDirection.y, EntityStates.Croco.BaseLeap.minimumY);
+            Vector3 alongAim = aimDirection.normalized * 3f * this.moveSpeedStat;
+            Vector3 upward = Vector3.up * 1.25f * EntityStates.Croco.BaseLeap.upwardVelocity;
+            Vector3 forward = new Vector3(aimDirection.x, 0f, aimDirection.z).normalized * EntityStates.Croco.BaseLeap.forwardVelocity;
             // Ungrounding first keeps the motor from snapping back to the floor before the new
             // velocity applies.
             base.characterMotor.Motor.ForceUnground();
             // Dividing by 1.25 gives 2.4x moveSpeed along the aim, exactly BaseLeap.upwardVelocity
             // upward, and 0.8x BaseLeap.forwardVelocity horizontally.
-            base.characterMotor.velocity = (vector + vector2 + vector3) / 1.25f;
+            base.characterMotor.velocity = (alongAim + upward + forward) / 1.25f;
             this.isCritAuthority = base.RollCrit();
         }
         // The flag is set on every side, and OnExit clears it on every side.
         base.characterBody.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage;
         base.GetModelTransform().GetComponent<AimAnimator>().enabled = true;
         Util.PlaySound(EntityStates.Croco.BaseLeap.leapSoundString, base.gameObject);
-        base.characterDirection.moveVector = normalized;
+        base.characterDirection.moveVector = aimDirection;
         if (base.isAuthority)
         {
             // Subscribed only on the authority, matching the authority-only unsubscribe in OnExit.
@@ -100,14 +100,14 @@ namespace Lemurian
             Transform modelTransform = base.GetModelTransform();
             if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("Chest");
-                    if (transform && LemPrefabs.LemExploCharge)
+                    Transform chest = childLocator.FindChild("Chest");
+                    if (chest && LemPrefabs.LemExploCharge)
                     {
-                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
-                        this.chargeInstance.transform.parent = transform;
+                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, chest.position, chest.rotation);
+                        this.chargeInstance.transform.parent = chest;
                         this.chargeInstance.transform.localScale *= 0.7f;
                     }
                 }
