@@ -34,22 +34,22 @@ namespace Lemurian
             // it every frame after this.
             Vector3 chargeInstancePosition = aimRay.origin + this.maxDistance * aimRay.direction;
 
-            Transform modelTransformLoc = base.GetModelTransform();
-            if (modelTransformLoc)
+            Transform modelTransform = base.GetModelTransform();
+            if (modelTransform)
             {
-                ChildLocator chargeTrans = modelTransformLoc.GetComponent<ChildLocator>();
-                if (chargeTrans)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform childTrans = chargeTrans.FindChild("Chest");
-                    if (childTrans && LemPrefabs.LemExploCharge)
+                    Transform chest = childLocator.FindChild("Chest");
+                    if (chest && LemPrefabs.LemExploCharge)
                     {
-                        this.chargeVfxInstance = Object.Instantiate(LemPrefabs.LemExploCharge, chargeInstancePosition, childTrans.rotation);
+                        this.chargeVfxInstance = Object.Instantiate(LemPrefabs.LemExploCharge, chargeInstancePosition, chest.rotation);
 
                         Transform particleChild = this.chargeVfxInstance.transform.Find("MoonMesh/GlowParticles");
                         particleChild.transform.localScale = new Vector3(5f, 5f, 5f);
 
                         // Parenting after placement keeps the world position set above.
-                        this.chargeVfxInstance.transform.parent = childTrans;
+                        this.chargeVfxInstance.transform.parent = chest;
                     }
                 }
             }
