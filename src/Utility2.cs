@@ -92,19 +92,19 @@ namespace Lemurian
         }
         private void updateAreaIndicator()
         {
-            float baseMaxStopWatch;
+            float cappedAttackSpeed;
             // Attack speed is capped at 4 for the growth rate.
             if(this.attackSpeedStat > 4f)
             {
-                baseMaxStopWatch = 4f;
+                cappedAttackSpeed = 4f;
             }
             else
             {
-                baseMaxStopWatch = this.attackSpeedStat;
+                cappedAttackSpeed = this.attackSpeedStat;
             }
             // The radius goes from 1 to 10 over 2/attackSpeed seconds. At 1x it is full after 2s
             // and 5.5 after 1s. At 4x or more it is full after 0.5s.
-            this.radius = Util.Remap(Mathf.Clamp01(this.stopWatch * 0.5f * baseMaxStopWatch), 0f, 1f, 1f, 10f);
+            this.radius = Util.Remap(Mathf.Clamp01(this.stopWatch * 0.5f * cappedAttackSpeed), 0f, 1f, 1f, 10f);
             if (base.isAuthority)
             {
                 // Only the authority scales the indicator, but position and rotation update on
@@ -114,11 +114,11 @@ namespace Lemurian
             this.aimRay = base.GetAimRay();
             // The second ray starts 2 units higher and one aim-direction length forward.
             this.aimRay.origin = base.GetAimRay().origin + 2 * Vector3.up + aimRay.direction;
-            if (Physics.Raycast(base.GetAimRay(), out var hitt, this.maxDistance, (int)LayerIndex.world.mask | (int)LayerIndex.enemyBody.mask))
+            if (Physics.Raycast(base.GetAimRay(), out var firstHit, this.maxDistance, (int)LayerIndex.world.mask | (int)LayerIndex.enemyBody.mask))
             {
                 // The first ray gives the distance d. The raised ray is then tilted down by 2/d so
                 // it comes back near the first hit: with d = 20 it drops 0.1 per unit.
-                this.aimRay.direction = base.GetAimRay().direction - 2 * Vector3.up / hitt.distance;
+                this.aimRay.direction = base.GetAimRay().direction - 2 * Vector3.up / firstHit.distance;
                 if (Physics.Raycast(this.aimRay, out var hit, this.maxDistance, (int)LayerIndex.world.mask | (int)LayerIndex.enemyBody.mask))
                 {
                     this.aimSphere.transform.position = hit.point + 1 * Vector3.up;
@@ -133,16 +133,16 @@ namespace Lemurian
             }
             // If nothing is hit within maxDistance, the indicator sits at full range along the
             // aim, 1 unit up.
-            var temp = base.GetAimRay();
+            var fallbackRay = base.GetAimRay();
 
             // Ensure the pallet spawns above the players crosshair
-            Vector3 temppos = temp.origin + this.maxDistance * temp.direction + 1 * Vector3.up;
-            this.aimSphere.transform.position = temppos;
+            Vector3 fallbackPosition = fallbackRay.origin + this.maxDistance * fallbackRay.direction + 1 * Vector3.up;
+            this.aimSphere.transform.position = fallbackPosition;
 
             this.aimSphere.transform.up = Vector3.up;
             this.aimSphere.transform.forward = -this.aimRay.direction;
 
-            this.chargeVfxInstance.transform.position = temppos;
+            this.chargeVfxInstance.transform.position = fallbackPosition;
             this.chargeVfxInstance.GetComponent<ScaleParticleSystemDuration>().newDuration = 5;
             this.chargeVfxInstance.transform.localScale = new Vector3(this.radius, this.radius, this.radius);
 
