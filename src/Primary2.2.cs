@@ -129,12 +129,12 @@ namespace Lemurian {
                 
                 Ray aimRay = base.GetAimRay();
                 // The blast spawns 2.5 units ahead of the aim origin and does not use the muzzle.
-                Vector3 verb = aimRay.origin + 2.5f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 2.5f * aimRay.direction;
                 explodamage = 1.5f;
-                position = verb;
+                position = blastCenter;
                 EffectManager.SpawnEffect(RoR2.LegacyResourcesAPI.Load<GameObject>("prefabs/effects/omnieffect/OmniExplosionVFXLemurianBruiserFireballImpact"), new EffectData
                 {
-                    origin = verb,
+                    origin = blastCenter,
                     scale = 2.5f * (1f + base.characterBody.GetBuffCount(Buffs.FireBuff) / 100f)
                 }, true);
                 // detonate reads the shared position and explodamage fields, so they must be set
@@ -174,12 +174,12 @@ namespace Lemurian {
 
 
                 Ray aimRay = base.GetAimRay();
-                Vector3 verb = aimRay.origin + 5f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 5f * aimRay.direction;
                 explodamage = 1.5f;
-                position = verb;
+                position = blastCenter;
                 EffectManager.SpawnEffect(RoR2.LegacyResourcesAPI.Load<GameObject>("prefabs/effects/omnieffect/OmniExplosionVFXLemurianBruiserFireballImpact"), new EffectData
                 {
-                    origin = verb,
+                    origin = blastCenter,
                     scale = 2.5f * (1f + base.characterBody.GetBuffCount(Buffs.FireBuff) / 100f)
                 }, true);
                 this.detonate2();
@@ -212,12 +212,12 @@ namespace Lemurian {
 
 
                 Ray aimRay = base.GetAimRay();
-                Vector3 verb = aimRay.origin + 7.5f * aimRay.direction;
+                Vector3 blastCenter = aimRay.origin + 7.5f * aimRay.direction;
                 explodamage = 1.5f;
-                position = verb;
+                position = blastCenter;
                 EffectManager.SpawnEffect(RoR2.LegacyResourcesAPI.Load<GameObject>("prefabs/effects/omnieffect/OmniExplosionVFXLemurianBruiserFireballImpact"), new EffectData
                 {
-                    origin = verb,
+                    origin = blastCenter,
                     scale = 2.5f * (1f + base.characterBody.GetBuffCount(Buffs.FireBuff) / 100f)
                 }, true);
                 // A hit on at least one target from the last blast grants 0.5 s of CrocoRegen.
