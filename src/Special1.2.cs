@@ -457,21 +457,21 @@ namespace Lemurian
                     masterSummon.summonerBodyObject = base.gameObject;
                     masterSummon.ignoreTeamMemberLimit = true;
                     masterSummon.teamIndexOverride = new TeamIndex?(TeamIndex.Player);
-                    var boyo = masterSummon.Perform();
+                    var summoned = masterSummon.Perform();
                     // One health and no growth per level. The allies rely on the 15 s Immune buff
                     // below, and HealthDecay ends them afterwards.
-                    boyo.GetBody().baseMaxHealth = 1f;
-                    boyo.GetBody().levelMaxHealth = 0f;
-                    boyo.GetBody().baseMoveSpeed = 12f;
-                    boyo.GetBody().transform.localScale = Vector3.one * 0.6f;
-                    boyo.GetBody().baseCrit = base.characterBody.crit;
+                    summoned.GetBody().baseMaxHealth = 1f;
+                    summoned.GetBody().levelMaxHealth = 0f;
+                    summoned.GetBody().baseMoveSpeed = 12f;
+                    summoned.GetBody().transform.localScale = Vector3.one * 0.6f;
+                    summoned.GetBody().baseCrit = base.characterBody.crit;
                     // Each ally gets half of the summoner's current damage, times the factor
                     // above.
-                    boyo.GetBody().baseDamage = base.characterBody.damage / 2f * damager;
-                    boyo.GetBody().AddTimedBuff(RoR2Content.Buffs.Immune, 15f);
-                    boyo.inventory.GiveItem(RoR2Content.Items.HealthDecay, 15);
+                    summoned.GetBody().baseDamage = base.characterBody.damage / 2f * damager;
+                    summoned.GetBody().AddTimedBuff(RoR2Content.Buffs.Immune, 15f);
+                    summoned.inventory.GiveItem(RoR2Content.Items.HealthDecay, 15);
                     // AlienHead stacks shorten the allies' skill cooldowns.
-                    boyo.inventory.GiveItem(RoR2Content.Items.AlienHead, 2);
+                    summoned.inventory.GiveItem(RoR2Content.Items.AlienHead, 2);
                     this.spawnedBoys++;
                 }
             }

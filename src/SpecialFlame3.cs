@@ -61,7 +61,7 @@ namespace Lemurian
                 {
 					if (NetworkServer.active)
 					{
-						CharacterMaster balls = new MasterSummon
+						CharacterMaster summoned = new MasterSummon
 						{
 							masterPrefab = MasterCatalog.FindMasterPrefab("LemurianMonsterMaster"),
 							position = base.characterBody.transform.position - new Vector3(UnityEngine.Random.Range(-15f, 15f), -2.5f, UnityEngine.Random.Range(-15f, 15f)),
@@ -70,16 +70,16 @@ namespace Lemurian
 							ignoreTeamMemberLimit = true,
 							teamIndexOverride = TeamIndex.Player
 						}.Perform();
-						balls.GetBody().baseMaxHealth = 1;
-						balls.GetBody().levelMaxHealth = 0;
-						balls.GetBody().baseMoveSpeed = 12;
-						balls.GetBody().transform.localScale = Vector3.one * 0.6f;
-						balls.GetBody().baseCrit = base.characterBody.crit;
+						summoned.GetBody().baseMaxHealth = 1;
+						summoned.GetBody().levelMaxHealth = 0;
+						summoned.GetBody().baseMoveSpeed = 12;
+						summoned.GetBody().transform.localScale = Vector3.one * 0.6f;
+						summoned.GetBody().baseCrit = base.characterBody.crit;
 						// Half the user's damage times the fire multiplier, for example 20 damage
 						// with 1.2 gives 12.
-						balls.GetBody().baseDamage = ((base.characterBody.damage)/2) * this.damager;
-						balls.GetBody().AddBuff(Lemurian.KillerBuff);
-						balls.GetBody().AddTimedBuff((BuffIndex)23, 15);
+						summoned.GetBody().baseDamage = ((base.characterBody.damage)/2) * this.damager;
+						summoned.GetBody().AddBuff(Lemurian.KillerBuff);
+						summoned.GetBody().AddTimedBuff((BuffIndex)23, 15);
 					}
                     this.spawnedBoys++;
                 }
