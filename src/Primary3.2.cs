@@ -82,7 +82,7 @@ namespace Lemurian
             Util.PlaySound(FireMegaLaser.playAttackSoundString, base.gameObject);
             Util.PlaySound(FireMegaLaser.playLoopSoundString, base.gameObject);
             base.characterBody.SetAimTimer(0.25f);
-            FireMegaLaser FML = new FireMegaLaser();
+            FireMegaLaser titanLaserState = new FireMegaLaser();
             // 5 blasts per second at attack speed 1, so one every 0.2 s.
             this.fireFrequency = 5f * this.attackSpeedStat;
             // Written to a static field, so every instance shares the value.
@@ -109,7 +109,7 @@ namespace Lemurian
                     {
                         // Uses the laser prefab from a new FireMegaLaser instance. The effect is
                         // shrunk to 1% and parented to the muzzle.
-                        laserEffect = UnityEngine.Object.Instantiate<GameObject>(FML.laserPrefab, muzzleTransform.position, Quaternion.LookRotation(-base.GetAimRay().direction));
+                        laserEffect = UnityEngine.Object.Instantiate<GameObject>(titanLaserState.laserPrefab, muzzleTransform.position, Quaternion.LookRotation(-base.GetAimRay().direction));
                         laserEffect.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
                         laserEffect.transform.parent = muzzleTransform;
                         laserChildLocator = laserEffect.GetComponent<ChildLocator>();
@@ -153,37 +153,37 @@ namespace Lemurian
                 lockedTarget = hurtBox;
 
             }
-            Vector3 vector = this.aimRay.origin;
+            Vector3 beamStart = this.aimRay.origin;
             if (this.muzzleTransform)
             {
-                vector = this.muzzleTransform.position;
+                beamStart = this.muzzleTransform.position;
             }
-            Vector3 vector2;
+            Vector3 beamEnd;
             // With a target the beam ignores terrain, since the search does not check line of
             // sight. Without one it ends at the first world or entity hit, or at maxDistance.
             if (lockedTarget)
             {
                
-                vector2 = lockedTarget.transform.position;
+                beamEnd = lockedTarget.transform.position;
             }
             else
             {
                 RaycastHit raycastHit;
                 if (Util.CharacterRaycast(base.gameObject, this.aimRay, out raycastHit, Primary3.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore))
                 {
-                    vector2 = raycastHit.point;
+                    beamEnd = raycastHit.point;
                 }
                 else
                 {
-                    vector2 = this.aimRay.GetPoint(Primary3.maxDistance);
+                    beamEnd = this.aimRay.GetPoint(Primary3.maxDistance);
                 }
             }
 
             // The effect is placed with its root at the end point and LaserEnd at the muzzle,
             // pointing back along the aim, so the two ends are swapped.
             this.laserEffect.transform.rotation = Quaternion.LookRotation(-base.GetAimRay().direction);
-            this.laserEffect.transform.position = vector2;
-            laserEffectEnd.transform.position = vector;
+            this.laserEffect.transform.position = beamEnd;
+            laserEffectEnd.transform.position = beamStart;
 
             // Subtracting the interval instead of resetting to zero keeps leftover time, so the
             // average rate holds even though ticks are fixed length.
@@ -202,7 +202,7 @@ namespace Lemurian
                         falloffModel = BlastAttack.FalloffModel.None,
                         procCoefficient = 0.75f,
                         radius = 3.5f,
-                        position = vector2,
+                        position = beamEnd,
                         attackerFiltering = AttackerFiltering.NeverHitSelf,
                         teamIndex = base.teamComponent.teamIndex
                     }.Fire();
@@ -224,7 +224,7 @@ namespace Lemurian
                         falloffModel = BlastAttack.FalloffModel.None,
                         procCoefficient = 1.01f,
                         radius = 2f,
-                        position = vector2,
+                        position = beamEnd,
                         attackerFiltering = AttackerFiltering.NeverHitSelf,
                         teamIndex = base.teamComponent.teamIndex
                     }.Fire();
