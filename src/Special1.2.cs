@@ -547,28 +547,28 @@ namespace Lemurian
             base.OnEnter();
             this.previousAirControl = base.characterMotor.airControl;
             base.characterMotor.airControl = Utility1.airControl;
-            Vector3 normalized = base.GetAimRay().direction;
+            Vector3 aimDirection = base.GetAimRay().direction;
             if (base.isAuthority)
             {
                 base.characterBody.isSprinting = true;
                 // The vertical aim is clamped to a minimum so a downward aim still produces a
                 // leap.
-                normalized.y = Mathf.Max(normalized.y, BaseLeap.minimumY);
-                Vector3 vector = normalized.normalized * 3 * this.moveSpeedStat;
-                Vector3 b = Vector3.up * 1.25f * BaseLeap.upwardVelocity;
-                Vector3 b2 = new Vector3(normalized.x, 0f, normalized.z).normalized * BaseLeap.forwardVelocity;
+                aimDirection.y = Mathf.Max(aimDirection.y, BaseLeap.minimumY);
+                Vector3 alongAim = aimDirection.normalized * 3 * this.moveSpeedStat;
+                Vector3 upward = Vector3.up * 1.25f * BaseLeap.upwardVelocity;
+                Vector3 forward = new Vector3(aimDirection.x, 0f, aimDirection.z).normalized * BaseLeap.forwardVelocity;
                 base.characterMotor.Motor.ForceUnground();
                 // Combined velocity is (3 * moveSpeed along aim + 1.25 * upwardVelocity up +
                 // forwardVelocity horizontally) / 1.25. The upward part therefore ends up at
                 // exactly upwardVelocity.
-                base.characterMotor.velocity = (vector + b + b2) / 1.25f;
+                base.characterMotor.velocity = (alongAim + upward + forward) / 1.25f;
                 this.isCritAuthority = base.RollCrit();
             }
             // Fall damage is ignored during the leap. The flag is cleared when the state exits.
             base.characterBody.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage;
             base.GetModelTransform().GetComponent<AimAnimator>().enabled = true;
             Util.PlaySound(BaseLeap.leapSoundString, base.gameObject);
-            base.characterDirection.moveVector = normalized;
+            base.characterDirection.moveVector = aimDirection;
             if (base.isAuthority)
             {
                 // Any collision while airborne sets detonateNextFrame. This subscription must be
