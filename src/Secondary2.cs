@@ -29,11 +29,10 @@ namespace Lemurian
             this.modelAnimator = base.GetModelAnimator();
             base.PlayAnimation("Gesture", "FireFireball", "FireFireball.playbackRate", this.duration + 0.15f, 0f);
             // That is 0.5 / 5 = 0.1 s between shots. The first shot goes out after 0.1 s.
-            this.durationBetweenShots = 0.5f / bulletCount;
-            DamageType type5 = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
+            this.durationBetweenShots = this.duration / bulletCount;
             // One ignite roll, so all five shots carry the same damage type. It goes with each
             // shot, not onto the shared prefab.
-            this.damageType = type5;
+            this.damageType = Util.CheckRoll(characterBody.GetBuffCount(Buffs.FireBuff), characterBody.master) ? DamageType.IgniteOnHit : DamageType.Generic;
         }
 
         public override void FixedUpdate()
@@ -80,14 +79,14 @@ namespace Lemurian
 
             Util.PlayAttackSpeedSound(EntityStates.LemurianMonster.FireFireball.attackString, base.gameObject, this.attackSpeedStat);
 
-            Vector3 vector;
+            Vector3 direction;
             RaycastHit raycastHit;
             if (Util.CharacterRaycast(base.gameObject, aimRay, out raycastHit, 1000f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.UseGlobal))
             {
-                vector = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
+                direction = (raycastHit.point - base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position);
 
                 // Speed is fixed at 200 and does not scale with fire stacks.
-                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(vector), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
+                ProjectileManager.instance.FireProjectile(Lemurian.SecProjectile2, base.GetModelTransform().GetComponent<ChildLocator>().FindChild("MuzzleMouth").transform.position, Util.QuaternionSafeLookRotation(direction), base.gameObject, this.damageStat * damageCoefficient, 10f, base.RollCrit(), DamageColorIndex.Default, null, 200f, this.damageType);
             }
             else
             {

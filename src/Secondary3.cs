@@ -24,21 +24,21 @@ namespace Lemurian
     public class Secondary3 : AimThrowableBase 
     {
         public GameObject chargeVfxInstance;
-        private AimStunDrone goodState;
+        private AimStunDrone stunDroneAim;
         private DamageTypeCombo damageType;
         public override void OnEnter()
         {
-            if(goodState == null)
+            if(stunDroneAim == null)
             {
                 // Created only to borrow its arc and endpoint visualizer prefabs.
-                goodState = new AimStunDrone();
+                stunDroneAim = new AimStunDrone();
             }
 
             this.maxDistance = 75f;
             this.rayRadius = 2f;
-            this.arcVisualizerPrefab = this.goodState.arcVisualizerPrefab;
+            this.arcVisualizerPrefab = this.stunDroneAim.arcVisualizerPrefab;
             this.projectilePrefab = Lemurian.SecProjectile3;
-            this.endpointVisualizerPrefab = this.goodState.endpointVisualizerPrefab;
+            this.endpointVisualizerPrefab = this.stunDroneAim.endpointVisualizerPrefab;
             this.endpointVisualizerRadiusScale = 1f;
             this.setFuse = false;
             this.damageCoefficient = 5f;
@@ -50,17 +50,17 @@ namespace Lemurian
 
             //SECONDARY VFX
             Transform modelTransform = base.GetModelTransform();
-            if ((bool)(UnityEngine.Object)modelTransform)
+            if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if ((bool)(UnityEngine.Object)component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("MuzzleMouth");
-                    if ((bool)(UnityEngine.Object)transform && (UnityEngine.Object)LemPrefabs.LemFireCharge)
+                    Transform muzzle = childLocator.FindChild("MuzzleMouth");
+                    if (muzzle && LemPrefabs.LemFireCharge)
                     {
-                        this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
+                        this.chargeVfxInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, muzzle.position, muzzle.rotation);
                         // Parented to the mouth so the effect follows it; OnExit destroys it.
-                        this.chargeVfxInstance.transform.parent = transform;
+                        this.chargeVfxInstance.transform.parent = muzzle;
                         // A prefab at scale 1 ends up at 0.3.
                         this.chargeVfxInstance.transform.localScale *= 0.3f;
                     }
@@ -80,29 +80,28 @@ namespace Lemurian
         {
             base.characterBody.SetAimTimer(0.15f);
             this.fixedAge += Time.fixedDeltaTime;
-            bool flag = false;
+            bool performCast = false;
             // Key release fires only on the authority and only once fixedAge reaches
             // minimumDuration, so a quick tap still holds the aim briefly.
             if (base.isAuthority && !this.KeyIsDown() && fixedAge >= this.minimumDuration)
             {
-                flag = true;
+                performCast = true;
             }
 
             // Sprinting fires at once, without the authority check or the minimum duration.
-            bool flag2 = base.characterBody && base.characterBody.isSprinting;
-            if (flag2)
+            if (base.characterBody && base.characterBody.isSprinting)
             {
-                flag = true;
+                performCast = true;
             }
 
-            if (flag)
+            if (performCast)
             {
                 // Recomputed on the firing tick so the trajectory matches the current aim.
                 this.UpdateTrajectoryInfo(out this.currentTrajectoryInfo);
                 Util.PlaySound(EntityStates.Commando.DodgeState.dodgeSoundString, this.gameObject);
 
                 string muzzleName = "MuzzleMouth";
-                if ((bool)(UnityEngine.Object)EntityStates.LemurianMonster.FireFireball.effectPrefab)
+                if (EntityStates.LemurianMonster.FireFireball.effectPrefab)
                 {
                     // transmit false keeps the flash local instead of sending it over the network.
                     EffectManager.SimpleMuzzleFlash(EntityStates.LemurianMonster.FireFireball.effectPrefab, base.gameObject, muzzleName, transmit: false);
@@ -119,7 +118,7 @@ namespace Lemurian
 
         public override void OnExit()
         {
-            if ((bool)(UnityEngine.Object)this.chargeVfxInstance)
+            if (this.chargeVfxInstance)
             {
                 Destroy(this.chargeVfxInstance);
             }

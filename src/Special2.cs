@@ -44,14 +44,14 @@ namespace Lemurian
             Transform modelTransform = base.GetModelTransform();
             if (modelTransform)
             {
-                ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-                if (component)
+                ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+                if (childLocator)
                 {
-                    Transform transform = component.FindChild("Chest");
-                    if (transform && LemPrefabs.LemExploCharge)
+                    Transform chest = childLocator.FindChild("Chest");
+                    if (chest && LemPrefabs.LemExploCharge)
                     {
-                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, transform.position, transform.rotation);
-                        this.chargeInstance.transform.parent = transform;
+                        this.chargeInstance = UnityEngine.Object.Instantiate<GameObject>(LemPrefabs.LemExploCharge, chest.position, chest.rotation);
+                        this.chargeInstance.transform.parent = chest;
                         // The chest charge visual is shrunk to 75% of the prefab scale.
                         this.chargeInstance.transform.localScale *= 0.75f;
                     }
@@ -62,30 +62,25 @@ namespace Lemurian
         {
             base.OnExit();
             base.characterBody.GetComponent<CharacterMotor>().mass = 150;
-            bool flag = this.chargeEffectInstance;
-            if (flag)
+            if (this.chargeEffectInstance)
             {
                 EntityState.Destroy(this.chargeEffectInstance);
             }
-            bool flag2 = this.aimSphere;
-            if (flag2)
+            if (this.aimSphere)
             {
                 EntityState.Destroy(this.aimSphere.gameObject);
             }
-            bool flag3 = this.chargeInstance;
-            if (flag3)
+            if (this.chargeInstance)
             {
                 EntityState.Destroy(this.chargeInstance);
             }
-            var temp1 = this.aimRequest;
-            if (temp1 != null)
+            if (this.aimRequest != null)
             {
-                temp1.Dispose();
+                this.aimRequest.Dispose();
             }
             // This runs on every exit, so an interruption at Pain priority also leads into the
             // explosion.
-            var temp2 = new Special2Explosion();
-            this.outer.SetNextState(temp2);
+            this.outer.SetNextState(new Special2Explosion());
         }
         public override void FixedUpdate()
         {
@@ -93,9 +88,9 @@ namespace Lemurian
             // Integer division happens before the float conversion: 25 stacks give 2, and 9 stacks
             // give 0. The same rule sets the blast radius in Special2Explosion, so the indicator
             // matches the blast.
-            float num = base.characterBody.GetBuffCount(Buffs.FireBuff) / 10;
+            float radiusBonus = base.characterBody.GetBuffCount(Buffs.FireBuff) / 10;
             this.aimSphere.transform.position = base.characterBody.transform.position;
-            this.aimSphere.transform.localScale = new Vector3(20f + num, 20f + num, 20f + num);
+            this.aimSphere.transform.localScale = new Vector3(20f + radiusBonus, 20f + radiusBonus, 20f + radiusBonus);
             // Inside FixedUpdate, Unity returns the fixed step for Time.deltaTime.
             this.stopwatch += Time.deltaTime;
             // Only the authority ends the charge.
