@@ -46,7 +46,7 @@ namespace Lemurian
         private float delayBeforeFiringProjectile;
 
         GameObject aimSphere;
-        private Vector3 explosition;
+        private Vector3 explosionPosition;
 
         public override void OnEnter()
         {
@@ -94,7 +94,7 @@ namespace Lemurian
                 this.aimSphere.transform.up = raycastHit.normal;
                 this.aimSphere.transform.forward = -base.GetAimRay().direction;
                 // The blast point follows the marker, on a hit as on a miss.
-                this.explosition = raycastHit.point + Vector3.up;
+                this.explosionPosition = raycastHit.point + Vector3.up;
             }
             else
             {
@@ -105,7 +105,7 @@ namespace Lemurian
                 this.aimSphere.transform.position = position;
                 this.aimSphere.transform.up = raycastHit.normal;
                 this.aimSphere.transform.forward = -base.GetAimRay().direction;
-                this.explosition = position;
+                this.explosionPosition = position;
             }
         }
 
@@ -122,13 +122,13 @@ namespace Lemurian
 
                 EffectManager.SpawnEffect(LemPrefabs.NullifierExlpo, new EffectData
                 {
-                    origin = this.explosition,
+                    origin = this.explosionPosition,
                     scale = 7.5f
                 }, true);
 
                 EffectManager.SpawnEffect(DeathState.deathExplosionEffect, new EffectData
                 {
-                    origin = this.explosition,
+                    origin = this.explosionPosition,
                     scale = 7.5f
                 }, true);
 
@@ -171,7 +171,7 @@ namespace Lemurian
                 damageType = DamageType.Generic,
                 damageSource = DamageSource.Primary,
             };
-            blastAttack.position = this.explosition;
+            blastAttack.position = this.explosionPosition;
             blastAttack.radius = 7.5f;
             blastAttack.falloffModel = BlastAttack.FalloffModel.None;
             blastAttack.attackerFiltering = AttackerFiltering.NeverHitSelf;
