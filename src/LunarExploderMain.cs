@@ -84,12 +84,12 @@ namespace Lemurian
 
                 deathPreExplosionInstance.transform.localScale = Vector3.one * DeathState.deathExplosionRadius;
 
-                ScaleParticleSystemDuration component = deathPreExplosionInstance.GetComponent<ScaleParticleSystemDuration>();
-                if ((bool)component)
+                ScaleParticleSystemDuration scaleDuration = deathPreExplosionInstance.GetComponent<ScaleParticleSystemDuration>();
+                if ((bool)scaleDuration)
                 {
                     // This matches the 2-second threshold checked below, so the effect lasts as
                     // long as the charge. Change both together.
-                    component.newDuration = 2f;
+                    scaleDuration.newDuration = 2f;
                 }
             }
 
@@ -104,8 +104,8 @@ namespace Lemurian
 
                     // This state object is created only to read its explosion effect prefab. It is
                     // never entered.
-                    var totheDeathstate = new EntityStates.VoidRaidCrab.DeathState();
-                    exploprefab = totheDeathstate.explosionEffectPrefab;
+                    var voidRaidCrabDeath = new EntityStates.VoidRaidCrab.DeathState();
+                    exploprefab = voidRaidCrabDeath.explosionEffectPrefab;
 
                     // True transmits this effect over the network. The shield-charge effect below
                     // is spawned locally only.
@@ -130,28 +130,28 @@ namespace Lemurian
                     {
 
 
-                        Vector3 bulletEffectCenter = base.characterBody.corePosition;
+                        Vector3 burstCenter = base.characterBody.corePosition;
 
-                        float bulletRadius = 100f;
+                        float burstRadius = 100f;
 
                         // Only colliders on the default layer within 100 units are found. Hits are
                         // not deduplicated, so a body found through several colliders gets a zone
                         // and a debuff for each.
-                        Collider[] array = Physics.OverlapSphere(bulletEffectCenter, bulletRadius, LayerIndex.defaultLayer.mask);
+                        Collider[] colliders = Physics.OverlapSphere(burstCenter, burstRadius, LayerIndex.defaultLayer.mask);
 
-                        for (int i = 0; i < array.Length; i++)
+                        for (int i = 0; i < colliders.Length; i++)
                         {
-                            HealthComponent component = array[i].GetComponent<HealthComponent>();
-                            if ((bool)component)
+                            HealthComponent targetHealth = colliders[i].GetComponent<HealthComponent>();
+                            if ((bool)targetHealth)
                             {
 
-                                TeamComponent component2 = component.GetComponent<TeamComponent>();
+                                TeamComponent targetTeam = targetHealth.GetComponent<TeamComponent>();
 
                                 // Every team except the body's own is affected, including neutral ones.
-                                if (component2.teamIndex != base.teamComponent.teamIndex)
+                                if (targetTeam.teamIndex != base.teamComponent.teamIndex)
                                 {
-                                    CharacterBody componentBody = component.body;
-                                    if ((bool)componentBody)
+                                    CharacterBody targetBody = targetHealth.body;
+                                    if ((bool)targetBody)
                                     {
 
 
@@ -164,17 +164,17 @@ namespace Lemurian
                                         projectilePrefab.GetComponent<RoR2.Projectile.ProjectileDotZone>().transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
                                         // The zone deals this body's damage stat, with no force
                                         // and no crit, and is owned by this body.
-                                        RoR2.Projectile.ProjectileManager.instance.FireProjectile(LunarExploder.LunarDot, componentBody.transform.position, componentBody.transform.rotation, base.gameObject, damageStat, 0f, false, DamageColorIndex.Default);
+                                        RoR2.Projectile.ProjectileManager.instance.FireProjectile(LunarExploder.LunarDot, targetBody.transform.position, targetBody.transform.rotation, base.gameObject, damageStat, 0f, false, DamageColorIndex.Default);
 
                                         EffectManager.SpawnEffect(exploprefab, new EffectData
                                         {
-                                            origin = componentBody.transform.position,
+                                            origin = targetBody.transform.position,
                                             scale = 2.5f
 
                                         }, true);
 
                                         // Each affected enemy is crippled for 10 seconds.
-                                        componentBody.AddTimedBuff(RoR2Content.Buffs.Cripple, 10f);
+                                        targetBody.AddTimedBuff(RoR2Content.Buffs.Cripple, 10f);
 
                                     }
 
