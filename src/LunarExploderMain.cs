@@ -85,7 +85,7 @@ namespace Lemurian
                 deathPreExplosionInstance.transform.localScale = Vector3.one * DeathState.deathExplosionRadius;
 
                 ScaleParticleSystemDuration scaleDuration = deathPreExplosionInstance.GetComponent<ScaleParticleSystemDuration>();
-                if ((bool)scaleDuration)
+                if (scaleDuration)
                 {
                     // This matches the 2-second threshold checked below, so the effect lasts as
                     // long as the charge. Change both together.
@@ -93,7 +93,7 @@ namespace Lemurian
                 }
             }
 
-            if ((bool)deathPreExplosionInstance)
+            if (deathPreExplosionInstance)
             {
                 stopWatch += Time.fixedDeltaTime;
 
@@ -142,7 +142,7 @@ namespace Lemurian
                         for (int i = 0; i < colliders.Length; i++)
                         {
                             HealthComponent targetHealth = colliders[i].GetComponent<HealthComponent>();
-                            if ((bool)targetHealth)
+                            if (targetHealth)
                             {
 
                                 TeamComponent targetTeam = targetHealth.GetComponent<TeamComponent>();
@@ -151,7 +151,7 @@ namespace Lemurian
                                 if (targetTeam.teamIndex != base.teamComponent.teamIndex)
                                 {
                                     CharacterBody targetBody = targetHealth.body;
-                                    if ((bool)targetBody)
+                                    if (targetBody)
                                     {
 
 
