@@ -129,8 +129,8 @@ namespace Lemurian
             charBody.bodyFlags |= CharacterBody.BodyFlags.IgnoreFallDamage;
 
             //Set the main state of the body's state machine
-            EntityStateMachine weaponStateMachine = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
-            weaponStateMachine.mainStateType = new SerializableEntityStateType(typeof(LunarExploderMain));
+            EntityStateMachine bodyStateMachine = myCharacter.GetComponent<CharacterBody>().GetComponent<EntityStateMachine>();
+            bodyStateMachine.mainStateType = new SerializableEntityStateType(typeof(LunarExploderMain));
 
             // The survivor def and skins point at the same object as myCharacter; both names refer
             // to one prefab.
@@ -163,12 +163,12 @@ namespace Lemurian
         internal static void LunarSkillSetup()
         {
             //All current skills are removed and replaced by new ones
-            foreach (GenericSkill obj in myCharacter.GetComponentsInChildren<GenericSkill>())
+            foreach (GenericSkill oldSkill in myCharacter.GetComponentsInChildren<GenericSkill>())
             {
                 // DestroyImmediate is used so the old components vanish before AddComponent runs
                 // below; a deferred Destroy would leave them attached during the rest of this
                 // setup.
-                UnityEngine.Object.DestroyImmediate(obj);
+                UnityEngine.Object.DestroyImmediate(oldSkill);
             }
             SkillLocator skillLocator = myCharacter.GetComponent<SkillLocator>();
 
