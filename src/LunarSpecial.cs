@@ -103,10 +103,7 @@ namespace Lemurian
             {
                 // The search is server-only. Hurtboxes are searched within the full 25-unit
                 // radius.
-                Vector3 vector = base.transform.position;
-                float radius = this.radius;
-                int layerMask = LayerIndex.entityPrecise.mask;
-                Collider[] array = Physics.OverlapSphere(vector, radius, layerMask);
+                Collider[] array = Physics.OverlapSphere(base.transform.position, this.radius, LayerIndex.entityPrecise.mask);
                 // A body can own several hurtboxes. Only the first `num` entries are searched, so
                 // each body is listed once and the user is skipped. Unfilled slots stay null and
                 // are passed over below.
