@@ -103,41 +103,41 @@ namespace Lemurian
             {
                 // The search is server-only. Hurtboxes are searched within the full 25-unit
                 // radius.
-                Collider[] array = Physics.OverlapSphere(base.transform.position, this.radius, LayerIndex.entityPrecise.mask);
-                // A body can own several hurtboxes. Only the first `num` entries are searched, so
-                // each body is listed once and the user is skipped. Unfilled slots stay null and
-                // are passed over below.
-                CharacterBody[] array2 = new CharacterBody[array.Length];
-                int num = 0;
-                for (int i = 0; i < array.Length; i++)
+                Collider[] colliders = Physics.OverlapSphere(base.transform.position, this.radius, LayerIndex.entityPrecise.mask);
+                // A body can own several hurtboxes. Only the first `bodyCount` entries are
+                // searched, so each body is listed once and the user is skipped. Unfilled slots
+                // stay null and are passed over below.
+                CharacterBody[] foundBodies = new CharacterBody[colliders.Length];
+                int bodyCount = 0;
+                for (int i = 0; i < colliders.Length; i++)
                 {
-                    CharacterBody body = Util.HurtBoxColliderToBody(array[i]);
-                    if (body && !(body == base.characterBody) && Array.IndexOf<CharacterBody>(array2, body, 0, num) == -1)
+                    CharacterBody body = Util.HurtBoxColliderToBody(colliders[i]);
+                    if (body && !(body == base.characterBody) && Array.IndexOf<CharacterBody>(foundBodies, body, 0, bodyCount) == -1)
                     {
-                        array2[num++] = body;
+                        foundBodies[bodyCount++] = body;
                     }
                 }
-                foreach (CharacterBody characterBody in array2)
+                foreach (CharacterBody hitBody in foundBodies)
                 {
-                    if (characterBody && characterBody.healthComponent)
+                    if (hitBody && hitBody.healthComponent)
                     {
                         // These are visuals only. Damage comes from detonateAuthority.
                         EffectManager.SpawnEffect(exploprefab, new EffectData
                         {
-                            origin = characterBody.corePosition,
+                            origin = hitBody.corePosition,
                             scale = this.blastradius
                         }, true);
 
                         EffectManager.SpawnEffect(LemPrefabs.NullifierExlpo, new EffectData
                         {
-                            origin = characterBody.corePosition,
+                            origin = hitBody.corePosition,
                             scale = this.blastradius,
                         }, true);
 
                         // 10 + 2.5 gives a 12.5 scale.
                         EffectManager.SpawnEffect(DeathState.deathExplosionEffect, new EffectData
                         {
-                            origin = characterBody.corePosition,
+                            origin = hitBody.corePosition,
                             scale = this.blastradius + 2.5f,
                         }, true);
                     }
