@@ -92,9 +92,8 @@ namespace Lemurian
 
             this.aimRay = base.GetAimRay();
             Ray aimRay = base.GetAimRay();
-            float maxDistance = this.maxDistance;
 
-            if (Physics.Raycast(aimRay, out RaycastHit raycastHit, maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
+            if (Physics.Raycast(aimRay, out RaycastHit raycastHit, this.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
             {
                 this.aimSphere.transform.position = raycastHit.point + Vector3.up;
                 this.aimSphere.transform.up = raycastHit.normal;
@@ -174,11 +173,8 @@ namespace Lemurian
             // Pulling and buffs happen on the server only.
             if (NetworkServer.active)
             {
-                Vector3 vector = this.aimSphere.transform.position;
                 // The pull reaches 15 units, wider than the 10-unit blast.
-                float radius = this.radius + 5f;
-                int layerMask = LayerIndex.defaultLayer.mask;
-                Collider[] array = Physics.OverlapSphere(vector, radius, layerMask);
+                Collider[] array = Physics.OverlapSphere(this.aimSphere.transform.position, this.radius + 5f, LayerIndex.defaultLayer.mask);
                 for (int i = 0; i < array.Length; i++)
                 {
                     // This runs once per overlapped collider, including ones without health. If
