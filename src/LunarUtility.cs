@@ -174,36 +174,36 @@ namespace Lemurian
             if (NetworkServer.active)
             {
                 // The pull reaches 15 units, wider than the 10-unit blast.
-                Collider[] array = Physics.OverlapSphere(this.aimSphere.transform.position, this.radius + 5f, LayerIndex.defaultLayer.mask);
-                for (int i = 0; i < array.Length; i++)
+                Collider[] colliders = Physics.OverlapSphere(this.aimSphere.transform.position, this.radius + 5f, LayerIndex.defaultLayer.mask);
+                for (int i = 0; i < colliders.Length; i++)
                 {
                     // This runs once per overlapped collider, including ones without health. If
                     // nothing is in range, the user gains no armor.
                     base.characterBody.AddTimedBuff(Buffs.ArmorBuff2, 5f);
-                    HealthComponent component = array[i].GetComponent<HealthComponent>();
-                    if (component)
+                    HealthComponent targetHealth = colliders[i].GetComponent<HealthComponent>();
+                    if (targetHealth)
                     {
-                        TeamComponent tc = component.GetComponent<TeamComponent>();
-                        if(tc.teamIndex != base.teamComponent.teamIndex)
+                        TeamComponent targetTeam = targetHealth.GetComponent<TeamComponent>();
+                        if(targetTeam.teamIndex != base.teamComponent.teamIndex)
                         {
-                        CharacterBody body = component.body;
+                        CharacterBody body = targetHealth.body;
                         if (body)
                         {
                             // The pull points toward the marker and is scaled by mass, with mass
                             // floored at 100. For example, 4 units away with mass 100 gives a
                             // force of 4 × 5 × 100 = 2000.
-                            Vector3 direction = (this.aimSphere.transform.position - body.corePosition) * 5f;
+                            Vector3 pullForce = (this.aimSphere.transform.position - body.corePosition) * 5f;
 
-                            CharacterMotor component2 = body.GetComponent<CharacterMotor>();
-                            Rigidbody component3 = body.GetComponent<Rigidbody>();
-                            float num2 = 1f;
-                            if (component2)
-                                num2 = component2.mass;
-                            else if (component3)
-                                num2 = component3.mass;
-                            if (num2 < 100f)
-                                num2 = 100f;
-                            direction *= num2;
+                            CharacterMotor targetMotor = body.GetComponent<CharacterMotor>();
+                            Rigidbody targetRigidbody = body.GetComponent<Rigidbody>();
+                            float mass = 1f;
+                            if (targetMotor)
+                                mass = targetMotor.mass;
+                            else if (targetRigidbody)
+                                mass = targetRigidbody.mass;
+                            if (mass < 100f)
+                                mass = 100f;
+                            pullForce *= mass;
 
                             DamageInfo damageInfo = new DamageInfo
                             {
@@ -214,7 +214,7 @@ namespace Lemurian
                                 damageType = DamageType.Generic,
                                 crit = false,
                                 dotIndex = DotController.DotIndex.None,
-                                force = direction,
+                                force = pullForce,
                                 position = base.transform.position,
                                 procChainMask = default(ProcChainMask),
                                 procCoefficient = 0f
