@@ -551,9 +551,9 @@ Addressables.LoadAssetAsync<Material>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_
 
             EngineerSkin.rootObject = unskinnedmodel.gameObject;
 
-            // The variable names do not match the material loaded here. The core uses the Seeker
-            // material.
-            var engimat =
+            // The skin's variable name does not match the material loaded here. The core uses the
+            // Seeker material.
+            var seekermat =
 Addressables.LoadAssetAsync<Material>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_DLC2_Seeker.matSeeker_mat)
 
     .WaitForCompletion();
@@ -567,7 +567,7 @@ Addressables.LoadAssetAsync<Material>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_
                     renderer = core,
                     defaultMaterial =
 
-                        engimat,
+                        seekermat,
                     defaultShadowCastingMode = ShadowCastingMode.On,
                     ignoreOverlays = false,
                 },
