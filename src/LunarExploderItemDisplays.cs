@@ -175,9 +175,9 @@ namespace Lemurian
         /// </summary>
         internal static void PopulateDisplays()
         {
-            var itemDisplayRule = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
+            var commandoRuleSet = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Commando/CommandoBody.prefab").WaitForCompletion().GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
 
-            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup keyAssetRuleGroup in itemDisplayRule.keyAssetRuleGroups)
+            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup keyAssetRuleGroup in commandoRuleSet.keyAssetRuleGroups)
             {
                 foreach (ItemDisplayRule rule in keyAssetRuleGroup.displayRuleGroup.rules)
                 {
