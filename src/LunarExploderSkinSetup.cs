@@ -734,10 +734,10 @@ Addressables.LoadAssetAsync<Material>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_
 
             // Each skin's position in this array is its index in the ModelSkinController.
             // Inserting or reordering entries changes which skin an existing index selects.
-            List<SkinDef> skins1 = new List<SkinDef> { lunarskin, bruiserskin, impSkin, lunar2Skin, glowySkin, corruptedSkin, TitanGoldSkin, EngineerSkin, falseSkin, scorchSkin, };
+            List<SkinDef> skins = new List<SkinDef> { lunarskin, bruiserskin, impSkin, lunar2Skin, glowySkin, corruptedSkin, TitanGoldSkin, EngineerSkin, falseSkin, scorchSkin, };
             // Replaces the controller's whole skins array, so only these ten remain. The model's
             // GameObject must carry a ModelSkinController, or this throws.
-            unskinnedmodel.gameObject.GetComponent<ModelSkinController>().skins = skins1.ToArray();
+            unskinnedmodel.gameObject.GetComponent<ModelSkinController>().skins = skins.ToArray();
         }
     }
 }
