@@ -186,7 +186,7 @@ namespace Lemurian
             RaycastHit raycastHit;
             // Hits on world or precise entity colliders within 50 units place the indicator one
             // unit above the hit point.
-            if (Physics.Raycast(base.GetAimRay(), out raycastHit, (float)this.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
+            if (Physics.Raycast(base.GetAimRay(), out raycastHit, this.maxDistance, LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
             {
                 this.aimSphere.transform.position = raycastHit.point + Vector3.up;
                 this.aimSphere.transform.up = raycastHit.normal;
