@@ -196,8 +196,8 @@ namespace Lemurian
             {
                 Ray ray = base.GetAimRay();
                 // With no hit, the indicator sits at the full 50 unit reach along the aim ray.
-                Vector3 enddy = ray.origin + (maxDistance * ray.direction);
-                this.aimSphere.transform.position = enddy;
+                Vector3 position = ray.origin + (maxDistance * ray.direction);
+                this.aimSphere.transform.position = position;
                 this.aimSphere.transform.up = raycastHit.normal;
                 this.aimSphere.transform.forward = -aimRay.direction;
             }
@@ -252,41 +252,41 @@ namespace Lemurian
             {
                 // The pull search reaches 5 units past the blast radius, 15 by default, and only
                 // looks at the default layer.
-                Collider[] array = Physics.OverlapSphere(aimSphere.transform.position, radius+5, LayerIndex.defaultLayer.mask) ;
-                for (int i = 0; i < array.Length; i++)
+                Collider[] colliders = Physics.OverlapSphere(aimSphere.transform.position, radius+5, LayerIndex.defaultLayer.mask) ;
+                for (int i = 0; i < colliders.Length; i++)
                 {
                     // This buff is added once for each collider found, whether or not it belongs
                     // to a target.
                     base.characterBody.AddTimedBuff(Buffs.ArmorBuff2, 5f);
-                    HealthComponent component = array[i].GetComponent<HealthComponent>();
-                    if (component)
+                    HealthComponent targetHealth = colliders[i].GetComponent<HealthComponent>();
+                    if (targetHealth)
                     {
-                        TeamComponent component2 = component.GetComponent<TeamComponent>();
+                        TeamComponent targetTeam = targetHealth.GetComponent<TeamComponent>();
                         // Every team except the user's own is pulled.
-                        if (component2.teamIndex != base.teamComponent.teamIndex)
+                        if (targetTeam.teamIndex != base.teamComponent.teamIndex)
                         {
 
-                            CharacterBody body = component.body;
+                            CharacterBody body = targetHealth.body;
                             if (body)
                             {
                                 // The force points from the target to the indicator and grows with
                                 // distance, five times the offset.
-                                Vector3 vector = (aimSphere.transform.position - body.corePosition) * 5f;
-                                CharacterMotor component3 = body.GetComponent<CharacterMotor>();
-                                Rigidbody component4 = body.GetComponent<Rigidbody>();
-                                float num3 = 1f;
-                                if (component3)
+                                Vector3 pullForce = (aimSphere.transform.position - body.corePosition) * 5f;
+                                CharacterMotor targetMotor = body.GetComponent<CharacterMotor>();
+                                Rigidbody targetRigidbody = body.GetComponent<Rigidbody>();
+                                float mass = 1f;
+                                if (targetMotor)
                                 {
-                                    num3 = component3.mass;
+                                    mass = targetMotor.mass;
                                 }
-                                else if (component4)
+                                else if (targetRigidbody)
                                 {
-                                    num3 = component4.mass;
+                                    mass = targetRigidbody.mass;
                                 }
                                 // Mass is floored at 100, so light targets get at least 100 times
                                 // the offset vector; a 10 unit gap gives a force of 5000.
-                                if (num3 < 100f) num3 = 100f;
-                                vector *= num3;
+                                if (mass < 100f) mass = 100f;
+                                pullForce *= mass;
                                 // This hit deals no damage and no procs; it is used only to carry
                                 // the pull force.
                                 DamageInfo damageInfo = new DamageInfo
@@ -298,7 +298,7 @@ namespace Lemurian
                                     damageType = DamageType.Generic,
                                     crit = false,
                                     dotIndex = DotController.DotIndex.None,
-                                    force = vector,
+                                    force = pullForce,
                                     position = base.transform.position,
                                     procChainMask = new ProcChainMask(),
                                     procCoefficient = 0f,
