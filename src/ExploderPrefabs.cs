@@ -396,11 +396,10 @@ namespace Lemurian
                         array2[num++] = characterBody;
                     }
                 }
-                CharacterBody[] array3 = array2;
                 // Walks the whole array, but the unfilled slots are null and fail the check below.
-                for (int j = 0; j < array3.Length; j++)
+                for (int j = 0; j < array2.Length; j++)
                 {
-                    CharacterBody characterBody2 = array3[j];
+                    CharacterBody characterBody2 = array2[j];
                     if (characterBody2 && characterBody2.healthComponent)
                     {
                         EffectManager.SpawnEffect(helpme.explosionEffectPrefab, new EffectData
