@@ -365,9 +365,9 @@ namespace Lemurian
 
         private void Explode()
         {
-            EntityStates.VoidRaidCrab.DeathState helpme = new EntityStates.VoidRaidCrab.DeathState();
-            exploprefab = helpme.explosionEffectPrefab;
-            EffectManager.SpawnEffect(helpme.explosionEffectPrefab, new EffectData
+            EntityStates.VoidRaidCrab.DeathState crabDeath = new EntityStates.VoidRaidCrab.DeathState();
+            exploprefab = crabDeath.explosionEffectPrefab;
+            EffectManager.SpawnEffect(crabDeath.explosionEffectPrefab, new EffectData
             {
                 origin = base.transform.position,
                 scale = radius
@@ -383,28 +383,28 @@ namespace Lemurian
             {
                 // Bodies are found through their precise hurtbox colliders; one body can have
                 // several, which is why it is deduplicated below.
-                Collider[] array = Physics.OverlapSphere(base.transform.position, radius, LayerIndex.entityPrecise.mask);
-                CharacterBody[] array2 = new CharacterBody[array.Length];
-                int num = 0;
-                for (int i = 0; i < array.Length; i++)
+                Collider[] colliders = Physics.OverlapSphere(base.transform.position, radius, LayerIndex.entityPrecise.mask);
+                CharacterBody[] foundBodies = new CharacterBody[colliders.Length];
+                int bodyCount = 0;
+                for (int i = 0; i < colliders.Length; i++)
                 {
-                    CharacterBody characterBody = Util.HurtBoxColliderToBody(array[i]);
-                    // IndexOf searches only the first num entries that are filled, so each body is
-                    // kept once and the user is left out.
-                    if (characterBody && characterBody != base.characterBody && System.Array.IndexOf<CharacterBody>(array2, characterBody, 0, num) == -1)
+                    CharacterBody body = Util.HurtBoxColliderToBody(colliders[i]);
+                    // IndexOf searches only the first bodyCount entries that are filled, so each
+                    // body is kept once and the user is left out.
+                    if (body && body != base.characterBody && System.Array.IndexOf<CharacterBody>(foundBodies, body, 0, bodyCount) == -1)
                     {
-                        array2[num++] = characterBody;
+                        foundBodies[bodyCount++] = body;
                     }
                 }
                 // Walks the whole array, but the unfilled slots are null and fail the check below.
-                for (int j = 0; j < array2.Length; j++)
+                for (int j = 0; j < foundBodies.Length; j++)
                 {
-                    CharacterBody characterBody2 = array2[j];
-                    if (characterBody2 && characterBody2.healthComponent)
+                    CharacterBody hitBody = foundBodies[j];
+                    if (hitBody && hitBody.healthComponent)
                     {
-                        EffectManager.SpawnEffect(helpme.explosionEffectPrefab, new EffectData
+                        EffectManager.SpawnEffect(crabDeath.explosionEffectPrefab, new EffectData
                         {
-                            origin = characterBody2.corePosition,
+                            origin = hitBody.corePosition,
                             scale = blastradius
                         }, true);
                     }
