@@ -55,12 +55,12 @@ namespace Lemurian
                     // Scaled by the death explosion radius so the warning sphere is the size of
                     // that blast.
                     this.deathPreExplosionInstance.transform.localScale = Vector3.one * DeathState.deathExplosionRadius;
-                    ScaleParticleSystemDuration component = this.deathPreExplosionInstance.GetComponent<ScaleParticleSystemDuration>();
-                    if (component)
+                    ScaleParticleSystemDuration scaleDuration = this.deathPreExplosionInstance.GetComponent<ScaleParticleSystemDuration>();
+                    if (scaleDuration)
                     {
                         // Matches the 2-second wait below, so the effect ends as the blast goes
                         // off.
-                        component.newDuration = 2f;
+                        scaleDuration.newDuration = 2f;
                     }
              }
             // Counts time only while the warning instance exists; destroying it after the blast
@@ -78,24 +78,24 @@ namespace Lemurian
                     // every peer.
                     if (NetworkServer.active) {
                         // The 100-unit radius matches the scale given to the blast effect.
-                        Collider[] array = Physics.OverlapSphere(base.characterBody.corePosition, 100f, LayerIndex.defaultLayer.mask);
-                        for (int i = 0; i < array.Length; i++)
+                        Collider[] colliders = Physics.OverlapSphere(base.characterBody.corePosition, 100f, LayerIndex.defaultLayer.mask);
+                        for (int i = 0; i < colliders.Length; i++)
                         {
-                            HealthComponent component = array[i].GetComponent<HealthComponent>();
-                            if (component)
+                            HealthComponent targetHealth = colliders[i].GetComponent<HealthComponent>();
+                            if (targetHealth)
                             {
-                                TeamComponent team = component.GetComponent<TeamComponent>();
+                                TeamComponent targetTeam = targetHealth.GetComponent<TeamComponent>();
                                 // Every team except Player is hit, not only the monster team.
-                                if (team.teamIndex != TeamIndex.Player){
-                                    CharacterBody cb = component.body;
-                                    if (cb){
+                                if (targetTeam.teamIndex != TeamIndex.Player){
+                                    CharacterBody targetBody = targetHealth.body;
+                                    if (targetBody){
                                         projectilePrefab = LunarExploder.LunarDot;
                                         projectilePrefab.GetComponent<ProjectileDotZone>().transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
                                         // A burning zone is placed on each target using this
                                         // body's damage, with no crit roll.
-                                        ProjectileManager.instance.FireProjectile(LunarExploder.LunarDot, cb.transform.position, cb.transform.rotation, base.gameObject, this.damageStat, 0f, false, DamageColorIndex.Default, null, -1f);
-                                        RoR2.EffectManager.SpawnEffect(exploprefab, new EffectData { origin = cb.transform.position, scale = 2.5f }, true);
-                                        cb.AddTimedBuff(RoR2Content.Buffs.Cripple, 10f);
+                                        ProjectileManager.instance.FireProjectile(LunarExploder.LunarDot, targetBody.transform.position, targetBody.transform.rotation, base.gameObject, this.damageStat, 0f, false, DamageColorIndex.Default, null, -1f);
+                                        RoR2.EffectManager.SpawnEffect(exploprefab, new EffectData { origin = targetBody.transform.position, scale = 2.5f }, true);
+                                        targetBody.AddTimedBuff(RoR2Content.Buffs.Cripple, 10f);
                                     }
                                 }
                             }
