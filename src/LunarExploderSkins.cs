@@ -66,19 +66,19 @@ namespace Lemurian
 
 		// Uses a separate array so the skin's entries are not the model's baseRendererInfos array
 		// itself.
-		CharacterModel.RendererInfo[] DefaultsendererInfos = new CharacterModel.RendererInfo[defaultRendererInfos.Length];
-		defaultRendererInfos.CopyTo(DefaultsendererInfos, 0);
-		Material MatDefault = DefaultsendererInfos[0].defaultMaterial;
+		CharacterModel.RendererInfo[] defaultSkinRendererInfos = new CharacterModel.RendererInfo[defaultRendererInfos.Length];
+		defaultRendererInfos.CopyTo(defaultSkinRendererInfos, 0);
+		Material MatDefault = defaultSkinRendererInfos[0].defaultMaterial;
 		// Swapped only if slot 0 already has a material. The vanilla material is instantiated, so
 		// any later edit does not reach the shared asset.
 		if (MatDefault)
 		{MatDefault = GameObject.Instantiate<Material>(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LunarExploderBody").GetComponentInChildren<CharacterModel>().baseRendererInfos[0].defaultMaterial);
-		DefaultsendererInfos[0].defaultMaterial = MatDefault;
+		defaultSkinRendererInfos[0].defaultMaterial = MatDefault;
 		}
-		DefaultSkinDefInfo.RendererInfos = DefaultsendererInfos;
+		DefaultSkinDefInfo.RendererInfos = defaultSkinRendererInfos;
 		SkinDef defSkin = LoadoutAPI.CreateNewSkinDef(DefaultSkinDefInfo);
 				LanguageAPI.Add("LunarExploder_Lunar_SKIN", "Lunar");
-				LoadoutAPI.SkinDefInfo RedSkinDefInfo = new LoadoutAPI.SkinDefInfo
+				LoadoutAPI.SkinDefInfo LunarSkinDefInfo = new LoadoutAPI.SkinDefInfo
 		{
 					BaseSkins = Array.Empty<SkinDef>(),
 					MinionSkinReplacements = new SkinDef.MinionSkinReplacement[0],
@@ -94,26 +94,26 @@ namespace Lemurian
 				// The Lunar skin starts from the default skin's copied infos; only slot 0 is
 				// replaced below.
 				defaultRendererInfos = DefaultSkinDefInfo.RendererInfos;
-				CharacterModel.RendererInfo[] RedrendererInfos = new CharacterModel.RendererInfo[defaultRendererInfos.Length];
-		defaultRendererInfos.CopyTo(RedrendererInfos, 0);
+				CharacterModel.RendererInfo[] lunarRendererInfos = new CharacterModel.RendererInfo[defaultRendererInfos.Length];
+		defaultRendererInfos.CopyTo(lunarRendererInfos, 0);
 
-		MatDefault = RedrendererInfos[0].defaultMaterial;
+		MatDefault = lunarRendererInfos[0].defaultMaterial;
 		if (MatDefault)
 		{MatDefault = GameObject.Instantiate<Material>(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/LunarGolemBody").GetComponentInChildren<CharacterModel>().baseRendererInfos[0].defaultMaterial);
-		RedrendererInfos[0].defaultMaterial = MatDefault;
+		lunarRendererInfos[0].defaultMaterial = MatDefault;
 		}
 
 
-		RedSkinDefInfo.RendererInfos = RedrendererInfos;
+		LunarSkinDefInfo.RendererInfos = lunarRendererInfos;
 
 
-		SkinDef redSkin = LoadoutAPI.CreateNewSkinDef(RedSkinDefInfo);
+		SkinDef lunarSkin = LoadoutAPI.CreateNewSkinDef(LunarSkinDefInfo);
 
 
 		List<SkinDef> skinDefs = new List<SkinDef>
 			{
 				defSkin,
-				redSkin
+				lunarSkin
 			};
 			// The list order sets each skin's index, with the default at 0.
 			skinController.skins = skinDefs.ToArray();
