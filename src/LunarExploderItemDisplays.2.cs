@@ -119,9 +119,9 @@ namespace Lemurian
         internal static void PopulateDisplays()
         {
             // Commando's rule set is used only as a catalog of display prefabs, keyed by name.
-            ItemDisplayRuleSet DisplayRuleSet = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
+            ItemDisplayRuleSet commandoRuleSet = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody").GetComponent<ModelLocator>().modelTransform.GetComponent<CharacterModel>().itemDisplayRuleSet;
 
-            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup keyAssetRuleGroup in DisplayRuleSet.keyAssetRuleGroups)
+            foreach (ItemDisplayRuleSet.KeyAssetRuleGroup keyAssetRuleGroup in commandoRuleSet.keyAssetRuleGroups)
             {
                 ItemDisplayRule[] itemDisplayRules = keyAssetRuleGroup.displayRuleGroup.rules;
                 for (int i = 0; i < itemDisplayRules.Length; i++)
