@@ -28,7 +28,7 @@ namespace Lemurian
         public static GameObject VoidSpike, VoidWave;
         public static ConfigEntry<string> enabled, switchKey;
         public static bool IsBUDefined { get; private set; }
-        public static bool IsBUDefined2 { get; private set; }
+        public static bool IsScrollableLobbyUILoaded { get; private set; }
         /// <summary>
         /// The order matters. Tokens are registered first because TokenSetup reads switchKey into
         /// the description text. The body prefab must exist before SkillSetup and CreateMaster can
@@ -489,9 +489,9 @@ namespace Lemurian
             // The hotkey is read from config once, when the token is built. Changing the key
             // afterwards does not update this text.
             string skills = "The Imp relies on his mobility, so use your teleporting skills to evade attacks. Try to keep up as many Bleed stacks on enemies for more damage and additional health generation. The skills have variations that can be changed on the run. The primary skill can be switched by pressing " + switchKey.Value +Environment.NewLine + Environment.NewLine + Environment.NewLine;
-            IsBUDefined2 = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
+            IsScrollableLobbyUILoaded = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
 
-            if (IsBUDefined2)
+            if (IsScrollableLobbyUILoaded)
             {
                 skills += "<style=cIsUtility>Primary</style>" + Environment.NewLine;
                 skills += "<style=cIsHealth>Void Spikes / Void Claws:</style> (0,5s base duration)" + Environment.NewLine;

@@ -47,7 +47,7 @@ namespace Lemurian
 
         public static bool IsBUDefined
         { get; private set; }
-        public static bool IsBUDefined2
+        public static bool IsScrollableLobbyUILoaded
         { get; private set; }
 
         #endregion
@@ -511,7 +511,7 @@ namespace Lemurian
             desc += "The Imp relies on his mobility, so use your teleporting skills to evade attacks. Try to keep up as many Bleed stacks on enemies for more damage and additional health generation. The skills have variations that can be changed on the run. The primary skill can be switched by pressing " + switchKey.Value.ToString() + "."
              + Environment.NewLine + Environment.NewLine + Environment.NewLine;
 
-            if (IsBUDefined2 = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI") == true)
+            if (IsScrollableLobbyUILoaded = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI") == true)
             {
                 desc += "<style=cIsUtility>Primary</style>" + Environment.NewLine;
                 desc += "<style=cIsHealth>Void Spikes / Void Claws:</style> (0,5s base duration)"

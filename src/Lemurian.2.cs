@@ -698,7 +698,7 @@ namespace Lemurian
         /// <summary>
         /// Despite the name, this tracks the scrollable lobby UI plugin, not BetterUI.
         /// </summary>
-        public static bool IsBUDefined2 { get; private set; }
+        public static bool IsScrollableLobbyUILoaded { get; private set; }
         #endregion ExternalMods
 
         /// <summary>
@@ -720,8 +720,8 @@ namespace Lemurian
 
             // The long per-skill breakdown is added only when the scrollable lobby plugin is
             // present, leaving the short overview on its own otherwise.
-            IsBUDefined2 = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
-            if (IsBUDefined2)
+            IsScrollableLobbyUILoaded = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
+            if (IsScrollableLobbyUILoaded)
             {
                 
 

@@ -630,7 +630,7 @@ namespace Lemurian
             skillLocator.passiveSkill.keywordToken = "PassiveKeyword";
         }
 
-        public static bool IsBUDefined { get; private set; }
+        public static bool IsScrollableLobbyUILoaded { get; private set; }
         /// <summary>
         /// This builds the lobby description. It must run after switchKey is bound, because its
         /// current value is baked into the text once.
@@ -646,11 +646,11 @@ namespace Lemurian
            
             // This checks whether the ScrollableLobbyUI plugin is present by looking it up in
             // BepInEx's loaded plugin list.
-            IsBUDefined = Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
+            IsScrollableLobbyUILoaded = Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
 
             // The per-skill breakdown is only added when that plugin is loaded. Otherwise the
             // description holds just the two overview paragraphs.
-            if (IsBUDefined)
+            if (IsScrollableLobbyUILoaded)
             {
                 // Every number in this block is literal text and is not read from the skill defs
                 // or states. If the skills change, the text has to be edited by hand, for example

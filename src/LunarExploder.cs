@@ -22,7 +22,7 @@ namespace Lemurian
         public static GameObject LunarExploderPrefab;
         public static GameObject doppelganger;
 
-        public static bool IsBUDefined2 { get; private set; }
+        public static bool IsScrollableLobbyUILoaded { get; private set; }
 
         //Main values
         public static ConfigEntry<float> baseHealth;
@@ -371,9 +371,9 @@ namespace Lemurian
             desc += "Each explosion drops a puddle of Lunar goo in the size of the explosion. The lunar goo cripples enemies and deals 10 x 50% damage in 2,5s. If his damage falls below 25% he explodes in a 100m radius and cripples enemies for 10s. Every hit enemy leaves behind a puddle of lunar goo. " + Environment.NewLine + Environment.NewLine + Environment.NewLine;
 
             //Check for other mods
-            IsBUDefined2 = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
+            IsScrollableLobbyUILoaded = BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey("com.KingEnderBrine.ScrollableLobbyUI");
 
-            if (IsBUDefined2)
+            if (IsScrollableLobbyUILoaded)
             {
                 desc += "<style=cIsUtility>Primary</style>" + Environment.NewLine;
                 desc += "<style=cIsHealth>Exploding Orbs:</style> (0,5s base duration)" + Environment.NewLine;
