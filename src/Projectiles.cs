@@ -90,7 +90,7 @@ namespace Lemurian
             Transform utilProjectileFx = Lemurian.UtilProjectile.transform.Find("FX");
             // The Unity bool conversion is false when Find returned nothing, so the FX rescale is
             // skipped if that child is absent.
-            if ((bool)utilProjectileFx)
+            if (utilProjectileFx)
             {
                 utilProjectileFx.localScale = new Vector3(0.9f, 0.9f, 0.9f);
             }
