@@ -17,8 +17,8 @@ namespace Lemurian.Tests
         static EntityState BodyState(CharacterBody body) => body.GetComponents<EntityStateMachine>().First(m => m.customName == "Body").state;
         static int Count(string start, string contains) => World.Lines.Count(l => l.StartsWith(start) && l.Contains(contains));
 
-        // Lemurian.lastSwitchLoopCount is never reset (jobs.md (c) #7), so loops are cleared until
-        // one is left that the Lemurian has not transformed in yet.
+        // Lemurian.lastSwitchLoopCount is never reset, so loops are cleared until one is
+        // left that the Lemurian has not transformed in yet.
         static CharacterBody ReadyLemurian()
         {
             Pick("Lemurian_Survivor");
